@@ -1,0 +1,41 @@
+using UnityEngine;
+
+/// <summary>
+/// Grid manager used by the networked scene, with its own singleton next to GridManager.instance.
+/// </summary>
+public class NetworkGridManager : GridManager
+{
+	//create new Bank
+	public MissionPrepareWindow prepareWindow;
+	public BankingWindow bankingWindow;
+	public GameObject bankButton;
+	
+	//Singleton
+	protected static NetworkGridManager _netInstance = null;
+	public static NetworkGridManager netInstance
+	{
+		
+		get
+		{
+			return _netInstance;
+		}
+		
+	}
+	
+	public override void Start()
+	{
+		// Set before base.Start so that anything base.Start reaches can already use netInstance.
+		_netInstance = this;
+		base.Start();
+	}
+	
+	public override void quitButtonPressed()
+	{
+		playClickSound();
+		// Resets the run's level and profit before going back to the hub, so the next run starts
+		// at level 1.
+		GridManager.levelNum =1;
+		GridManager.totalProfit = 0;
+		NetworkLoader.instance.quitGame();
+	}
+}
