@@ -257,7 +257,7 @@ public class ComputerNode : GridPiece {
 		// Sprites are set before base.Start so highlight state is valid from the first frame.
 		_highlightSprite = yellowSprite;
 		_normalSprite = normalSprite;
-		_type = (uint) GridPiece.Types.HACK_NODE;
+		_type = GridPiece.NODE_TYPE;
 		base.Start();
 
 		upLine.SetActive(upExit);

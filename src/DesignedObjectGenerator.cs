@@ -29,7 +29,7 @@ public class DesignedObjectGenerator : CustomObjectGenerator {
 			
 			child.initType();
 			
-			if(child.hasType(GridPiece.Type.EXIT)) {
+			if(child.hasType(GridPiece.EXIT_TYPE)) {
 				DungeonGridManager.dungInstance.exit = child as DungeonExit;
 			}
 			

@@ -35,9 +35,9 @@ public class DisconnectProgram : Program
 			
 			bool anyNeighbors = false;
 			ComputerNode node = GridManager.instance.currentNode(player.gridPos);
-			Vector2[] neighbors = node.allNeighbors();
-			// The loop only tests whether the neighbour array has any element; an empty array
-			// refuses selection.
+			IEnumerable<Vector2> neighbors = node.allNeighbors();
+			// The loop only tests whether the neighbours yield any element; none refuses
+			// selection.
 			foreach(Vector2 other in neighbors) {
 				anyNeighbors = true;
 				break;
@@ -64,7 +64,7 @@ public class DisconnectProgram : Program
 		ComputerNode node = GridManager.instance.currentNode(player.gridPos);
 		
 		_changedNodes.Clear();
-		Vector2[] neighbors = node.allNeighbors();
+		IEnumerable<Vector2> neighbors = node.allNeighbors();
 		foreach(Vector2 other in neighbors) {
 			ComputerNode neighbor = GridManager.instance.currentNode(other);
 			// Every connected neighbour is highlighted, unlike Frag and Ice which skip missing or

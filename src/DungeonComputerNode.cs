@@ -647,7 +647,7 @@ public class DungeonComputerNode : ComputerNode {
         // A player on this cell still acting this turn keeps the neighbours highlighted; one about
         // to end its turn counts as not acting.
         foreach( GridPiece p in GridManager.instance.currentGridInhabitants( _gridPos ) ) {
-            if( p.hasType( GridPiece.PieceType.PLAYER ) && p.isOurTurn && !( p as Player ).endTurnNextSync ) {
+            if( p.hasType( GridPiece.PLAYER_TYPE ) && p.isOurTurn && !( p as Player ).endTurnNextSync ) {
                 isOurTurn = true;
                 break;
             }

@@ -70,10 +70,10 @@ public class DungeonDigProgram : Program {
 		// on "talk".
 		_overNPC = false;
 		Vector2 playerPos = DungeonGridManager.dungInstance.player.gridPos;
-		List<GridPiece>pieces = GridManager.instance.currentGridInhabitants(playerPos);
+		IEnumerable<GridPiece>pieces = GridManager.instance.currentGridInhabitants(playerPos);
 		foreach (GridPiece piece in pieces) {
 			// Dead characters are skipped, so a dead NPC on the tile gives "login" and a dig.
-			if (piece.hasType(GridPiece.NPC) && !piece.hasType(GridPiece.DEAD)) {
+			if (piece.hasType(GridPiece.NPC_TYPE) && !piece.hasType(GridPiece.DEAD_TYPE)) {
 				_overNPC = true;
 				_currentNPC = piece as BasicNPC;
 				break;

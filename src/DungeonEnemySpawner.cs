@@ -47,7 +47,7 @@ public class DungeonEnemySpawner : Enemy {
 		
 		// A spawn would put the enemy onto the player.
 		foreach (GridPiece piece in GridManager.instance.currentGridInhabitants(_gridPos)) {
-			if (piece.hasType(GridPiece.PLAYER)) {
+			if (piece.hasType(GridPiece.PLAYER_TYPE)) {
 				occupied = true;
 			}
 		}

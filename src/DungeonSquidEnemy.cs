@@ -126,7 +126,7 @@ public class DungeonSquidEnemy : DungeonEnemy {
 		
 		if (!_retreating && _alive) {
 			foreach (GridPiece piece in GridManager.instance.currentGridInhabitants(_gridPos)) {
-				if (piece.hasType(GridPiece.PLAYER)) {
+				if (piece.hasType(GridPiece.PLAYER_TYPE)) {
 					onCollide(piece as Player);
 					return;
 				}

@@ -114,7 +114,7 @@ public class Enemy : GridPiece {
 	}
 
 	public override void initType () {
-		_type = (uint) GridPiece.Types.ENEMY;
+		_type = GridPiece.ENEMY_TYPE;
 	}
 
 	public override void Start () {
@@ -139,7 +139,7 @@ public class Enemy : GridPiece {
 
 		bool hasPlayer = false;
 		foreach(GridPiece gp in GridManager.instance.currentGridInhabitants(_gridPos)) {
-			if(gp.hasType((uint) GridPiece.Types.PLAYER)) {
+			if(gp.hasType(GridPiece.PLAYER_TYPE)) {
 				hasPlayer = true;
 				break;
 			}
@@ -298,7 +298,7 @@ public class Enemy : GridPiece {
 		bool seenByScanner = false;
 		Vector2 playerPos = GridManager.instance.toGridCoord(x,y);
 		foreach(GridPiece piece in GridManager.instance.currentGridInhabitants(playerPos)) {
-			if(piece.hasType((uint) GridPiece.Types.SCANNER)) {
+			if(piece.hasType(GridPiece.SCANNER_TYPE)) {
 				seenByScanner = true;
 			}
 		}
@@ -315,7 +315,7 @@ public class Enemy : GridPiece {
 		// Meeting the player starts a retreat or kills the enemy; this takes the whole turn.
 		if(!_retreating && _alive) {
 			foreach(GridPiece piece in GridManager.instance.currentGridInhabitants(_gridPos)) {
-				if(piece.hasType((uint) GridPiece.Types.PLAYER)) {
+				if(piece.hasType(GridPiece.PLAYER_TYPE)) {
 					onCollide(piece as Player);
 
 					return;
@@ -401,12 +401,12 @@ public class Enemy : GridPiece {
 
 	protected bool containsOtherEnemy(Vector2 point) {
 		foreach(GridPiece gp in GridManager.instance.currentGridInhabitants(point)) {
-			if(gp.hasType((uint) GridPiece.Types.ENEMY) && gp!=this) {
+			if(gp.hasType(GridPiece.ENEMY_TYPE) && gp!=this) {
 				return true;
 			}
 		}
 		foreach(GridPiece gp in GridManager.instance.claimedGridInhabitants(point)) {
-			if(gp.hasType((uint) GridPiece.Types.ENEMY) && gp!=this) {
+			if(gp.hasType(GridPiece.ENEMY_TYPE) && gp!=this) {
 				return true;
 			}
 		}
@@ -479,7 +479,7 @@ public class Enemy : GridPiece {
 
 	protected bool containsWall(Vector2 point) {
 		foreach(GridPiece gp in GridManager.instance.currentGridInhabitants(point)) {
-			if(gp.hasType((uint)GridPiece.Types.WALL)) {
+			if(gp.hasType(GridPiece.WALL_TYPE)) {
 				return true;
 			}
 		}
@@ -495,7 +495,7 @@ public class Enemy : GridPiece {
 	}
 
 	public override bool canOverlapWithClaimer(GridPiece claimer) {
-		return !claimer.hasType((uint) GridPiece.Types.CHALLENGE);
+		return !claimer.hasType(GridPiece.CHALLENGE_TYPE);
 	}
 
 	public override void moveToPoint(Vector2 point, float speed) {

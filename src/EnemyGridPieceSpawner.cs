@@ -43,7 +43,7 @@ public class EnemyGridPieceSpawner : GridPiece {
 				
 				int num = 0;
 				foreach (GridPiece piece1 in GridManager.instance.currentGridInhabitants(candidate)) {
-					if (piece1.hasType(GridPiece.ENEMY)) {
+					if (piece1.hasType(GridPiece.ENEMY_TYPE)) {
 						num++;	
 					}
 				}

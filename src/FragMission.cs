@@ -244,7 +244,7 @@ public class FragMission : Mission
 		bool siphoned = false;
 		foreach (GridPiece inhabitant in GridManager.instance.currentGridInhabitants(player.gridPos))
 		{
-			if (inhabitant.hasType(GridPiece.PieceType.ENEMY))
+			if (inhabitant.hasType(GridPiece.ENEMY_TYPE))
 			{
 				siphoned = true; //piece type doesn't work for siphoning
 			}

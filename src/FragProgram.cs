@@ -51,7 +51,7 @@ public class FragProgram : Program
 		ComputerNode node = GridManager.instance.currentNode(player.gridPos);
 		
 		_changedNodes.Clear();
-		Vector2[] neighbors = node.allNeighbors();
+		IEnumerable<Vector2> neighbors = node.allNeighbors();
 		foreach(Vector2 other in neighbors) {
 			ComputerNode neighbor = GridManager.instance.currentNode(other);
 			// Only live neighbours are highlighted, but the click test below accepts any connected

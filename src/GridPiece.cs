@@ -24,6 +24,13 @@ public class GridPiece : MonoBehaviour {
 	public const uint TRADE_TYPE = 32768u;
 	public const uint WITCH_TYPE = 65536u;
 	public const uint NO_TALK_NPC_TYPE = 131072u;
+	public const uint SCANNER_TYPE = 262144u;
+	public const uint CHALLENGE_TYPE = 524288u;
+	public const uint DEAD_TYPE = 1048576u;
+	public const uint DETECTED_TYPE = 2097152u;
+	public const uint EVENT_TYPE = 4194304u;
+	public const uint COLLIDER_TYPE = 8388608u;
+	public const uint PROBE_SCANNABLE_TYPE = 16777216u;
 	
 	public float moveSpeed = 20.0f;
 	

@@ -43,7 +43,7 @@ public class IceProgram : Program
 		
 		_changedNodes.Clear();
 		ComputerNode node = GridManager.instance.currentNode(player.gridPos);
-		Vector2[] neighbors = node.allNeighbors();
+		IEnumerable<Vector2> neighbors = node.allNeighbors();
 		foreach(Vector2 other in neighbors) {
 			DungeonComputerNode neighbor = GridManager.instance.currentNode(other) as DungeonComputerNode;
 			if(neighbor == null || !neighbor.alive) {

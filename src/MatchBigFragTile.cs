@@ -22,7 +22,7 @@ public class MatchBigFragTile : MatchFragTile {
 			bool stillClear = true;
 			// Any wall among the cell's inhabitants blocks the explosion there.
 			foreach (MatchPiece p in MatchManager.instance.currentGridInhabitants(gridCoord)){
-				if (p.hasType(MatchTile.MatchType.Wall)) stillClear = false;
+				if (p.hasType(NON_FLAMMABLE_TYPE)) stillClear = false;
 			}
 			if (!stillClear) continue;
 

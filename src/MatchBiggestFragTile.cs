@@ -28,7 +28,7 @@ public class MatchBiggestFragTile : MatchFragTile {
 				bool stillClear = true;
 				// A wall among a cell's inhabitants blocks only that cell, not the ones beyond it.
 				foreach (MatchPiece p in MatchManager.instance.currentGridInhabitants(iterationGridCoord)){
-					if (p.hasType(MatchTile.MatchType.Wall)) stillClear = false;
+					if (p.hasType(NON_FLAMMABLE_TYPE)) stillClear = false;
 				}
 				if (!stillClear) continue;
 				

@@ -44,7 +44,7 @@ public class MatchComputerNode : MatchTile
     public override void init()
     {
         base.init();
-        _type = _type | MatchPiece.Type.Computer;
+        _type = _type | MatchPiece.NODE_TYPE;
         
         if (startActivated)
         {

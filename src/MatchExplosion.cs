@@ -12,7 +12,7 @@ public class MatchExplosion : MatchPiece
     public override void init()
     {
         // Set before base.init, unlike tiles that add flags after it.
-        _type = Type.EnemyDestroyer;
+        _type = FIRE_TYPE;
         base.init();
 
 
@@ -21,7 +21,7 @@ public class MatchExplosion : MatchPiece
             if (target != this)
             {
                 if (fragInvincibleEnemies &&
-                    target.hasType(Type.Enemy) &&
+                    target.hasType(ENEMY_TYPE) &&
                     (target as MatchEnemy).isInvincible)
                 {
                     (target as MatchEnemy).removeInvincibility();

@@ -13,7 +13,7 @@ public class MatchFlame : MatchPiece
     {
         if (isFlame)
         {
-            _type = Type.EnemyDestroyer;
+            _type = FIRE_TYPE;
         }
         base.init();
     }

@@ -22,8 +22,8 @@ public class MatchFragTile : MatchTile
     public override void init()
     {
         base.init();
-        _type = _type | MatchPiece.Type.Bomb;
-        _type = _type | MatchPiece.Type.EnemyDestroyerSource;
+        _type = _type | MatchPiece.FRAG_TYPE;
+        _type = _type | MatchPiece.ENEMY_DESTROYER_SOURCE_TYPE;
     }
 
     public override bool isFire()
@@ -84,8 +84,8 @@ public class MatchFragTile : MatchTile
                 }
                 foreach (MatchPiece crossover in MatchManager.instance.currentGridInhabitants(newPoint))
                 {
-                    // Explosions and flames are EnemyDestroyer, so blasts chain from bomb to bomb.
-                    if (crossover.hasType(Type.EnemyDestroyer))
+                    // Explosions and flames are fire, so blasts chain from bomb to bomb.
+                    if (crossover.hasType(FIRE_TYPE))
                     {
                         lightIt = true;
                     }

@@ -1720,7 +1720,7 @@ public class MatchManager : MonoBehaviour {
                 fly.delay += delay;
                 delay += 0.2f;
               }
-            } else if (match.type == MatchTile.MatchType.Node) {
+            } else if (match.type == MatchTile.MatchType.Computer) {
               // Node runs grant cycles as base plus bonus per extra tile, 4 nodes giving 1 + 1 = 2
               // with the defaults. The tile that stays in place shows the text instead of a fly
               // sprite.

@@ -198,11 +198,11 @@ public class MatchTile : MatchPiece {
 	public virtual void onFlashObserved() {}
 	
 	/// <summary>
-	/// The base type is set before base.init so the piece registers as a Computer; the normal
+	/// The base type is set before base.init so the piece registers as a tile; the normal
 	/// sprite is cached afterwards for tileUp to restore.
 	/// </summary>
 	public override void init() {
-		_type = (uint)MatchPiece.MatchType.Computer;
+		_type = TILE_TYPE;
 		base.init();
 		
 		_oldScale = transform.localScale;

@@ -45,7 +45,7 @@ public class MatchTrashTile : MatchTile {
 					continue;
 				}
 				foreach (MatchPiece piece in MatchManager.instance.currentGridInhabitants(dirPoint)) {
-					if (piece.hasType((uint)MatchPiece.MatchType.Ice)) {
+					if (piece.hasType(ICE_TYPE)) {
 						gonnaLight = true;
 					}
 				}

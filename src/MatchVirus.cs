@@ -18,7 +18,7 @@ public class MatchVirus : MatchPiece {
 	public GameObject explosionPrefab;
 	
 	public override void init() {
-		_type = (uint)MatchPiece.MatchType.Virus;
+		_type = VIRUS_TYPE;
 		base.init();
 		
 		
@@ -27,7 +27,7 @@ public class MatchVirus : MatchPiece {
 			for (int k = 0; k < MatchManager.instance.gridHeight; k++) {
 				bool isEmptyPoint = true;
 				foreach (MatchPiece tile in MatchManager.instance.currentGridInhabitants(new Vector2(j, k))) {
-					if (tile.hasType((uint)MatchType.ProtectiveBarrier)) {
+					if (tile.hasType(PROTECTIVE_BARRIER_TYPE)) {
 						isEmptyPoint = false;
 						break;
 					}

@@ -12,7 +12,7 @@ public class MatchWindowTile : MatchTile {
 	protected bool _snapSoundLastFrame = false;
 	
 	public override void init() {
-		_type = (uint)MatchPiece.MatchType.Computer;
+		_type = TILE_TYPE;
 		// The sprite renderer is found directly, skipping the close button, so the button's sprite
 		// is never treated as the tile's own.
 		_spriteRender = renderer as SpriteRenderer;

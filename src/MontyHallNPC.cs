@@ -46,7 +46,7 @@ public class MontyHallNPC : BasicNPC {
 	public MontyHallNPC() {}
 
 	public override void initType () {
-		_type = (uint)GridPiece.GridPieceType.NPC;
+		_type = GridPiece.NPC_TYPE;
 	}
 
 	public override void onCollide (Player player) {

@@ -67,7 +67,7 @@ public class NetworkEnemy : GridPiece {
 		if(_sleeping) {
 			foreach(Vector2 pos in GridManager.instance.currentNode(_gridPos).allNeighbors()) {
 				NetworkNode ourNode = GridManager.instance.currentNode(pos) as NetworkNode;
-				if(ourNode.owner == NetworkNode.Ownership.Free) {
+				if(ourNode.owner == NetworkNode.Ownership.Player) {
 					_sleeping = false;
 					_spriteRender.sprite = notSleepingSprite;
 					endTurn();
@@ -77,12 +77,12 @@ public class NetworkEnemy : GridPiece {
 		else {
 			// Goes back to sleep when neither its own node nor any neighbour is free.
 			bool foundFreePoint = false;
-			if((GridManager.instance.currentNode(_gridPos) as NetworkNode).owner == NetworkNode.Ownership.Free) {
+			if((GridManager.instance.currentNode(_gridPos) as NetworkNode).owner == NetworkNode.Ownership.Player) {
 				foundFreePoint = true;
 			}
 			foreach(Vector2 pos in GridManager.instance.currentNode(_gridPos).allNeighbors()) {
 				NetworkNode ourNode = GridManager.instance.currentNode(pos) as NetworkNode;
-				if(ourNode.owner == NetworkNode.Ownership.Free) {
+				if(ourNode.owner == NetworkNode.Ownership.Player) {
 					foundFreePoint = true;
 				}
 			}
@@ -104,7 +104,7 @@ public class NetworkEnemy : GridPiece {
 		NetworkNode currentNode = GridManager.instance.currentNode(_gridPos) as NetworkNode;
 		// Takeover grows by 1/turnsToTakeover each turn: with 4, progress goes 0.25, 0.5, 0.75,
 		// 1.0, and the node turns Enemy on the fourth turn.
-		if(currentNode.owner == NetworkNode.Ownership.Free) {
+		if(currentNode.owner == NetworkNode.Ownership.Player) {
 			_currentTakeoverTurn++;
 			float progress = (float)_currentTakeoverTurn / (float)turnsToTakeover;
 			currentNode.setProgress(factionColor, progress);
@@ -122,7 +122,7 @@ public class NetworkEnemy : GridPiece {
 		List<Vector2> freeNodes = new List<Vector2>();
 		foreach(Vector2 pos in currentNode.allNeighbors()) {
 			NetworkNode neighborNode = GridManager.instance.currentNode(pos) as NetworkNode;
-			if(neighborNode.owner == NetworkNode.Ownership.Free && !containsPlayer(pos)) {
+			if(neighborNode.owner == NetworkNode.Ownership.Player && !containsPlayer(pos)) {
 				freeNodes.Add(pos);
 			}
 		}
@@ -192,7 +192,7 @@ public class NetworkEnemy : GridPiece {
 	public virtual void enterMission()
 	{
 		GridManager.levelNum = 5;
-		GridManager.missionType = GridManager.MissionType.NETWORKED;
+		GridManager.missionType = Mission.DUEL_MISSION;
 		NetworkLoader.instance.switchToLocalScene();
 	}
 }

@@ -718,7 +718,7 @@ using UnityEngine;
 		/// </summary>
 		public bool canOpenQuitConfirm(){
 			if(HubManager.instance != null){
-				return HubManager.instance.currentState == HubManager.HubState.None
+				return HubManager.instance.currentState == HubManager.HubState.Normal
 					|| HubManager.instance.currentState == HubManager.HubState.Text;
 			}
 			else if(DungeonGridManager.dungInstance != null && MatchManager.instance == null){

@@ -11,7 +11,7 @@ public class ProbeBouncer : BasicNPC {
 	public ProbeBouncer() {}
 
 	public override void initType () {
-		_type = (uint)GridPiece.GridPieceType.EVENT | (uint)GridPiece.GridPieceType.NPC | (uint)GridPiece.GridPieceType.PROBE_ENEMY | (uint)GridPiece.GridPieceType.COLLIDER | (uint)GridPiece.GridPieceType.PROBE_SCANNABLE;
+		_type = GridPiece.EVENT_TYPE | GridPiece.NPC_TYPE | GridPiece.ENEMY_TYPE | GridPiece.COLLIDER_TYPE | GridPiece.PROBE_SCANNABLE_TYPE;
 	}
 
 
@@ -30,7 +30,7 @@ public class ProbeBouncer : BasicNPC {
 			// reacts straight away.
 			if(!_isOurTurn) {
 				foreach(GridPiece inhabitant in GridManager.instance.currentGridInhabitants(gridPos)) {
-					if(inhabitant.hasType((uint)GridPieceType.PLAYER)) {
+					if(inhabitant.hasType(PLAYER_TYPE)) {
 						onCollide(inhabitant as Player);
 						return;
 					}

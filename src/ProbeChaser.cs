@@ -130,7 +130,7 @@ public class ProbeChaser : MatchEnemy {
     }
 
     protected bool pieceIsProbe(MatchPiece piece) {
-        if(piece.hasType(MatchTile.matchTileBit)) {
+        if(piece.hasType(MatchTile.TILE_TYPE)) {
             MatchTile maybeProbe = (MatchTile)piece;
             return maybeProbe.matchType == MatchTile.MatchType.Probe;
         }

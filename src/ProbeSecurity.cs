@@ -7,7 +7,7 @@ public class ProbeSecurity : BasicNPC {
 	public override void performTurn () {
 		if(!_isOurTurn) {
 			foreach(GridPiece inhabitant in GridManager.instance.currentGridInhabitants(gridPos)) {
-				if(inhabitant.hasType((uint)GridPieceType.PLAYER)) {
+				if(inhabitant.hasType(PLAYER_TYPE)) {
 					onCollide(inhabitant as Player);
 					return;
 				}

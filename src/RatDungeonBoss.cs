@@ -16,7 +16,7 @@ public class RatDungeonBoss : BasicNPC {
 	public RatDungeonBoss() {}
 
 	public override void initType () {
-		_type = (uint)GridPiece.GridPieceType.NPC;
+		_type = GridPiece.NPC_TYPE;
 	}
 
 	public override void onCollide (Player player) {

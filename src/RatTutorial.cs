@@ -41,7 +41,7 @@ public class RatTutorial : Tutorial {
             } else {
                 //make sure we've used all our moves
                 if(!DungeonGridManager.dungInstance.allPiecesTurnReady() ||
-                   DungeonGridManager.dungInstance.currentTurn != TurnOrderManager.Faction.PLAYER) {
+                   DungeonGridManager.dungInstance.currentTurn != GridManager.Turn.PlayerTurn) {
                     return;
                 }
 

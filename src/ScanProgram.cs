@@ -110,7 +110,7 @@ public class ScanProgram : Program
 
 			foreach (GridPiece inhabitant in GridManager.instance.currentGridInhabitants(node.gridPos))
 			{
-				if (inhabitant.hasType(GridPiece.PieceType.ENEMY) && !inhabitant.hasType(GridPiece.PieceType.DESTROYED))
+				if (inhabitant.hasType(GridPiece.ENEMY_TYPE) && !inhabitant.hasType(GridPiece.DEAD_TYPE))
 				{
 					Enemy enemy = inhabitant as Enemy;
 					enemy.onScan();

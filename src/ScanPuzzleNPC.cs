@@ -341,14 +341,14 @@ public class ScanPuzzleNPC : BasicNPC {
             GameObject treasureChest2 = Instantiate(specialTreasurePrefab) as GameObject;
             treasureChest2.transform.parent = GridManager.instance.transform;
             treasureChest2.transform.localScale = Vector3.one;
-            GridPiece treasurePiece = treasureChest2.GetComponent<GridPiece>();
-            treasurePiece.x = solutionTruePos.x;
-            treasurePiece.y = solutionTruePos.y;
-            treasurePiece.initType();
+            GridPiece treasurePiece2 = treasureChest2.GetComponent<GridPiece>();
+            treasurePiece2.x = solutionTruePos.x;
+            treasurePiece2.y = solutionTruePos.y;
+            treasurePiece2.initType();
             treasureChest2.GetComponent<ScanPuzzleTreasure>().myNPC = this;
 
             // put it on the grid
-            GridManager.instance.addToCurrentGrid(treasurePiece);
+            GridManager.instance.addToCurrentGrid(treasurePiece2);
 
             _playingPuzzle = true;
         }

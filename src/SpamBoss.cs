@@ -127,7 +127,7 @@ public class SpamBoss : MatchEnemy {
     protected bool canEnterIncludingSpam(Vector2 point) {
         foreach (MatchPiece piece in MatchManager.instance.currentGridInhabitants(point)) {
 
-            if(piece.hasType(MatchTile.matchTileBit)) {
+            if(piece.hasType(MatchTile.TILE_TYPE)) {
                 MatchTile maybeSpam = (MatchTile)piece;
                 if(maybeSpam.matchType == MatchTile.MatchType.Garbage) {
                     continue;
@@ -144,7 +144,7 @@ public class SpamBoss : MatchEnemy {
 
     public override bool canOverlapWithClaimer(MatchPiece piece) {
 
-        if(piece.hasType(MatchTile.matchTileBit)) {
+        if(piece.hasType(MatchTile.TILE_TYPE)) {
             MatchTile maybeSpam = (MatchTile)piece;
             if(maybeSpam.matchType == MatchTile.MatchType.Garbage) {
                 return false;

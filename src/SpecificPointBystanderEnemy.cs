@@ -16,7 +16,7 @@ public class SpecificPointBystanderEnemy : BystanderEnemy {
 
         MatchTile onPoint = MatchManager.instance.getTile(_gridPos);
         // The tile under the enemy is read without a null check, so a tile must be present there.
-        if(onPoint.hasType(MatchTile.matchTileComputerNodeBit)) {
+        if(onPoint.hasType(MatchTile.NODE_TYPE)) {
             if(((MatchComputerNode)onPoint).clueIsVisible()) {
                 ((MatchComputerNode)onPoint).deactivateClue();
             }

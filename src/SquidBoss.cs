@@ -86,7 +86,7 @@ public class SquidBoss : MatchEnemy {
             // Assumes every candidate cell holds a tile; an empty cell would fail at hasType.
             MatchTile oldTile = MatchManager.instance.getTile(inkPoint);
 
-            if(oldTile.hasType(MatchTile.matchTileComputerNodeBit)) {
+            if(oldTile.hasType(MatchTile.NODE_TYPE)) {
                 ((MatchComputerNode)oldTile).deactivateClue();
             }
 

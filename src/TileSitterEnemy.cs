@@ -25,10 +25,10 @@ public class TileSitterEnemy : MatchEnemy {
     
     public override bool canSpawnOnPoint(Vector2 point) {
         foreach (MatchPiece p in MatchManager.instance.currentGridInhabitants(point)) {
-            if (p.hasType(MatchPiece.Type.Computer) && (p as MatchComputerNode).clueIsVisible()) {
+            if (p.hasType(MatchPiece.NODE_TYPE) && (p as MatchComputerNode).clueIsVisible()) {
                 return false;
             }
-            if (p.hasType(MatchPiece.Type.Frag)) {
+            if (p.hasType(MatchPiece.FRAG_TYPE)) {
                 return false;
             }
         }
@@ -40,7 +40,7 @@ public class TileSitterEnemy : MatchEnemy {
     /// </summary>
     protected override void performFullTurn() {
         MatchTile tile = MatchManager.instance.getTile(_gridPos);
-        if (tile != null && tile.hasType(MatchPiece.Type.Frag)) {
+        if (tile != null && tile.hasType(MatchPiece.FRAG_TYPE)) {
             (tile as MatchFragTile).doExplosion();
             return;
         }

@@ -7,6 +7,11 @@ using System.Collections;
 /// </summary>
 public class Virus : GridPiece
 {
+    /// <summary>
+    /// The pieces a virus attaches to when it shares their node: the player or an enemy.
+    /// </summary>
+    public const uint VIRUS_INFECT_TYPE = PLAYER_TYPE | ENEMY_TYPE;
+
     public GameObject matchVirusPrefab;
     public Sprite iconSprite;
     public GameObject explosionPrefab;

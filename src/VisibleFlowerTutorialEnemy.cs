@@ -10,7 +10,7 @@ public class VisibleFlowerTutorialEnemy : FlowerTutorialEnemy {
     
     public override bool canSpawnOnPoint(Vector2 point) {
         foreach (MatchPiece p in MatchManager.instance.currentGridInhabitants(point)) {
-            if (p.hasType(MatchPiece.Type.Tile)) {
+            if (p.hasType(MatchPiece.TILE_TYPE)) {
                 // Frag, BigCompass and None tiles block spawning; otherwise the normal entry rules
                 // decide.
                 if ((p as MatchTile).matchType == MatchTile.MatchType.Frag

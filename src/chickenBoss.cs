@@ -102,7 +102,7 @@ public class ChickenBoss : MatchEnemy {
                     bool hasEnemy = false;
 
                     foreach (MatchPiece piece in MatchManager.instance.currentGridInhabitants(point)) {
-                        if (piece.hasType(MatchPiece.Type.ENEMY)) {
+                        if (piece.hasType(MatchPiece.ENEMY_TYPE)) {
                             hasEnemy = true;
                         }
                     }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Replaces every Normal tile with spam, then swaps big compass tiles for alternative tiles that
+/// Replaces every Computer tile with spam, then swaps big compass tiles for alternative tiles that
 /// match no neighbour.
 /// </summary>
 public class ClueBlockerEnemy : MatchEnemy {
@@ -40,8 +40,8 @@ public class ClueBlockerEnemy : MatchEnemy {
         for(int i = 0; i < MatchManager.instance.gridWidth; i++) {
             for(int j = 0; j < MatchManager.instance.gridHeight; j++) {
                 MatchTile tile = MatchManager.instance.getTile(new Vector2(i,j));
-                // Only live Normal tiles are replaced in this pass.
-                if(tile == null || tile.matchType != MatchTile.MatchType.Normal) continue;
+                // Only live Computer tiles are replaced in this pass.
+                if(tile == null || tile.matchType != MatchTile.MatchType.Computer) continue;
 
                 GameObject newTilePrefab = spamObject;
 
@@ -67,7 +67,7 @@ public class ClueBlockerEnemy : MatchEnemy {
                 audio.PlayOneShot(trashSound);
 
                 // One replacement per zapTime, so the whole pass takes zapTime times the number of
-                // Normal tiles.
+                // Computer tiles.
                 yield return new WaitForSeconds(zapTime);
             }
         }

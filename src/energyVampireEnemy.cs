@@ -130,7 +130,7 @@ public class EnergyVampireEnemy : MatchEnemy {
     /// </summary>
     protected bool canEnterIncludingBattery(Vector2 point) {
         foreach(MatchPiece inhabitant in MatchManager.instance.currentGridInhabitants(point)) {
-            if(inhabitant.hasType(MatchPiece.Type.TILE) && ((inhabitant as MatchTile).matchType == MatchTile.MatchType.Battery)) {
+            if(inhabitant.hasType(MatchPiece.TILE_TYPE) && ((inhabitant as MatchTile).matchType == MatchTile.MatchType.Battery)) {
                 continue;
             }else if(!canOverlapWithClaimer(inhabitant)) {
                 return false;
@@ -145,7 +145,7 @@ public class EnergyVampireEnemy : MatchEnemy {
     /// </summary>
     public override bool canOverlapWithClaimer(MatchPiece piece) {
         //can't overlap with a battery tile
-        if(piece.hasType(MatchPiece.Type.TILE) && ((piece as MatchTile).matchType == MatchTile.MatchType.Battery)) {
+        if(piece.hasType(MatchPiece.TILE_TYPE) && ((piece as MatchTile).matchType == MatchTile.MatchType.Battery)) {
             return false;
         }
 

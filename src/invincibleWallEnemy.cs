@@ -20,7 +20,7 @@ public class InvincibleWallEnemy : MatchEnemy {
         MatchTile tile = MatchManager.instance.getTile(_gridPos);
 
         //deactivate clue
-        if(tile.hasType(MatchPiece.Type.COMPUTER_NODE) && (tile as MatchComputerNode).clueIsVisible()) {
+        if(tile.hasType(MatchPiece.NODE_TYPE) && (tile as MatchComputerNode).clueIsVisible()) {
             (tile as MatchComputerNode).deactivateClue();
         }
 
