@@ -1442,6 +1442,8 @@ public class DungeonGridManager : GridManager {
 
     public override void retryButtonPressed() {
         playClickSound();
+        returnInventoryToHub();
+        returnProgramInventoryToHub();
         DungeonLoader.instance.resetGame();
     }
 

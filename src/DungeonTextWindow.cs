@@ -124,7 +124,7 @@ public class DungeonTextWindow : MonoBehaviour {
 		}
 	}
 	
-	public void closeButtonPressed() {
+	public virtual void closeButtonPressed() {
 		if(PersistentHubManager.instance != null && PersistentHubManager.instance.gameLocked) {
 			return;
 		}

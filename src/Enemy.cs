@@ -107,8 +107,16 @@ public class Enemy : GridPiece {
 	protected EnemyStatusSprite _statusBarSprite;
 	protected Vector3 _statusBarSpriteShakeCenter;
 
+	/// <summary>
+	/// Made from statusBarSpritePrefab when a mission's status bar first asks for it; it shows the
+	/// enemy's own sprite.
+	/// </summary>
 	public GameObject statusBarSprite {
 		get {
+			if(_statusBarSprite == null) {
+				_statusBarSprite = (Instantiate(statusBarSpritePrefab) as GameObject).GetComponent<EnemyStatusSprite>();
+				_statusBarSprite.targetRender = _spriteRender;
+			}
 			return _statusBarSprite.gameObject;
 		}
 	}

@@ -539,6 +539,8 @@ public class MatchManager : MonoBehaviour {
       if (DungeonGridManager.dungInstance.shouldPlayBattleMusic) {
         GlobalAudio.instance.stopBattleMusic();
       }
+      DungeonGridManager.dungInstance.returnInventoryToHub();
+      DungeonGridManager.dungInstance.returnProgramInventoryToHub();
       DungeonGridManager.dungInstance.transform.parent.parent = transform;
       Application.LoadLevel("DungeonCrawl");
     } else {

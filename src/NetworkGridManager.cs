@@ -27,6 +27,8 @@ public class NetworkGridManager : GridManager
 		// Set before base.Start so that anything base.Start reaches can already use netInstance.
 		_netInstance = this;
 		base.Start();
+		// The map has no intro text whose closing would start it, so it runs at once.
+		continueGame();
 	}
 	
 	public override void quitButtonPressed()

@@ -46,8 +46,8 @@ public class RandomTextParser {
 	
 	public static string treasureClueText(string filename,string direction,int numNeighbors,string location) {
 		TextAsset file = Resources.Load(filename, typeof(TextAsset)) as TextAsset;
-		// LOC is filled last, so any N in the location is kept as is.
-		return file.text.Replace("DIR",direction).Replace("N",numNeighbors.ToString()).Replace("LOC",location);
+		// N is filled first, so the N in a direction or location (DOWN, NEAR, CENTER) is kept as is.
+		return file.text.Replace("N",numNeighbors.ToString()).Replace("DIR",direction).Replace("LOC",location);
 	}
 	
 	public static string moneyText(string filename,string enemyName,int money) {

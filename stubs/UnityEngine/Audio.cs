@@ -1,4 +1,4 @@
-// Stand-in for Unity 4's engine: AudioSource and AudioClip; they keep what is played, nothing is heard.
+// Stand-in for Unity 4's engine: AudioListener, AudioSource and AudioClip; they keep what is played, nothing is heard.
 
 namespace UnityEngine
 {
@@ -15,6 +15,14 @@ namespace UnityEngine
 		}
 
 		public float length { get { return _length; } }
+	}
+
+	/// <summary>
+	/// The listener's master volume: 0 silent, 1 full; nothing is heard here.
+	/// </summary>
+	public class AudioListener : Behaviour
+	{
+		public static float volume { get; set; } = 1f;
 	}
 
 	public class AudioSource : Behaviour

@@ -712,9 +712,9 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Calls the method on every MonoBehaviour of an active object, enabled or not; logs an error if none
-		/// has it. A returned IEnumerator is not started.
+		/// has it and a receiver is required. A returned IEnumerator is not started.
 		/// </summary>
-		internal static void sendMessage(GameObject go, string methodName, bool hasValue, object value)
+		internal static void sendMessage(GameObject go, string methodName, bool hasValue, object value, bool requireReceiver = true)
 		{
 			if (!go.activeInHierarchy)
 				return;
@@ -754,10 +754,15 @@ namespace UnityEngine
 					logException(e);
 				}
 			}
-			if (!received)
+			if (!received && requireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 	}
+
+	/// <summary>
+	/// Whether SendMessage logs an error when no behaviour of the object has the method.
+	/// </summary>
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	/// <summary>
 	/// The message methods a MonoBehaviour type has (null where it has none), looked up once per type.

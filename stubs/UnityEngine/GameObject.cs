@@ -214,6 +214,11 @@ namespace UnityEngine
 			EngineHost.sendMessage(this, methodName, true, value);
 		}
 
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			EngineHost.sendMessage(this, methodName, true, value, options == SendMessageOptions.RequireReceiver);
+		}
+
 		/// <summary>
 		/// The first active scene object with the tag, in creation order; null if none.
 		/// </summary>

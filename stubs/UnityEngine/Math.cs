@@ -354,44 +354,25 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Seeded by Random.seed; a seeded run repeats. Range(int, int) leaves out the max,
-	/// Range(float, float) and value can reach it, as in Unity.
+	/// Seeded by Random.seed; a seeded run repeats. The seed read back is the generator's whole
+	/// state, so setting what was read goes on with the same numbers. Range(int, int) leaves out
+	/// the max, Range(float, float) and value can reach it, as in Unity.
 	/// </summary>
 	public static class Random
 	{
-		static int _seed = Environment.TickCount;
-		static uint _x, _y, _z, _w;
-		static bool _ready;
+		static uint _state = (uint)Environment.TickCount;
 
 		public static int seed
 		{
-			get { return _seed; }
-			set
-			{
-				_seed = value;
-				init();
-			}
-		}
-
-		static void init()
-		{
-			_x = (uint)_seed;
-			_y = _x * 1812433253u + 1u;
-			_z = _y * 1812433253u + 1u;
-			_w = _z * 1812433253u + 1u;
-			_ready = true;
+			get { return (int)_state; }
+			set { _state = (uint)value; }
 		}
 
 		static uint next()
 		{
-			if (!_ready)
-				init();
-			uint t = _x ^ (_x << 11);
-			_x = _y;
-			_y = _z;
-			_z = _w;
-			_w = _w ^ (_w >> 19) ^ t ^ (t >> 8);
-			return _w;
+			_state = _state * 747796405u + 2891336453u;
+			uint word = ((_state >> (int)((_state >> 28) + 4u)) ^ _state) * 277803737u;
+			return (word >> 22) ^ word;
 		}
 
 		/// <summary>

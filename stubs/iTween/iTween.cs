@@ -135,7 +135,7 @@ public class iTween : MonoBehaviour
 		}
 		object value = interpolate(_valueFrom, _valueTo, t);
 		if (_args.Contains("onupdate"))
-			callbackTarget("onupdatetarget").SendMessage((string)_args["onupdate"], value);
+			callbackTarget("onupdatetarget").SendMessage((string)_args["onupdate"], value, SendMessageOptions.DontRequireReceiver);
 	}
 
 	void finish(bool completed)
@@ -149,7 +149,7 @@ public class iTween : MonoBehaviour
 		if (completed && args.Contains("oncomplete"))
 		{
 			GameObject target = args.Contains("oncompletetarget") ? (GameObject)args["oncompletetarget"] : gameObject;
-			target.SendMessage((string)args["oncomplete"]);
+			target.SendMessage((string)args["oncomplete"], args["oncompleteparams"], SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

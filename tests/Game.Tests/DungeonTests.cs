@@ -1,0 +1,980 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// The dungeon crawl and what runs in it: entering a network (J6), zones, turns, digging and exits
+/// (J7), programs (J8), the store (J10), NPC chats (J11), investments and fees (J12), tutorials and
+/// event files (J16) and the badge hall (J17). Each test builds the hub object, the dungeon prefab
+/// that DungeonLoader creates, and zone prefabs registered under the names a level set gives.
+/// </summary>
+public class DungeonTests : GameTest
+{
+	const string ZONE_A = "Levels/Test/zone_a";
+	const string ZONE_B = "Levels/Test/zone_b";
+
+	PersistentHubManager _hub;
+	GameObject _blank, _flyText, _node, _playerPrefab, _exitPrefab;
+
+	public DungeonTests()
+	{
+		PersistentHubManager.indexToSave = 2;
+		PersistentHubManager.shouldSave = true;
+		PersistentHubManager.loadButNotSave = false;
+		setUp();
+	}
+
+	/// <summary>
+	/// The prefabs every zone uses, the dungeon prefab, and the Hub and DungeonCrawl scenes.
+	/// </summary>
+	void setUp()
+	{
+		_blank = EngineHost.newPrefab("Blank");
+		_flyText = EngineHost.newPrefab("FlyText");
+		_flyText.AddComponent<tk2dTextMesh>();
+		_flyText.AddComponent<FlyText>();
+		_node = nodePrefab();
+		_playerPrefab = EngineHost.newPrefab("Player");
+		_playerPrefab.AddComponent<AudioSource>();
+		_playerPrefab.AddComponent<Player>();
+		sprite(_playerPrefab, "Body", 1f).gameObject.AddComponent<Animator>();
+		_exitPrefab = EngineHost.newPrefab("Exit");
+		piece<DungeonExit>(_exitPrefab, 0f);
+		GameObject dungeon = dungeonPrefab();
+		EngineHost.registerScene("Hub", delegate { Scenes.globals(); });
+		EngineHost.registerScene("DungeonCrawl", delegate {
+			Scenes.globals();
+			Camera.main.orthographicSize = 24f;
+			new GameObject("DungeonLoader").AddComponent<DungeonLoader>().dungeonPrefab = dungeon;
+		});
+		Application.LoadLevel("Hub");
+		frames(1);
+	}
+
+	DungeonGridManager grid
+	{
+		get { return DungeonGridManager.dungInstance; }
+	}
+
+	// ---- the jobs ----
+
+	[Fact]
+	public void enteringANetworkHandsTheLevelSetToTheGridAndWritesTheRunSnapshot()
+	{
+		zone(ZONE_A, new Vector2(0, 2));
+		zone(ZONE_B, new Vector2(0, 0));
+		enterNetwork("TestNet", ZONE_A, ZONE_B);
+
+		Assert.Equal("DungeonCrawl", Application.loadedLevelName);
+		Assert.Equal(new string[] { ZONE_A, ZONE_B }, grid.missionTemplateNames);
+		Assert.Equal(0, GridManager.levelNum);
+		Assert.Equal(ZONE_A + "(Clone)", grid.mission.name);
+		Assert.Equal("TestNet", grid.battleWindowText.committedText);
+		Assert.Equal("Invading\nNetwork...", grid.battleAlertText.committedText);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Equal("$100", grid.moneyPulseText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal("HP:6/6", grid.healthText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal(new Vector2(0, 2), grid.player.gridPos);
+
+		Assert.Equal(1, PlayerPrefs.GetInt("inMiddleOfDungeon"));
+		Assert.Equal(2, PlayerPrefs.GetInt("saveIndexOfMiddleOfDungeon"));
+		Assert.Equal(ZONE_A + "," + ZONE_B, PlayerPrefs.GetString("middleOfDungeonLevelsName"));
+		Assert.Equal(0, PlayerPrefs.GetInt("middleOfDungeonLevelIndex"));
+		Assert.Equal(100, PlayerPrefs.GetInt("middleOfDungeonMoney"));
+		Assert.Equal(6, PlayerPrefs.GetInt("middleOfDungeonHealth"));
+		Assert.Equal(grid.currentLevelSeed, PlayerPrefs.GetInt("middleOfDungeonSeed"));
+		Assert.Equal(0, PlayerPrefs.GetInt("middleOfDungeonPlayerX"));
+		Assert.Equal(2, PlayerPrefs.GetInt("middleOfDungeonPlayerY"));
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void aCrawlWalksDigsTheExitIntoTheNextZoneAndTheLastExitCompletesTheNetwork()
+	{
+		DungeonMission first = zone(ZONE_A, new Vector2(0, 0));
+		place<DungeonExit>(first, new Vector2(1, 1), 0f);
+		place<DungeonEnemy>(first, new Vector2(2, 2), 1f).explosionPrefab = _blank;
+		place<DungeonExit>(zone(ZONE_B, new Vector2(0, 0)), new Vector2(1, 0), 0f);
+		makeHub(2);
+		hold("pentagram", false);
+		hold("apebadge", true);
+		enterNetwork("TestNet", ZONE_A, ZONE_B);
+
+		// One move: the player's turn ends when it lands, the enemy takes its turn, then the player.
+		clickCell(new Vector2(1, 1));
+		List<GridManager.Turn> turns = new List<GridManager.Turn>();
+		for (int i = 0; i < 40; i++)
+		{
+			frames(1);
+			if (turns.Count == 0 || turns[turns.Count - 1] != grid.currentTurn)
+				turns.Add(grid.currentTurn);
+		}
+		Assert.Equal(new GridManager.Turn[] { GridManager.Turn.PlayerTurn, GridManager.Turn.EnemyTurn, GridManager.Turn.PlayerTurn }, turns);
+		Assert.Equal(new Vector2(1, 1), grid.player.gridPos);
+		Assert.Equal(95, grid.money);
+
+		dig(120);
+		Assert.Equal(85, grid.money);
+		Assert.Equal(1, GridManager.levelNum);
+		Assert.Equal("Loading Next Zone...", grid.battleWindowText.committedText);
+		Assert.Equal("Next Zone", grid.battleAlertText.committedText);
+		Assert.Equal(ZONE_B + "(Clone)", grid.mission.name);
+		Assert.Equal(new Vector2(0, 0), grid.player.gridPos);
+		Assert.Equal(1, PlayerPrefs.GetInt("middleOfDungeonLevelIndex"));
+		Assert.Equal(85, PlayerPrefs.GetInt("middleOfDungeonMoney"));
+
+		frames(30);
+		clickCell(new Vector2(1, 0));
+		frames(30);
+		tk2dTextMesh leavingText = grid.leavingNetworkText;
+		dig(320);
+		Assert.Equal("Hub", Application.loadedLevelName);
+		Assert.True(_hub.isDungeonCompleted("TestNet"));
+		Assert.True(_hub.returningFromNetwork);
+		Assert.Equal("VICTORY!", _hub.returnTitle);
+		Assert.Equal("Leaving\nNetwork...", _hub.returnText);
+		Assert.Equal("following packet crumbs...\nsaving backups...\ndeleting unauthorized items...\nwriting progress to disk...\nwasting time...\nreturning to desktop...\n", leavingText.committedText);
+		Assert.Equal(0, PlayerPrefs.GetInt("inMiddleOfDungeon"));
+		Assert.Equal(_hub.transform, _hub.inventory.transform.parent);
+		Assert.Equal(new string[] { "apebadge" }, heldItems());
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void theSavedSeedRebuildsTheSameZoneWhenTheRunResumes()
+	{
+		randomZone();
+		enterNetwork("TestNet", ZONE_A);
+		string layout = layoutOf();
+		int seed = grid.currentLevelSeed;
+
+		// The game is closed mid-run and launched again: the hub finds the snapshot and resumes.
+		EngineHost.reset();
+		EngineHost.resourcesRoot = _resources;
+		EngineHost.playerPrefsFile = Path.Combine(_root, "prefs.txt");
+		setUp();
+		randomZone();
+		makeHub(2);
+		frames(45);
+		Assert.Equal("DungeonCrawl", Application.loadedLevelName);
+		Assert.Equal(seed, grid.currentLevelSeed);
+		Assert.Equal(layout, layoutOf());
+		Assert.Empty(EngineHost.errors);
+
+		// A new run of the network seeds afresh.
+		grid.maybeQuitPressed();
+		grid.confirmWindow.SendMessage("yesButtonPressed");
+		frames(240);
+		Assert.Equal("Hub", Application.loadedLevelName);
+		enterNetwork("TestNet", ZONE_A);
+		Assert.NotEqual(layout, layoutOf());
+	}
+
+	[Fact]
+	public void aTreasurePaysAMineCostsHealthAndHealthAtZeroLoses()
+	{
+		DungeonMission first = zone(ZONE_A, new Vector2(0, 0));
+		DungeonTreasure treasure = place<DungeonTreasure>(first, new Vector2(0, 0), 0f);
+		treasure.zapPrefab = _blank;
+		treasure.moneyGainFlyTextPrefab = _flyText;
+		place<Mine>(first, new Vector2(1, 0), 0f).zapPrefab = _blank;
+		place<Mine>(first, new Vector2(2, 0), 0f).zapPrefab = _blank;
+		enterNetwork("TestNet", ZONE_A);
+
+		dig(60);
+		Assert.Equal(100 - 10 + 50, grid.money);
+		Assert.Equal("+$50", EngineHost.findAll<FlyText>()[0].GetComponent<tk2dTextMesh>().committedText);
+		frames(60);
+		Assert.Equal("$140", grid.moneyText.committedText);
+
+		clickCell(new Vector2(1, 0));
+		frames(30);
+		dig(60);
+		Assert.Equal(5, grid.health);
+		Assert.Equal("HP:5/6", grid.healthText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+
+		// Health as a battle can leave it, then the last mine.
+		grid.health = 1;
+		clickCell(new Vector2(2, 0));
+		frames(30);
+		dig(60);
+		Assert.Equal(0, grid.health);
+		Assert.Equal(GridManager.GameState.LOSE_STATE, grid.currentState);
+		frames(600);
+		Assert.Equal(7f, grid.loseWindow.transform.position.y);
+		Assert.Empty(EngineHost.errors);
+
+		// Retry starts the network again at its first zone, with the hub's storages kept.
+		grid.SendMessage("retryButtonPressed");
+		frames(45);
+		Assert.Equal(6, grid.health);
+		Assert.Equal(100, grid.money);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.True(_hub.inventory != null && _hub.programInventory != null);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void programsChargeTheirPriceAndDoTheirWorkAndATooDearOneDoesNothing()
+	{
+		place<DungeonEnemy>(zone(ZONE_A, new Vector2(0, 0)), new Vector2(2, 2), 1f);
+		makeHub(2);
+		StepProgram step = give<StepProgram>();
+		step.cost = 20;
+		step.warpButton = step.warpCancelButton = child(step.gameObject, "Buttons");
+		step.smallExplosionPrefab = _blank;
+		IceProgram ice = give<IceProgram>();
+		ice.cost = 30;
+		ice.iceButton = ice.iceCancelButton = child(ice.gameObject, "Buttons");
+		ice.iceAnimPrefab = ice.enemyIcePrefab = EngineHost.newPrefab("Ice");
+		ice.iceAnimPrefab.AddComponent<Animator>();
+		WarpProgram warp = give<WarpProgram>();
+		warp.cost = 30;
+		warp.warpButton = warp.warpCancelButton = child(warp.gameObject, "Buttons");
+		warp.smallExplosionPrefab = _blank;
+		enterNetwork("TestNet", ZONE_A);
+		DungeonEnemy enemy = EngineHost.findAll<DungeonEnemy>()[0];
+
+		dig(30);
+		Assert.Equal(90, grid.money);
+		Assert.True(grid.currentNode(new Vector2(0, 0)).siphoned);
+		Assert.Contains(EngineHost.findAll<FlyText>()[0].GetComponent<tk2dTextMesh>().committedText, grid.digProgram.nothingPhrases);
+
+		press(step);
+		Assert.True(step.selected);
+		Assert.True(grid.player.locked);
+		clickCell(new Vector2(1, 1));
+		frames(40);
+		Assert.Equal(new Vector2(1, 1), grid.player.gridPos);
+		Assert.Equal(70, grid.money);
+		Assert.False(grid.player.locked);
+
+		press(ice);
+		clickCell(new Vector2(2, 2));
+		frames(5);
+		Assert.True(enemy.stunned);
+		Assert.Equal(2, enemy.stunCounter);
+		Assert.Equal(0.5f, enemy.alpha);
+		Assert.Equal(40, grid.money);
+
+		press(warp);
+		clickCell(new Vector2(2, 0));
+		frames(40);
+		Assert.Equal(new Vector2(2, 0), grid.player.gridPos);
+		Assert.Equal(10, grid.money);
+
+		press(warp);
+		Assert.False(warp.selected);
+		Assert.False(grid.player.locked);
+		Assert.Equal(10, grid.money);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void theStoreSellsForMoneyIntoTheInventoryAndRefusesWithItsLines()
+	{
+		DungeonStore store = place<DungeonStore>(zone(ZONE_A, new Vector2(0, 0)), new Vector2(0, 0), 0f);
+		StoreWindow window = part<StoreWindow>(store.gameObject, "StoreWindow");
+		store.storeWindow = window;
+		window.storeObj = store;
+		window.shopKeeperText = text(window.gameObject, "Shopkeeper");
+		window.storeItemLocations = new Vector3[] { new Vector3(-6f, 0f, 0f), new Vector3(-2f, 0f, 0f), new Vector3(2f, 0f, 0f), new Vector3(6f, 0f, 0f) };
+		GameObject heal = EngineHost.newPrefab("Heal");
+		HealStoreItem healOffer = heal.AddComponent<HealStoreItem>();
+		healOffer.costText = text(heal, "Cost");
+		healOffer.healthGainFlyTextPrefab = _flyText;
+		window.storeItemPrefabs = new GameObject[] { storeItem("pentagram", 20), storeItem("apebomb", 80), storeItem("eggbadge", 30), heal };
+		makeHub(1);
+		enterNetwork("TestNet", ZONE_A);
+
+		dig(60);
+		Assert.Equal(GridManager.GameState.STORE_STATE, grid.currentState);
+		Assert.Equal(5f, EngineHost.findAll<StoreWindow>()[0].transform.position.y);
+		Assert.Equal(90, grid.money);
+
+		buy("pentagram");
+		Assert.Equal(70, grid.money);
+		Assert.Equal(new string[] { "pentagram" }, heldItems());
+		buy("apebomb");
+		Assert.Equal("Not enough cash, mac!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
+		buy("eggbadge");
+		Assert.Equal("Ya got no room, bud!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
+		buy("instantheal");
+		Assert.Equal("You're all full, friend!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
+		Assert.Equal(70, grid.money);
+		Assert.Equal(new string[] { "pentagram" }, heldItems());
+		frames(200);
+		Assert.Equal("Buy somethin' will ya!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
+
+		EngineHost.findAll<StoreWindow>()[0].SendMessage("storeClosedButtonPressed");
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void talkingToAnNpcOpensItsChatAndAdvancesPostByPost()
+	{
+		BasicNPC npc = place<BasicNPC>(zone(ZONE_A, new Vector2(0, 0)), new Vector2(1, 0), 1f);
+		npc.npcName = "Bob";
+		npc.npcChatFilename = "npc/bob";
+		writeResource("npc/bob.xml", "<chat><post name=\"Bob\" posts=\"12\" since=\"2001\">Hello there.</post>"
+			+ "<post name=\"Al\">Hi Bob.</post><post name=\"Bob\">Bye now.</post></chat>");
+		enterNetwork("TestNet", ZONE_A);
+		Assert.Equal("login", grid.digProgram.programText.committedText);
+		clickCell(new Vector2(1, 0));
+		frames(40);
+		Assert.Equal("talk", grid.digProgram.programText.committedText);
+
+		dig(30);
+		DungeonChatWindow chat = grid.dungChatWindow;
+		Assert.Equal(GridManager.GameState.TEXT_STATE, grid.currentState);
+		Assert.Equal("BOB.CHAT", chat.titleText.committedText);
+		Assert.Equal(new string[] { "Bob", "12", "2001" }, new string[] { chat.chatbox1.userNameText.committedText, chat.chatbox1.postsText.committedText, chat.chatbox1.sinceText.committedText });
+		Assert.Equal(95, grid.money);
+		clickAside();
+		Assert.Equal("Al", chat.chatbox2.userNameText.committedText);
+		Assert.Equal("12", chat.chatbox2.postsText.committedText);
+		Assert.False(chat.closeButton.enabled);
+		clickAside();
+		Assert.Equal("Bob", chat.chatbox1.userNameText.committedText);
+		Assert.Equal("Bye now.", chat.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.True(chat.closeButton.enabled);
+		clickAside();
+		Assert.False(chat.isUp);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void aMoneyDemandingNpcTakesTheMoneyOnlyOnYes()
+	{
+		MoneyDemandingNPC npc = place<MoneyDemandingNPC>(zone(ZONE_A, new Vector2(0, 0)), new Vector2(0, 0), 1f);
+		npc.npcName = "Toll";
+		npc.npcChatFilename = "npc/toll";
+		npc.onMoneyGiveChatFile = "npc/thanks";
+		npc.moneyDamanded = 100;
+		npc.takeAllMoney = false;
+		npc.explosionPrefab = _blank;
+		writeResource("npc/toll.xml", "<chat><post name=\"Toll\">Pay COST_VALUE to pass.</post></chat>");
+		writeResource("npc/thanks.xml", "<chat><post name=\"Toll\">Much obliged.</post></chat>");
+		enterNetwork("TestNet", ZONE_A);
+
+		dig(60);
+		Assert.Equal("Pay $100 to pass.", grid.dungChatWindow.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		clickAside();
+		Assert.Equal("Give $100?", grid.confirmWindow.promptText.committedText);
+		Assert.True(grid.confirmWindow.gameObject.activeSelf);
+		grid.confirmWindow.SendMessage("noButtonPressed");
+		frames(1);
+		Assert.False(grid.confirmWindow.gameObject.activeSelf);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Equal(100, grid.money);
+
+		dig(60);
+		clickAside();
+		grid.confirmWindow.SendMessage("yesButtonPressed");
+		frames(30);
+		Assert.Equal(0, grid.money);
+		Assert.Equal("Much obliged.", grid.dungChatWindow.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		clickAside();
+		frames(90);
+		Assert.Empty(EngineHost.findAll<MoneyDemandingNPC>());
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void anInvestmentStepsWithinItsBoundsAndBuysCyclesForTheBattle()
+	{
+		RatDungeonBoss boss = place<RatDungeonBoss>(ratZone(), new Vector2(0, 0), 1f);
+		boss.npcName = "Gekko";
+		boss.npcChatFilename = "npc/gekko";
+		boss.matchEnemyPrefabs = new GameObject[] { EngineHost.newPrefab("MatchRat") };
+		boss.matchEnemyPrefabs[0].AddComponent<MatchEnemy>();
+		boss.moneyGainFlyTextPrefab = _flyText;
+		writeResource("npc/gekko.xml", "<chat><post name=\"Gekko\">Invest in me.</post></chat>");
+		enterNetwork("TestNet", ZONE_A);
+
+		dig(60);
+		clickAside();
+		InvestmentWindow investment = EngineHost.findAll<InvestmentWindow>()[0];
+		Assert.True(investment.isUp);
+		Assert.Equal(20, investment.moneyToInvest);
+		investment.SendMessage("minusButtonPressed");
+		Assert.Equal(20, investment.moneyToInvest);
+		for (int i = 0; i < 5; i++)
+			investment.SendMessage("plusButtonPressed");
+		Assert.Equal(100, investment.moneyToInvest);
+		investment.SendMessage("minusButtonPressed");
+		frames(1);
+		Assert.Equal("Purchasing 4 Cycles for the battle", investment.descriptionText.text);
+		Assert.Equal("$80", investment.moneyText.text);
+
+		investment.SendMessage("okayButtonPressed");
+		frames(1);
+		Assert.Equal(20, grid.money);
+		Assert.Equal(4, boss.matchEnemyPrefabs[0].GetComponent<MatchEnemy>().playerActions);
+		Assert.Equal("Loading Battle...", grid.battleWindowText.committedText);
+		Assert.Equal("An Enemy\nApproaches!", grid.battleAlertText.committedText);
+		frames(120);
+		Assert.Equal("Hack3", Application.loadedLevelName);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void rebuildingTheRatZoneChargesAGrowingFeeAndTooLittleMoneyLoses()
+	{
+		ratZone().GetComponent<RatTutorial>().neededMoney = 45;
+		writeResource("Levels/Ratnet/resetfee.xml", "<chat><post name=\"Gekko\">A rebuild costs COST_VALUE.</post></chat>");
+		writeResource("Levels/Ratnet/secondresetfee.xml", "<chat><post name=\"Gekko\">Again? COST_VALUE.</post></chat>");
+		writeResource("Levels/Ratnet/outofmoney.xml", "<chat><post name=\"Gekko\">You're broke.</post></chat>");
+		makeHub(2);
+		EggProgram egg = give<EggProgram>();
+		egg.cost = 0;
+		enterNetwork("TestNet", ZONE_A);
+
+		press(egg);
+		frames(60);
+		Assert.Equal("A rebuild costs $20.", grid.dungChatWindow.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		clickAside();
+		Assert.Equal(80, grid.money);
+		press(egg);
+		frames(60);
+		Assert.Equal("Again? $40.", grid.dungChatWindow.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal(80, grid.money);
+		clickAside();
+		Assert.Equal(40, grid.money);
+		Assert.Equal(120, RatTutorial.resetFee);
+
+		Assert.Equal("@GEKKO.CHAT", grid.dungChatWindow.titleText.committedText);
+		Assert.Equal("You're broke.", grid.dungChatWindow.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		clickAside();
+		Assert.Equal(GridManager.GameState.LOSE_STATE, grid.currentState);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void anEventFilesStepsRunInOrderAndSetTheirTriggers()
+	{
+		DungeonMission first = zone(ZONE_A, new Vector2(0, 0));
+		place<DungeonExit>(first, new Vector2(2, 2), 0f);
+		EventSequence sequence = first.gameObject.AddComponent<EventSequence>();
+		sequence.eventSequenceFile = "events/opening";
+		writeResource("events/opening.xml", "<event><chat filename=\"events/hello\" title=\"TUT.CHAT\"/>"
+			+ "<sequencetrigger name=\"saidHello\"/><delay time=\"1\"/><unlockfile name=\"notes\"/><unlockexit/></event>");
+		writeResource("events/hello.xml", "<chat><post name=\"Tut\">Welcome.</post></chat>");
+		enterNetwork("TestNet", ZONE_A);
+
+		Assert.Equal("TUT.CHAT", grid.dungChatWindow.titleText.committedText);
+		Assert.Equal(GridManager.GameState.TEXT_STATE, grid.currentState);
+		Assert.False(_hub.hasSeenSequenceTrigger("saidHello"));
+		clickAside();
+		Assert.True(_hub.hasSeenSequenceTrigger("saidHello"));
+		Assert.Equal(GridManager.GameState.EVENT_SEQUENCE_STATE, grid.currentState);
+		Assert.False(_hub.isFileUnlocked("notes"));
+		Assert.Equal(0f, grid.exit.alpha);
+		frames(40);
+		Assert.True(_hub.isFileUnlocked("notes"));
+		Assert.True(grid.exit.alpha > 0f);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void aSeenTutorialDoesNotPlayAgainOnTheNextVisit()
+	{
+		zone(ZONE_A, new Vector2(0, 0)).gameObject.AddComponent<TownIntro>();
+		string intro = "FWD: welcome to town.";
+		for (int i = 1; i < 25; i++)
+			intro += "\nline " + i;
+		writeResource("town/townintro.txt", intro);
+		enterNetwork("TestNet", ZONE_A);
+		DungeonTextWindow window = grid.dungTextWindow;
+		Assert.Equal("FWD:FORUM", window.titleText.committedText);
+		Assert.Equal(GridManager.GameState.TEXT_STATE, grid.currentState);
+		clickAside();
+		Assert.Equal("<more--click>", window.moreText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.StartsWith("FWD: welcome to town.\nline 1\n", window.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		clickAside();
+		clickAside();
+		Assert.Equal("<end of file>", window.moreText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.EndsWith("\nline 24", window.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		clickAside();
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+
+		grid.maybeQuitPressed();
+		grid.confirmWindow.SendMessage("yesButtonPressed");
+		frames(240);
+		Assert.Equal("Hub", Application.loadedLevelName);
+		Assert.Equal("SO IT GOES", _hub.returnTitle);
+		Assert.Contains("town/townintro", PlayerPrefs.GetString("2-tutorialsSeen"));
+
+		enterNetwork("TestNet", ZONE_A);
+		Assert.Equal("", grid.dungTextWindow.titleText.committedText);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void registeringAllFourBadgesRevealsTheSpecialExit()
+	{
+		DungeonMission hall = zone("Levels/Endgame/badge_hall", new Vector2(1, 1));
+		hall.gameObject.AddComponent<BadgeHall>().specialExit = place<DungeonExit>(hall, new Vector2(2, 2), 0f).gameObject;
+		makeHub(4);
+		GameObject placed = EngineHost.newPrefab("PlacedBadge");
+		piece<GridPiece>(placed, 1f);
+		foreach (string id in new string[] { "apebadge", "eggbadge", "ratbadge", "squidbadge" })
+		{
+			GameObject badge = EngineHost.newPrefab(id);
+			badge.AddComponent<BoxCollider>();
+			BadgeInventoryItem item = badge.AddComponent<BadgeInventoryItem>();
+			item.itemID = id;
+			item.isPermanent = true;
+			item.gridPosToUse = new Vector2(1, 1);
+			item.badgePlacedPrefab = placed;
+			item.ballZapPrefab = _blank;
+			Object.Instantiate(badge);
+		}
+		frames(1);
+		enterNetwork("Badgehall", "Levels/Endgame/badge_hall");
+
+		foreach (InventoryItem badge in new List<InventoryItem>(_hub.inventory.allItems()))
+		{
+			Assert.Equal(0f, grid.exit.alpha);
+			grid.itemButtonPressed();
+			frames(30);
+			click(badge.transform.position);
+			frames(2);
+			Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		}
+		Assert.Equal(4, EngineHost.findAll<GridPiece>().FindAll(p => p.name.StartsWith("PlacedBadge")).Count);
+		frames(40);
+		Assert.True(grid.exit.alpha > 0f);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	// ---- driving the game ----
+
+	void clickCell(Vector2 cell)
+	{
+		click(grid.toWorldPos(cell));
+	}
+
+	/// <summary>
+	/// A program's icon in the program inventory sends programClicked when clicked.
+	/// </summary>
+	static void press(Component program)
+	{
+		program.SendMessage("programClicked");
+		frames(1);
+	}
+
+	/// <summary>
+	/// A click beside the grid, where windows take any click, then time for what it starts.
+	/// </summary>
+	static void clickAside()
+	{
+		click(new Vector3(-28f, 20f, 0f));
+		frames(40);
+	}
+
+	void buy(string itemID)
+	{
+		EngineHost.findAll<StoreItem>().Find(offer => offer.itemID == itemID).SendMessage("buyItemPressed");
+		frames(2);
+	}
+
+	List<string> heldItems()
+	{
+		List<string> ids = new List<string>();
+		foreach (InventoryItem item in _hub.inventory.allItems())
+			ids.Add(item.itemID);
+		return ids;
+	}
+
+	/// <summary>
+	/// The login program's button, then the frames for what comes up to finish.
+	/// </summary>
+	void dig(int framesAfter)
+	{
+		grid.digProgram.SendMessage("programClicked");
+		frames(framesAfter);
+	}
+
+	/// <summary>
+	/// The zone's links node by node, then its buried pieces and the player's cell.
+	/// </summary>
+	string layoutOf()
+	{
+		System.Text.StringBuilder layout = new System.Text.StringBuilder();
+		for (int x = 0; x < grid.gridWidth; x++)
+		{
+			for (int y = 0; y < grid.gridHeight; y++)
+			{
+				foreach (GridPiece.Dir dir in GridPiece.allDirs)
+					layout.Append(grid.currentNode(new Vector2(x, y)).exitDir(dir) ? '1' : '0');
+			}
+		}
+		foreach (BuriedPiece buried in EngineHost.findAll<BuriedPiece>())
+			layout.Append(buried.GetType().Name + buried.gridPos);
+		return layout.Append(grid.player.gridPos).ToString();
+	}
+
+	// ---- building the hub, the dungeon and the zones ----
+
+	/// <summary>
+	/// The level set a desktop icon hands to the hub object, then the DungeonCrawl scene loaded and
+	/// run until the player can move.
+	/// </summary>
+	void enterNetwork(string networkName, params string[] levelNames)
+	{
+		if (_hub == null)
+			makeHub(2);
+		_hub.levelNameSet = levelNames;
+		_hub.levelName = networkName;
+		Application.LoadLevel("DungeonCrawl");
+		frames(45);
+	}
+
+	/// <summary>
+	/// The hub object the Hub scene keeps through loads, with its four storages and lookups; its
+	/// Awake loads the slot, or resumes the run in the snapshot.
+	/// </summary>
+	void makeHub(int itemSlots)
+	{
+		GameObject hubPrefab = EngineHost.newPrefab("Hub");
+		PersistentHubManager hub = hubPrefab.AddComponent<PersistentHubManager>();
+		Material material = new Material();
+		hub.pixelSnapSpriteMaterial = material;
+		hub.nodePaletteMaterials = new Material[] { material };
+		hub.nodeNormalLineMaterials = new Material[] { material };
+		hub.nodeAnimLineMaterials = new Material[] { material };
+		hub.nodeScreenMaterials = new Material[] { material };
+		hub.genericEnemyNames = new string[] { "GRUB" };
+		hub.passwords = new string[0];
+		hub.fakePasswords1 = new string[0];
+		hub.fakePasswords2 = new string[0];
+		hubPrefab.AddComponent<LevelLookup>().levelNames = new string[0];
+		hubPrefab.AddComponent<FollowingEnemyLookup>().followingEnemyPrefabs = new GameObject[0];
+		hub.inventory = part<Inventory>(hubPrefab, "Inventory");
+		hub.inventory._slots = slots<InventorySlot>(hub.inventory.gameObject, itemSlots);
+		hub.itemBank = part<ItemBank>(hubPrefab, "ItemBank");
+		hub.itemBank._slots = slots<InventorySlot>(hub.itemBank.gameObject, 2);
+		hub.programInventory = part<ProgramInventory>(hubPrefab, "ProgramInventory");
+		hub.programInventory._slots = slots<ProgramInventorySlot>(hub.programInventory.gameObject, 4);
+		hub.programBank = part<ProgramBank>(hubPrefab, "ProgramBank");
+		hub.programBank._slots = slots<ProgramInventorySlot>(hub.programBank.gameObject, 2);
+		_hub = ((GameObject)Object.Instantiate(hubPrefab)).GetComponent<PersistentHubManager>();
+		Object.DontDestroyOnLoad(_hub.gameObject);
+	}
+
+	T[] slots<T>(GameObject window, int count) where T : Component
+	{
+		T[] result = new T[count];
+		for (int i = 0; i < count; i++)
+		{
+			result[i] = part<T>(window, "Slot" + i);
+			result[i].transform.localPosition = new Vector3(i * 4f, 0f, 0f);
+			InventorySlot slot = result[i] as InventorySlot;
+			if (slot != null)
+				slot.quantityText = text(slot.gameObject, "Quantity");
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// The dungeon prefab: the grid manager with its HUD, windows and the dig ("login") program.
+	/// </summary>
+	GameObject dungeonPrefab()
+	{
+		GameObject root = EngineHost.newPrefab("Dungeon");
+		GameObject gridObj = child(root, "Grid");
+		gridObj.AddComponent<AudioSource>();
+		DungeonGridManager g = gridObj.AddComponent<DungeonGridManager>();
+		g.battleMusic = new AudioClip();
+		g.battleTransitionSound = new AudioClip(1f);
+		g.moneyText = text(root, "Money");
+		g.moneyPulseText = g.moneyText.gameObject.AddComponent<PulseText>();
+		g.moveMoneyText = text(root, "MoveMoney");
+		g.healthText = text(root, "Health").gameObject.AddComponent<PulseText>();
+		g.securityIncreaseText = text(root, "Security").gameObject.AddComponent<GlitchText>();
+		g.statusBar = part<StatusBar>(root, "StatusBar");
+		g.battleTransitionWindow = child(root, "BattleTransition");
+		g.battleTransitionWindow.transform.localPosition = new Vector3(0f, -48f, 0f);
+		g.battleWindowText = text(g.battleTransitionWindow, "Title");
+		g.battleAlertText = text(g.battleTransitionWindow, "Alert");
+		g.ballZapPrefab = _blank;
+		g.whiteFlash = sprite(root, "WhiteFlash", 0f).gameObject;
+		g.loseWindow = child(root, "LoseWindow");
+		g.loseWindow.transform.localPosition = new Vector3(0f, -48f, 0f);
+		g.leavingNetworkWindow = child(root, "Leaving");
+		g.leavingNetworkText = text(g.leavingNetworkWindow, "Text");
+		g.leavingNetworkWindow.SetActive(false);
+		g.itemOpenButton = child(root, "ItemOpen");
+		g.itemCloseButton = child(root, "ItemClose");
+		g.inventoryWindow = part<Inventory>(root, "SceneInventory");
+		g.inventoryWindow._slots = new InventorySlot[0];
+
+		GameObject confirm = child(root, "Confirm");
+		g.confirmWindow = confirm.AddComponent<ConfirmWindow>();
+		g.confirmWindow.promptText = text(confirm, "Prompt");
+		confirm.SetActive(false);
+
+		GameObject chat = child(root, "ChatWindow");
+		chat.transform.localPosition = new Vector3(0f, -48f, 0f);
+		g.dungChatWindow = chat.AddComponent<DungeonChatWindow>();
+		g.dungChatWindow.spriteNames = new string[0];
+		g.dungChatWindow.sprites = new Sprite[0];
+		g.dungChatWindow.closeButtonSprite = sprite(chat, "Close", 1f);
+		g.dungChatWindow.closeButton = g.dungChatWindow.closeButtonSprite.gameObject.AddComponent<SelranexButton>();
+		g.dungChatWindow.closeButton.targetObject = chat;
+		g.dungChatWindow.closeButton.messageName = "closeButtonPressed";
+		g.dungChatWindow.inactiveSprite = new Sprite();
+		g.dungChatWindow.normalSprite = new Sprite();
+		g.dungChatWindow.titleText = text(chat, "Title");
+		g.dungChatWindow.chatbox1 = chatbox(chat, "Box1");
+		g.dungChatWindow.chatbox2 = chatbox(chat, "Box2");
+
+		GameObject textWindow = child(root, "TextWindow");
+		textWindow.transform.localPosition = new Vector3(0f, -48f, 0f);
+		g.dungTextWindow = textWindow.AddComponent<DungeonTextWindow>();
+		g.dungTextWindow.isUp = false;
+		g.dungTextWindow.closeButtonSprite = part<tk2dSprite>(textWindow, "Close");
+		g.dungTextWindow.closeButton = g.dungTextWindow.closeButtonSprite.gameObject.AddComponent<tk2dButton>();
+		g.dungTextWindow.titleText = text(textWindow, "Title");
+		g.dungTextWindow.bodyText = scrollingText(textWindow);
+		g.dungTextWindow.moreText = text(textWindow, "More").gameObject;
+
+		GameObject dig = child(root, "LoginProgram");
+		dig.AddComponent<AudioSource>();
+		g.digProgram = dig.AddComponent<DungeonDigProgram>();
+		g.digProgram.cost = 10;
+		g.digProgram.addToProgramInventory = false;
+		g.digProgram.programText = text(dig, "Label");
+		g.digProgram.dustPrefab = _blank;
+		g.digProgram.flyTextPrefab = _flyText;
+		return root;
+	}
+
+	Chatbox chatbox(GameObject window, string name)
+	{
+		Chatbox box = part<Chatbox>(window, name);
+		box.userNameText = text(box.gameObject, "User");
+		box.postsText = text(box.gameObject, "Posts");
+		box.sinceText = text(box.gameObject, "Since");
+		box.userSprite = sprite(box.gameObject, "Avatar", 1f);
+		box.bodyText = scrollingText(box.gameObject);
+		return box;
+	}
+
+	BasicScrollingText scrollingText(GameObject window)
+	{
+		GameObject body = text(window, "Body").gameObject;
+		body.AddComponent<AudioSource>();
+		BasicScrollingText scroll = body.AddComponent<BasicScrollingText>();
+		scroll.scrollInterval = 0.01f;
+		return scroll;
+	}
+
+	/// <summary>
+	/// A dungeon node with its links, screen, alert sprite, border and the nine symbols (k icons for
+	/// k buried neighbours).
+	/// </summary>
+	GameObject nodePrefab()
+	{
+		GameObject node = EngineHost.newPrefab("Node");
+		node.AddComponent<SpriteRenderer>().sprite = new Sprite();
+		node.AddComponent<Animator>();
+		DungeonComputerNode n = node.AddComponent<DungeonComputerNode>();
+		n.normalSprite = n.yellowSprite = n.greenSprite = n.brightWarpSprite = new Sprite();
+		GameObject[] lines = new GameObject[8];
+		for (int i = 0; i < 8; i++)
+		{
+			lines[i] = sprite(node, "Line" + i, 1f).gameObject;
+			lines[i].AddComponent<Animator>();
+		}
+		n.upLine = lines[0];
+		n.upRightLine = lines[1];
+		n.rightLine = lines[2];
+		n.downRightLine = lines[3];
+		n.downLine = lines[4];
+		n.downLeftLine = lines[5];
+		n.leftLine = lines[6];
+		n.upLeftLine = lines[7];
+		n.distText = text(node, "Dist");
+		n.screenSprite = sprite(node, "Screen", 1f).gameObject;
+		n.defconSprite = sprite(node, "Defcon", 1f).gameObject;
+		n.selectedSpriteAnim = sprite(node, "Selected", 1f).gameObject.AddComponent<Animator>();
+		n.dataTransferPrefab = n.smilingFacePrefab = n.zapPrefab = n.explosionPrefab = _blank;
+		NodeSymbols[] symbols = new NodeSymbols[9];
+		for (int k = 0; k < 9; k++)
+		{
+			symbols[k] = part<NodeSymbols>(node, "Symbol" + k);
+			symbols[k].dataInPrefab = _blank;
+			for (int i = 0; i < k; i++)
+				sprite(symbols[k].gameObject, "Icon", 1f).gameObject.AddComponent<NodeSymbol>();
+			symbols[k].gameObject.SetActive(false);
+		}
+		n.zeroSymbol = symbols[0];
+		n.oneSymbol = symbols[1];
+		n.twoSymbol = symbols[2];
+		n.threeSymbol = symbols[3];
+		n.fourSymbol = symbols[4];
+		n.fiveSymbol = symbols[5];
+		n.sixSymbol = symbols[6];
+		n.sevenSymbol = symbols[7];
+		n.eightSymbol = symbols[8];
+		return node;
+	}
+
+	/// <summary>
+	/// A zone prefab registered under its level name: a 3x3 network with every link, built by a
+	/// DungeonMission whose designed objects (added with place) and player cell are fixed.
+	/// </summary>
+	DungeonMission zone(string name, Vector2 playerCell, bool designed = true)
+	{
+		GameObject zoneObj = EngineHost.newPrefab(name);
+		DungeonMission mission = zoneObj.AddComponent<DungeonMission>();
+		mission.minWidth = mission.maxWidth = mission.minHeight = mission.maxHeight = 3;
+		mission.minEnemies = mission.maxEnemies = 0;
+		mission.numHighSecurity = 0;
+		mission.numViruses = 0;
+		mission.spawnStore = false;
+		mission.ratVirusAllowed = false;
+		mission._sparsity = 1f;
+		mission.nodePrefab = _node;
+		mission.playerPrefab = _playerPrefab;
+		mission.exitPrefab = _exitPrefab;
+		mission.enemyNames = new string[] { "GRUB" };
+		mission.cluefiles = new string[0];
+		mission.tilePrefabs = mission.lowEnergyTilePrefabs = mission.highCycleTilePrefabs = mission.startBattleTiles = new GameObject[0];
+		mission.mustSpawnEnemies = mission.maybeSpawnEnemies = mission.buriedPrefabs = new GameObject[0];
+		mission.buriedNums = new int[0];
+		if (designed)
+		{
+			DesignedObjectGenerator generator = zoneObj.AddComponent<DesignedObjectGenerator>();
+			generator.objectsParent = child(zoneObj, "Objects").transform;
+			generator.playerSpawnPos = playerCell;
+		}
+		EngineHost.registerPrefab(name, zoneObj);
+		return mission;
+	}
+
+	/// <summary>
+	/// A 4x4 zone generated from the seed: links, player side, exit and three buried treasures.
+	/// </summary>
+	void randomZone()
+	{
+		DungeonMission mission = zone(ZONE_A, Vector2.zero, false);
+		mission.minWidth = mission.maxWidth = mission.minHeight = mission.maxHeight = 4;
+		mission._sparsity = 0.5f;
+		mission.buriedPrefabs = new GameObject[] { treasurePrefab() };
+		mission.buriedNums = new int[] { 3 };
+	}
+
+	/// <summary>
+	/// A program the player owns: made in the hub, where it puts itself in the program inventory.
+	/// </summary>
+	T give<T>() where T : Component
+	{
+		GameObject obj = EngineHost.newPrefab(typeof(T).Name);
+		obj.AddComponent<AudioSource>();
+		obj.AddComponent<T>();
+		GameObject copy = (GameObject)Object.Instantiate(obj);
+		frames(1);
+		return copy.GetComponent<T>();
+	}
+
+	/// <summary>
+	/// An item the player holds: made in the hub, where it puts itself in the inventory.
+	/// </summary>
+	void hold(string itemID, bool permanent)
+	{
+		GameObject obj = EngineHost.newPrefab(itemID);
+		InventoryItem item = obj.AddComponent<InventoryItem>();
+		item.itemID = itemID;
+		item.isPermanent = permanent;
+		Object.Instantiate(obj);
+		frames(1);
+	}
+
+	GameObject storeItem(string itemID, int cost)
+	{
+		GameObject offer = EngineHost.newPrefab("Offer");
+		StoreItem storeItem = offer.AddComponent<StoreItem>();
+		storeItem.cost = cost;
+		storeItem.costText = text(offer, "Cost");
+		storeItem.itemToSpawn = EngineHost.newPrefab(itemID);
+		storeItem.itemToSpawn.AddComponent<InventoryItem>().itemID = itemID;
+		return offer;
+	}
+
+	/// <summary>
+	/// A zone of the rat network: its tutorial charges rebuild fees and holds the investment window.
+	/// </summary>
+	DungeonMission ratZone()
+	{
+		DungeonMission mission = zone(ZONE_A, new Vector2(0, 0));
+		RatTutorial tutorial = mission.gameObject.AddComponent<RatTutorial>();
+		tutorial.moneyGainFlyTextPrefab = _flyText;
+		tutorial.investmentWindow = part<InvestmentWindow>(mission.gameObject, "InvestmentWindow");
+		tutorial.investmentWindow.titleText = text(tutorial.investmentWindow.gameObject, "Title");
+		tutorial.investmentWindow.descriptionText = text(tutorial.investmentWindow.gameObject, "Description");
+		tutorial.investmentWindow.moneyText = text(tutorial.investmentWindow.gameObject, "Money");
+		return mission;
+	}
+
+	GameObject treasurePrefab()
+	{
+		GameObject obj = EngineHost.newPrefab("Treasure");
+		DungeonTreasure treasure = piece<DungeonTreasure>(obj, 0f);
+		treasure.zapPrefab = _blank;
+		treasure.moneyGainFlyTextPrefab = _flyText;
+		return obj;
+	}
+
+	/// <summary>
+	/// A designed piece of the zone on the given cell; buried pieces come with alpha 0 (hidden).
+	/// </summary>
+	T place<T>(DungeonMission zone, Vector2 cell, float alpha) where T : GridPiece
+	{
+		GameObject obj = child(zone.GetComponent<DesignedObjectGenerator>().objectsParent.gameObject, typeof(T).Name);
+		obj.transform.localPosition = new Vector3(cell.x * GridManager.CELL_SIZE + GridManager.CELL_SIZE / 2f, cell.y * GridManager.CELL_SIZE + GridManager.CELL_SIZE / 2f, 0f);
+		return piece<T>(obj, alpha);
+	}
+
+	T piece<T>(GameObject obj, float alpha) where T : GridPiece
+	{
+		obj.AddComponent<AudioSource>();
+		SpriteRenderer body = obj.AddComponent<SpriteRenderer>();
+		body.sprite = new Sprite();
+		body.color = new Color(1f, 1f, 1f, alpha);
+		return obj.AddComponent<T>();
+	}
+
+	static GameObject child(GameObject parent, string name)
+	{
+		GameObject obj = new GameObject(name);
+		obj.transform.parent = parent.transform;
+		return obj;
+	}
+
+	static T part<T>(GameObject parent, string name) where T : Component
+	{
+		return child(parent, name).AddComponent<T>();
+	}
+
+	static tk2dTextMesh text(GameObject parent, string name)
+	{
+		return part<tk2dTextMesh>(parent, name);
+	}
+
+	static SpriteRenderer sprite(GameObject parent, string name, float alpha)
+	{
+		SpriteRenderer renderer = part<SpriteRenderer>(parent, name);
+		renderer.sprite = new Sprite();
+		renderer.color = new Color(1f, 1f, 1f, alpha);
+		return renderer;
+	}
+}

@@ -1,0 +1,880 @@
+using UnityEngine;
+using System.Collections.Generic;
+using Xunit;
+
+/// <summary>
+/// The legacy prototype: main menu, mission hub and frag missions (J18), the network map with its
+/// invasions and bank (J19), and the title and trailer sequences (J20).
+/// </summary>
+public class LegacyTests : GameTest
+{
+	static readonly Vector3 offGrid = new Vector3(-10000f, -10000f, 0f);
+
+	readonly GameObject _enemyPrefab;
+	readonly GameObject _fragMissionPrefab;
+	readonly GameObject _trapMissionPrefab;
+	readonly GameObject _treasureMissionPrefab;
+
+	public LegacyTests()
+	{
+		Random.seed = 7;
+		GridManager.levelNum = 1;
+		GridManager.missionType = 0;
+		GridManager.totalProfit = 0;
+		writeResource("introtext/intro1.txt", "ENEMY holds MONEY of ours.");
+		writeResource("introtext/duo1.txt", "ENEMY1 and ENEMY2 hold MONEY.");
+		writeResource("introtext/networkinvadeintro.txt", "Invading ENEMY with MONEY.");
+		writeResource("cluetext/clue1.txt", "ENEMY was seen DIR of here.");
+		writeResource("cluetext/treasureclue1.txt", "The data is DIR you, on a node of N links by the LOC.");
+		writeResource("moneytext/money1.txt", "Found MONEY dropped by ENEMY.");
+		writeResource("wintext.txt", "ENEMY is gone. You keep MONEY.");
+		writeResource("networkwintext.txt", "Node taken from ENEMY, MONEY left.");
+		writeResource("nomoneytext.txt", "Only MONEY left. ENEMY got away.");
+		_enemyPrefab = enemyPrefab();
+		_fragMissionPrefab = fragMissionPrefab<FragMission>();
+		_trapMissionPrefab = fragMissionPrefab<TrapMission>();
+		_treasureMissionPrefab = treasureMissionPrefab();
+	}
+
+	// ---- J18: main menu, hub and frag missions ----
+
+	[Fact]
+	public void tutorialFragMissionIsWonWhenItsEnemyIsGone()
+	{
+		registerMenuScenes();
+		EngineHost.loadScene("MainMenuScene");
+		frames(2);
+		single<MainMenu>().SendMessage("startButtonPressed");
+		frames(1);
+		Assert.Equal("HubScene", Application.loadedLevelName);
+
+		Hub hub = single<Hub>();
+		hub.SendMessage("tutorialPressed");
+		frames(70);
+		hub.SendMessage("tutorialOkayPressed");
+		frames(1);
+		Assert.Equal("PlayScene", Application.loadedLevelName);
+		Assert.Equal(1, GridManager.levelNum);
+		Assert.Equal(0, GridManager.missionType);
+
+		GridManager grid = GridManager.instance;
+		Assert.Equal("VIRUS.EXE holds $100 of ours.\n\nP.S. Our intel tells us that VIRUS.EXE tends to remain in one node unless scanned or engaged.", readText(grid));
+		Assert.Equal(4, grid.gridWidth);
+		Assert.Equal(3, grid.gridHeight);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Transform bar = grid.statusBar.transform;
+		Assert.Equal(2, bar.childCount);
+		Assert.Equal("TARGET:", bar.GetChild(0).GetComponent<tk2dTextMesh>().text);
+		Assert.Same(grid.enemy.spriteRender.sprite, bar.GetChild(1).GetComponentInChildren<SpriteRenderer>().sprite);
+
+		fragAllEnemies(grid);
+		string win = readText(grid);
+		Assert.Equal(GridManager.GameState.WIN_STATE, grid.currentState);
+		Assert.Equal(string.Format("VIRUS.EXE is gone. You keep ${0}.", grid.money), win);
+		Assert.Equal(grid.money, GridManager.totalProfit);
+		Assert.Equal("$" + grid.money, grid.moneyText.committedText);
+
+		grid.SendMessage("nextButtonPressed");
+		frames(1);
+		Assert.Equal("PlayScene", Application.loadedLevelName);
+		Assert.Equal(2, GridManager.levelNum);
+		Assert.NotSame(grid, GridManager.instance);
+		frames(1);
+		Assert.Equal(5, GridManager.instance.gridHeight);
+		noErrors();
+	}
+
+	[Fact]
+	public void hubButtonsActOnlyInTheirStateAndStartTheirMission()
+	{
+		registerMenuScenes();
+		EngineHost.loadScene("HubScene");
+		frames(1);
+		Hub hub = single<Hub>();
+
+		// An info panel up: mission buttons are ignored; the quit prompt returns to the panel.
+		hub.SendMessage("fragInfoPressed");
+		hub.SendMessage("fragMissionPressed");
+		hub.SendMessage("quitButtonPressed");
+		Assert.True(hub.quitConfirm.activeSelf);
+		hub.SendMessage("treasureMissionPressed");
+		hub.SendMessage("quitNoPressed");
+		Assert.False(hub.quitConfirm.activeSelf);
+		frames(70);
+		Assert.Equal(0f, hub.fragInfo.transform.position.y, 3);
+		hub.SendMessage("fragInfoBackPressed");
+		frames(70);
+		Assert.Equal(-48f, hub.fragInfo.transform.position.y, 3);
+		Assert.Equal("HubScene", Application.loadedLevelName);
+
+		hub.SendMessage("quitButtonPressed");
+		hub.SendMessage("quitYesPressed");
+		frames(1);
+		Assert.Equal("MainMenuScene", Application.loadedLevelName);
+
+		// The menu's instructions hold off the start button until they have slid back.
+		frames(1);
+		MainMenu menu = single<MainMenu>();
+		menu.SendMessage("instructionsClicked");
+		menu.SendMessage("startButtonPressed");
+		menu.SendMessage("backClicked");
+		frames(1);
+		menu.SendMessage("startButtonPressed");
+		frames(40);
+		Assert.Equal("MainMenuScene", Application.loadedLevelName);
+		menu.SendMessage("startButtonPressed");
+		frames(1);
+		Assert.Equal("HubScene", Application.loadedLevelName);
+
+		// The trap mission: level 5 of kind 3, running once its intro is read.
+		single<Hub>().SendMessage("trapMissionPressed");
+		frames(1);
+		Assert.Equal("PlayScene", Application.loadedLevelName);
+		Assert.Equal(5, GridManager.levelNum);
+		Assert.Equal(Mission.TRAP_MISSION, GridManager.missionType);
+		GridManager grid = GridManager.instance;
+		Assert.StartsWith("VIRUS.EXE holds $", readText(grid));
+		Assert.IsType<TrapMission>(grid.mission);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		noErrors();
+	}
+
+	[Fact]
+	public void cluesAndMoneyFoundOnNodesFillInTheirTexts()
+	{
+		GridManager grid = startPlayScene(1);
+		readText(grid);
+		waitForPlayer(grid);
+		ComputerNode clue = findNode(grid, delegate(ComputerNode node) { return node.hasClue; });
+		ComputerNode cash = findNode(grid, delegate(ComputerNode node) { return node.hasMoney; });
+		Assert.EndsWith("?^CFFFFFFFF", clue.distText.text);
+		Assert.EndsWith("$^CFFFFFFFF", cash.distText.text);
+
+		// What the player's step onto each node runs: the grid waits while the text is up.
+		clue.activateClue();
+		Assert.Equal(GridManager.GameState.TEXT_STATE, grid.currentState);
+		Vector2 player = grid.player.gridPos;
+		Vector2 enemy = grid.enemy.gridPos;
+		List<string> clues = new List<string>();
+		if (enemy.x != player.x)
+			clues.Add("VIRUS.EXE was seen " + (enemy.x < player.x ? "LEFT" : "RIGHT") + " of here.");
+		if (enemy.y != player.y)
+			clues.Add("VIRUS.EXE was seen " + (enemy.y < player.y ? "DOWN" : "UP") + " of here.");
+		Assert.Contains(readText(grid), clues);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.False(clue.hasClue);
+
+		cash.activateMoney();
+		int found = grid.money - 100;
+		Assert.InRange(found, 10, 30);
+		Assert.Equal(string.Format("Found ${0} dropped by VIRUS.EXE.", found), readText(grid));
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.False(cash.hasMoney);
+		noErrors();
+	}
+
+	[Fact]
+	public void treasureClueNamesDirectionLinksAndEdge()
+	{
+		GridManager grid = startPlayScene(5, Mission.TREASURE_MISSION);
+		Assert.StartsWith("VIRUS.EXE and VIRUS.EXE hold $", readText(grid));
+
+		// A clue read while standing on the data says it is NEAR, on its node's links and edge.
+		Vector2 data = grid.treasure.gridPos;
+		walk(grid, data, true);
+		findNode(grid, delegate(ComputerNode node) { return node.hasClue; }).activateClue();
+		List<string> edges = new List<string>();
+		if (data.x == 0 || data.x == grid.gridWidth - 1)
+			edges.Add(data.x == 0 ? "LEFT EDGE" : "RIGHT EDGE");
+		if (data.y == 0 || data.y == grid.gridHeight - 1)
+			edges.Add(data.y == 0 ? "BOTTOM EDGE" : "TOP EDGE");
+		if (edges.Count == 0)
+			edges.Add("CENTER");
+		int links = new List<Vector2>(grid.currentNode(data).allNeighbors()).Count;
+		Assert.Contains(readText(grid), edges.ConvertAll(delegate(string edge) {
+			return string.Format("The data is NEAR you, on a node of {0} links by the {1}.", links, edge);
+		}));
+		noErrors();
+	}
+
+	[Fact]
+	public void brokeFragMissionIsLostAndEndsTheRun()
+	{
+		_fragMissionPrefab.GetComponent<FragMission>().neededMoney = 1000;
+		GridManager.totalProfit = 70;
+		GridManager grid = startPlayScene(3);
+		readText(grid);
+		Assert.Equal("Only $70 left. VIRUS.EXE got away.", readText(grid));
+		Assert.Equal(GridManager.GameState.LOSE_STATE, grid.currentState);
+
+		grid.SendMessage("nextButtonPressed");
+		frames(1);
+		Assert.Equal("MainMenuScene", Application.loadedLevelName);
+		Assert.Equal(1, GridManager.levelNum);
+		Assert.Equal(0, GridManager.totalProfit);
+		noErrors();
+	}
+
+	// ---- J19: the network map ----
+
+	[Fact]
+	public void networkNodeIsInvadedWonAndBanked()
+	{
+		registerNetworkScenes();
+		EngineHost.loadScene("HubScene");
+		single<Hub>().SendMessage("networkPressed");
+		frames(5);
+		Assert.Equal("NetworkScene", Application.loadedLevelName);
+		NetworkGridManager grid = NetworkGridManager.netInstance;
+		NetworkPlayer player = NetworkPlayer.instance;
+		NetworkNode home = (NetworkNode)grid.currentNode(player.gridPos);
+		NetworkTreasure bank = bankOn(grid, home);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Equal(NetworkNode.Ownership.Player, home.owner);
+		Assert.True(grid.bankButton.activeSelf);
+		Assert.Equal("$0", home.distText.committedText);
+
+		// The bank, as its button would open it: $5 a press moves from the player's money.
+		BankingWindow banking = grid.bankingWindow;
+		banking.bank = bank;
+		banking.gameObject.SetActive(true);
+		for (int i = 0; i < 20; i++)
+			banking.SendMessage("addInvestmentButtonPressed");
+		frames(1);
+		float rate = bank.interestPerTreasure * home.levelSettings.numTreasure;
+		Assert.Equal(400, grid.money);
+		Assert.Equal("$100", banking.investmentText.committedText);
+		Assert.Equal(string.Format("^C3ede00ffBank\n^Cd8b257ffInterest: {0}%", (rate * 100).ToString("f3")), banking.interestRateText.committedText);
+		banking.SendMessage("okayButtonPressed");
+		banking.gameObject.SetActive(false);
+
+		// Invading an enemy neighbour: the prepare window asks at least 30; the investment is paid.
+		// (The seed's map keeps the network enemy away from the player's node, or it would walk in
+		// while the player is away.)
+		Assert.False(grid.currentNode(single<NetworkEnemy>().gridPos).isNeighboringPos(home.gridPos));
+		NetworkNode target = invasionTarget(grid, home);
+		click(grid.toWorldPos(target.gridPos));
+		MissionPrepareWindow window = grid.prepareWindow;
+		Assert.True(window.gameObject.activeSelf);
+		Assert.True(player.locked);
+		frames(1);
+		Assert.Equal("$30", window.investmentText.committedText);
+		for (int i = 0; i < 4; i++)
+			window.SendMessage("addInvestmentButtonPressed");
+		window.SendMessage("invadeButtonPressed");
+		Assert.False(window.gameObject.activeSelf);
+		Assert.Equal(350, grid.money);
+		for (int i = 0; i < 120 && Application.loadedLevelName != "MissionScene"; i++)
+			frames(1);
+		Assert.Equal("MissionScene", Application.loadedLevelName);
+
+		GridManager mission = GridManager.instance;
+		Assert.Equal("Invading ENEMY 1 with $50.\n\nP.S. Our intel tells us that ENEMY 1 tends to remain in one node unless scanned or engaged.", readText(mission));
+		fragAllEnemies(mission);
+		Assert.StartsWith("Node taken from ENEMY 1, $", readText(mission));
+		mission.SendMessage("endMissionButtonPressed");
+		frames(1);
+		Assert.Equal("NetworkScene", Application.loadedLevelName);
+		Assert.Same(grid, GridManager.instance);
+
+		// Back on the map: the node is the player's, and the bank grew for the turn that ended.
+		waitForPlayer(grid);
+		Assert.Equal(NetworkNode.Ownership.Player, target.owner);
+		Assert.Equal(target.playerColor, target.screenSprite.GetComponent<SpriteRenderer>().color);
+		Assert.Equal(100f * (1 + rate), bank.moneyInvested, 3);
+
+		// A move to a node of the player's own costs its price.
+		click(grid.toWorldPos(home.gridPos));
+		waitForPlayer(grid);
+		Assert.Equal(home.gridPos, player.gridPos);
+		Assert.Equal(345, grid.money);
+		Assert.Equal(100f * (1 + rate) * (1 + rate), bank.moneyInvested, 3);
+		Assert.Equal("$" + (int)bank.moneyInvested, home.distText.committedText);
+
+		grid.SendMessage("quitButtonPressed");
+		frames(1);
+		Assert.Equal("HubScene", Application.loadedLevelName);
+		Assert.True(NetworkLoader.existingNetwork == null);
+		noErrors();
+	}
+
+	[Fact]
+	public void mapWindowsKeepTheMoneyWithinTheirLimits()
+	{
+		NetworkGridManager grid = startNetwork();
+		NetworkPlayer player = NetworkPlayer.instance;
+		NetworkNode home = (NetworkNode)grid.currentNode(player.gridPos);
+		MissionPrepareWindow window = grid.prepareWindow;
+
+		// A plain enemy node: from 30 up to the player's money; cancel lets the player move again.
+		NetworkNode target = invasionTarget(grid, home);
+		click(grid.toWorldPos(target.gridPos));
+		window.SendMessage("minusInvestmentButtonPressed");
+		frames(1);
+		Assert.Equal("$30", window.investmentText.committedText);
+		for (int i = 0; i < 100; i++)
+			window.SendMessage("addInvestmentButtonPressed");
+		frames(1);
+		Assert.Equal("$500", window.investmentText.committedText);
+		Assert.Equal(string.Format("^C3ede00ffSize:({0},{1})\n^Ce73f36ffEnemies:", target.levelSettings.gridWidth, target.levelSettings.gridHeight), window.statusText.committedText);
+		window.SendMessage("cancelButtonPressed");
+		Assert.False(window.gameObject.activeSelf);
+		Assert.False(player.locked);
+
+		// A node holding data asks only 10; a node the network enemy stands on can't be invaded.
+		NetworkNode data = null;
+		foreach (NetworkTreasure treasure in EngineHost.findAll<NetworkTreasure>())
+		{
+			if (treasure.gridPos != home.gridPos)
+				data = (NetworkNode)grid.currentNode(treasure.gridPos);
+		}
+		data.setupMissionPrepareWindow();
+		Assert.Equal(10, window.minInvestment);
+		Assert.True(window.invasionControls.activeSelf);
+		Assert.Equal(string.Format("^Cd8b257ffData: {0}, ^C3ede00ffSize:({1},{2})\n^Ce73f36ffEnemies:", data.levelSettings.numTreasure, data.levelSettings.gridWidth, data.levelSettings.gridHeight), window.statusText.committedText);
+
+		NetworkNode hot = (NetworkNode)grid.currentNode(single<NetworkEnemy>().gridPos);
+		hot.setupMissionPrepareWindow();
+		window.gameObject.SetActive(true);
+		Assert.Equal("^Ce73f36ffNetwork is hot!\nCan't Invade!", window.statusText.committedText);
+		Assert.False(window.invasionControls.activeSelf);
+		Assert.False(window.firstEnemySprite.enabled);
+		window.SendMessage("invadeButtonPressed");
+		Assert.True(window.gameObject.activeSelf);
+		Assert.Same(grid.nothingSound, GlobalAudio.instance.audio.lastOneShot);
+		Assert.Equal(500, grid.money);
+
+		// The bank moves $5 a press and never takes either side below nothing.
+		BankingWindow banking = grid.bankingWindow;
+		banking.bank = bankOn(grid, home);
+		banking.gameObject.SetActive(true);
+		banking.SendMessage("minusInvestmentButtonPressed");
+		for (int i = 0; i < 101; i++)
+			banking.SendMessage("addInvestmentButtonPressed");
+		Assert.Equal(0, grid.money);
+		Assert.Equal(500f, banking.bank.moneyInvested);
+		noErrors();
+	}
+
+	[Fact]
+	public void abortedInvasionSendsThePlayerBackAndKeepsTheNodeEnemyHeld()
+	{
+		NetworkGridManager grid = startNetwork();
+		NetworkPlayer player = NetworkPlayer.instance;
+		NetworkNode home = (NetworkNode)grid.currentNode(player.gridPos);
+		NetworkNode target = invasionTarget(grid, home);
+		click(grid.toWorldPos(target.gridPos));
+		grid.prepareWindow.SendMessage("invadeButtonPressed");
+		for (int i = 0; i < 120 && Application.loadedLevelName != "MissionScene"; i++)
+			frames(1);
+		GridManager mission = GridManager.instance;
+		readText(mission);
+		mission.SendMessage("abortButtonPressed");
+		frames(1);
+		Assert.Equal("NetworkScene", Application.loadedLevelName);
+
+		waitForPlayer(grid);
+		Assert.Equal(home.gridPos, player.gridPos);
+		Assert.Equal(NetworkNode.Ownership.Enemy, target.owner);
+		Assert.Equal(target.enemyColor, target.screenSprite.GetComponent<SpriteRenderer>().color);
+		Assert.Equal(470, grid.money);
+		click(grid.toWorldPos(target.gridPos));
+		Assert.True(grid.prepareWindow.gameObject.activeSelf);
+		noErrors();
+	}
+
+	// ---- J20: title and trailer sequences ----
+
+	[Fact]
+	public void titleSequenceStepsThroughItsTextsOnSpace()
+	{
+		Visualizer title = null;
+		EngineHost.registerScene("Title", delegate {
+			Scenes.globals();
+			Camera.main.gameObject.AddComponent<VizCameraResize>();
+			GameObject tile = EngineHost.newPrefab("FallingTile");
+			tile.AddComponent<SpriteRenderer>();
+			tile.AddComponent<FallingTileObject>();
+			title = new GameObject("Visualizer").AddComponent<Visualizer>();
+			title.availableSprites = new Sprite[] { new Sprite(), new Sprite() };
+			title.fallingTilePrefab = tile;
+			title.titleText = hidden("Title");
+			title.releaseDateText = hidden("ReleaseDate");
+			title.websiteText = hidden("Website");
+		});
+		EngineHost.loadScene("Title");
+		frames(1);
+		Assert.NotEmpty(EngineHost.findAll<FallingTileObject>());
+		frames(20, 0.1f);
+		Assert.False(title.titleText.activeSelf);
+
+		// Glitch out, a second, glitch in: the title; three seconds on, the date; then the website.
+		EngineHost.pressKey(KeyCode.Space);
+		Assert.InRange(secondsUntil(delegate { return title.titleText.activeSelf; }), 1.4f, 1.7f);
+		Assert.InRange(secondsUntil(delegate { return title.releaseDateText.activeSelf; }), 3.4f, 3.7f);
+		Assert.False(title.titleText.activeSelf);
+		Assert.InRange(secondsUntil(delegate { return title.websiteText.activeSelf; }), 3.4f, 3.7f);
+		Assert.False(title.releaseDateText.activeSelf);
+
+		// The sequence runs once: Space again changes nothing.
+		EngineHost.pressKey(KeyCode.Space);
+		frames(30, 0.1f);
+		Assert.True(title.websiteText.activeSelf);
+		Assert.False(title.titleText.activeSelf);
+		Assert.False(GlobalAudio.instance.glitchAudioSource.isPlaying);
+		noErrors();
+	}
+
+	[Fact]
+	public void trailerTransitionSlidesItsWindowInOnSpace()
+	{
+		TransitionSequence trailer = null;
+		EngineHost.registerScene("Trailer", delegate {
+			Scenes.globals();
+			trailer = new GameObject("TransitionSequence").AddComponent<TransitionSequence>();
+			trailer.transitionWindow = panel("TransitionWindow");
+		});
+		EngineHost.loadScene("Trailer");
+		frames(10, 0.1f);
+		Assert.Equal(-48f, trailer.transitionWindow.transform.position.y);
+
+		EngineHost.pressKey(KeyCode.Space);
+		frames(6, 0.1f);
+		Assert.InRange(trailer.transitionWindow.transform.position.y, -47.9f, -0.1f);
+		Assert.False(GlobalAudio.instance.glitchAudioSource.isPlaying);
+		frames(10, 0.1f);
+		Assert.Equal(0f, trailer.transitionWindow.transform.position.y);
+		Assert.True(GlobalAudio.instance.glitchAudioSource.isPlaying);
+		noErrors();
+	}
+
+	// ---- helpers: scenes and prefabs ----
+
+	static void noErrors()
+	{
+		Assert.True(EngineHost.errors.Count == 0, string.Join("\n", EngineHost.errors));
+	}
+
+	/// <summary>
+	/// The one active component of the type, as the scene holds it.
+	/// </summary>
+	static T single<T>() where T : Component
+	{
+		List<T> all = EngineHost.findAll<T>();
+		Assert.Single(all);
+		return all[0];
+	}
+
+	static GameObject part(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.parent = parent.transform;
+		return go;
+	}
+
+	/// <summary>
+	/// A grid piece prefab: its sprite on the first child, an AudioSource for its sounds.
+	/// </summary>
+	static T piecePrefab<T>(string name) where T : GridPiece
+	{
+		GameObject prefab = EngineHost.newPrefab(name);
+		part(prefab, "Sprite").AddComponent<SpriteRenderer>().sprite = new Sprite();
+		prefab.AddComponent<AudioSource>();
+		return prefab.AddComponent<T>();
+	}
+
+	static T nodePrefab<T>(string name) where T : ComputerNode
+	{
+		GameObject prefab = EngineHost.newPrefab(name);
+		prefab.AddComponent<SpriteRenderer>();
+		T node = prefab.AddComponent<T>();
+		node.upLine = part(prefab, "UpLine");
+		node.upRightLine = part(prefab, "UpRightLine");
+		node.rightLine = part(prefab, "RightLine");
+		node.downRightLine = part(prefab, "DownRightLine");
+		node.downLine = part(prefab, "DownLine");
+		node.downLeftLine = part(prefab, "DownLeftLine");
+		node.leftLine = part(prefab, "LeftLine");
+		node.upLeftLine = part(prefab, "UpLeftLine");
+		GameObject distText = part(prefab, "DistText");
+		node.distText = distText.AddComponent<tk2dTextMesh>();
+		distText.SetActive(false);
+		node.screenSprite = part(prefab, "Screen");
+		node.screenSprite.AddComponent<SpriteRenderer>();
+		node.screenSprite.SetActive(false);
+		node.normalSprite = new Sprite();
+		node.yellowSprite = new Sprite();
+		node.greenSprite = new Sprite();
+		node.redSprite = new Sprite();
+		node.brightRedSprite = new Sprite();
+		node.explosionPrefab = EngineHost.newPrefab("Explosion");
+		node.moneyfiles = new string[] { "money1" };
+		return node;
+	}
+
+	static GameObject textPrefab(string text)
+	{
+		GameObject prefab = EngineHost.newPrefab("Text");
+		prefab.AddComponent<tk2dTextMesh>().text = text;
+		return prefab;
+	}
+
+	static GameObject enemyPrefab()
+	{
+		Enemy enemy = piecePrefab<Enemy>("Enemy");
+		enemy.enemyCost = 20;
+		enemy.explosionPrefab = EngineHost.newPrefab("Explosion");
+		enemy.statusBarSpritePrefab = EngineHost.newPrefab("EnemyStatus");
+		part(enemy.statusBarSpritePrefab, "Sprite").AddComponent<SpriteRenderer>();
+		enemy.statusBarSpritePrefab.AddComponent<EnemyStatusSprite>().shakeObj = enemy.statusBarSpritePrefab.transform;
+		return enemy.gameObject;
+	}
+
+	/// <summary>
+	/// A mission prefab with what every mission reads: its nodes, player and enemies (of one plain
+	/// kind, standing still unless engaged), enemy names and clue files.
+	/// </summary>
+	T missionPrefab<T>(params string[] cluefiles) where T : Mission
+	{
+		T mission = EngineHost.newPrefab(typeof(T).Name).AddComponent<T>();
+		mission.nodePrefab = nodePrefab<ComputerNode>("Node").gameObject;
+		mission.playerPrefab = piecePrefab<Player>("Player").gameObject;
+		mission.stationaryEnemyPrefab = _enemyPrefab;
+		mission.aggresiveEnemyPrefab = _enemyPrefab;
+		mission.clockwiseEnemyPrefab = _enemyPrefab;
+		mission.randomEnemyPrefab = _enemyPrefab;
+		mission.enemyNames = new string[] { "VIRUS.EXE" };
+		mission.cluefiles = cluefiles;
+		return mission;
+	}
+
+	GameObject fragMissionPrefab<T>() where T : FragMission
+	{
+		T mission = missionPrefab<T>("clue1");
+		mission.introFiles = new string[] { "intro1" };
+		mission.duoIntroFiles = new string[] { "duo1" };
+		mission.neededMoney = 5;
+		mission.targetText = textPrefab("TARGET:");
+		mission.scanButton = part(mission.gameObject, "ScanButton");
+		mission.warpButton = part(mission.gameObject, "WarpButton");
+		mission.probeButton = part(mission.gameObject, "ProbeButton");
+		mission.scanButton.SetActive(false);
+		mission.warpButton.SetActive(false);
+		mission.probeButton.SetActive(false);
+		return mission.gameObject;
+	}
+
+	GameObject treasureMissionPrefab()
+	{
+		TreasureHuntMission mission = missionPrefab<TreasureHuntMission>("treasureclue1", "treasureclue1", "treasureclue1");
+		mission.introFiles = new string[] { "intro1" };
+		mission.duoIntroFiles = new string[] { "duo1" };
+		mission.neededMoney = 5;
+		mission.targetText = textPrefab("");
+		Treasure treasure = piecePrefab<Treasure>("Treasure");
+		treasure.statusBarSpritePrefab = EngineHost.newPrefab("TreasureStatus");
+		part(treasure.statusBarSpritePrefab, "Sprite").AddComponent<SpriteRenderer>();
+		mission.treasurePrefab = treasure.gameObject;
+		return mission.gameObject;
+	}
+
+	void registerMenuScenes()
+	{
+		EngineHost.registerScene("MainMenuScene", delegate {
+			Scenes.globals();
+			GameObject music = new GameObject("GlobalMusic");
+			music.AddComponent<AudioSource>();
+			music.AddComponent<GlobalMusic>();
+			MainMenu menu = new GameObject("MainMenu").AddComponent<MainMenu>();
+			menu.introWindow = new GameObject("IntroWindow");
+			menu.instructions = new GameObject("Instructions");
+		});
+		EngineHost.registerScene("HubScene", delegate {
+			Scenes.globals();
+			Hub hub = new GameObject("Hub").AddComponent<Hub>();
+			hub.quitConfirm = new GameObject("QuitConfirm");
+			hub.quitConfirm.SetActive(false);
+			hub.tutorialInfo = panel("TutorialInfo");
+			hub.fragInfo = panel("FragInfo");
+			hub.treasureInfo = panel("TreasureInfo");
+			hub.stakeoutInfo = panel("StakeoutInfo");
+		});
+		EngineHost.registerScene("PlayScene", playScene);
+	}
+
+	static GameObject panel(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = new Vector3(0f, -48f, 0f);
+		return go;
+	}
+
+	/// <summary>
+	/// The play scene (and the network's mission scene): the grid with the mission prefabs, its text
+	/// window, status bar and money texts, and the frag program's button.
+	/// </summary>
+	void playScene()
+	{
+		Scenes.globals();
+		GridManager grid = new GameObject("Grid").AddComponent<GridManager>();
+		grid.missionTypes = new GameObject[] { _fragMissionPrefab, _treasureMissionPrefab, null, _trapMissionPrefab };
+		grid.clickSound = new AudioClip();
+		grid.nothingSound = new AudioClip();
+		grid.textWindow = textWindow();
+		grid.statusBar = new GameObject("StatusBar").AddComponent<StatusBar>();
+		grid.moneyText = new GameObject("MoneyText").AddComponent<tk2dTextMesh>();
+		grid.moveMoneyText = new GameObject("MoveMoneyText").AddComponent<tk2dTextMesh>();
+		grid.menu = new GameObject("Menu");
+
+		GameObject frag = new GameObject("FragProgram");
+		frag.AddComponent<AudioSource>();
+		part(frag, "Label").AddComponent<tk2dTextMesh>();
+		FragProgram program = frag.AddComponent<FragProgram>();
+		program.addToProgramInventory = false;
+		program.cost = 10;
+		program.fragButton = part(frag, "FragButton");
+		program.fragCancelButton = part(frag, "CancelButton");
+		program.fragCancelButton.SetActive(false);
+	}
+
+	/// <summary>
+	/// Game time, in frames of a tenth of a second, until the condition holds.
+	/// </summary>
+	static float secondsUntil(System.Func<bool> condition)
+	{
+		for (int i = 1; i <= 100; i++)
+		{
+			frames(1, 0.1f);
+			if (condition())
+				return i * 0.1f;
+		}
+		return float.PositiveInfinity;
+	}
+
+	static GameObject hidden(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	static TextWindow textWindow()
+	{
+		GameObject windowObj = panel("TextWindow");
+		TextWindow window = windowObj.AddComponent<TextWindow>();
+		window.clickSound = new AudioClip();
+		GameObject close = part(windowObj, "Close");
+		window.closeButtonSprite = close.AddComponent<tk2dSprite>();
+		window.closeButton = close.AddComponent<tk2dButton>();
+		GameObject body = part(windowObj, "Body");
+		body.AddComponent<AudioSource>();
+		body.AddComponent<tk2dTextMesh>();
+		window.bodyText = body.AddComponent<BasicScrollingText>();
+		window.moreText = part(windowObj, "More");
+		window.moreText.AddComponent<tk2dTextMesh>();
+		return window;
+	}
+
+	/// <summary>
+	/// The play scene loaded at a level of a mission kind (frag unless given), as the hub loads it.
+	/// </summary>
+	GridManager startPlayScene(int level, int missionType = Mission.FRAG_MISSION)
+	{
+		registerMenuScenes();
+		GridManager.levelNum = level;
+		GridManager.missionType = missionType;
+		EngineHost.loadScene("PlayScene");
+		return GridManager.instance;
+	}
+
+	void registerNetworkScenes()
+	{
+		registerMenuScenes();
+		GameObject network = networkPrefab();
+		EngineHost.registerScene("NetworkScene", delegate {
+			Scenes.globals();
+			new GameObject("NetworkLoader").AddComponent<NetworkLoader>().networkPrefab = network;
+		});
+		EngineHost.registerScene("MissionScene", playScene);
+	}
+
+	/// <summary>
+	/// The network kept through scene loads: its grid with the network mission (enemy-held nodes,
+	/// the player, banks and an enemy) and the windows and button over the map.
+	/// </summary>
+	GameObject networkPrefab()
+	{
+		GameObject network = EngineHost.newPrefab("Network");
+		NetworkGridManager grid = part(network, "NetworkGrid").AddComponent<NetworkGridManager>();
+		grid.clickSound = new AudioClip();
+		grid.nothingSound = new AudioClip();
+		grid.moneyText = part(network, "MoneyText").AddComponent<tk2dTextMesh>();
+		grid.moveMoneyText = part(network, "MoveMoneyText").AddComponent<tk2dTextMesh>();
+		grid.bankButton = part(network, "BankButton");
+
+		GameObject prepare = part(network, "PrepareWindow");
+		grid.prepareWindow = prepare.AddComponent<MissionPrepareWindow>();
+		grid.prepareWindow.firstEnemySprite = part(prepare, "FirstEnemy").AddComponent<SpriteRenderer>();
+		grid.prepareWindow.secondEnemySprite = part(prepare, "SecondEnemy").AddComponent<SpriteRenderer>();
+		grid.prepareWindow.statusText = part(prepare, "Status").AddComponent<tk2dTextMesh>();
+		grid.prepareWindow.investmentText = part(prepare, "Investment").AddComponent<tk2dTextMesh>();
+		grid.prepareWindow.invasionControls = part(prepare, "InvasionControls");
+		prepare.SetActive(false);
+
+		GameObject banking = part(network, "BankingWindow");
+		grid.bankingWindow = banking.AddComponent<BankingWindow>();
+		grid.bankingWindow.interestRateText = part(banking, "Interest").AddComponent<tk2dTextMesh>();
+		grid.bankingWindow.investmentText = part(banking, "Investment").AddComponent<tk2dTextMesh>();
+		banking.SetActive(false);
+
+		GameObject missionPrefab = EngineHost.newPrefab("NetworkMission");
+		NetworkMission mission = missionPrefab.AddComponent<NetworkMission>();
+		NetworkNode node = nodePrefab<NetworkNode>("NetworkNode");
+		node.owner = NetworkNode.Ownership.Enemy;
+		node.playerColor = new Color(0f, 1f, 0f);
+		node.enemyColor = new Color(1f, 0f, 0f);
+		node.tvStatic = part(node.gameObject, "Static");
+		node.stationaryEnemyPrefab = _enemyPrefab;
+		node.aggresiveEnemyPrefab = _enemyPrefab;
+		node.clockwiseEnemyPrefab = _enemyPrefab;
+		node.randomEnemyPrefab = _enemyPrefab;
+		mission.nodePrefab = node.gameObject;
+		mission.playerPrefab = piecePrefab<NetworkPlayer>("NetworkPlayer").gameObject;
+		mission.treasurePrefab = piecePrefab<NetworkTreasure>("Bank").gameObject;
+		NetworkEnemy enemy = piecePrefab<NetworkEnemy>("NetworkEnemy");
+		enemy.enemyPrefabs = new GameObject[] { _enemyPrefab };
+		enemy.explosionPrefab = EngineHost.newPrefab("Explosion");
+		mission.networkEnemyPrefab = enemy.gameObject;
+		grid.missionTypes = new GameObject[] { missionPrefab };
+		return network;
+	}
+
+	NetworkGridManager startNetwork()
+	{
+		registerNetworkScenes();
+		EngineHost.loadScene("NetworkScene");
+		frames(5);
+		return NetworkGridManager.netInstance;
+	}
+
+	static NetworkTreasure bankOn(GridManager grid, ComputerNode node)
+	{
+		foreach (GridPiece piece in grid.currentGridInhabitants(node.gridPos))
+		{
+			if (piece is NetworkTreasure)
+				return (NetworkTreasure)piece;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// An enemy node linked to the player's, holding no bank or enemy; one whose mission (as its
+	/// prepare window shows) has a single enemy where there is one.
+	/// </summary>
+	static NetworkNode invasionTarget(GridManager grid, ComputerNode home)
+	{
+		NetworkNode target = null;
+		foreach (Vector2 cell in home.allNeighbors())
+		{
+			NetworkNode node = (NetworkNode)grid.currentNode(cell);
+			bool empty = true;
+			foreach (GridPiece piece in grid.currentGridInhabitants(cell))
+				empty &= piece == node;
+			if (empty && node.owner == NetworkNode.Ownership.Enemy && (target == null || !node.levelSettings.usesSecondEnemy))
+				target = node;
+		}
+		Assert.NotNull(target);
+		return target;
+	}
+
+	// ---- helpers: playing a grid ----
+
+	/// <summary>
+	/// Frames until the text window is up, then the clicks that show the whole page and close it;
+	/// returns the page the player read.
+	/// </summary>
+	static string readText(GridManager grid)
+	{
+		TextWindow window = grid.textWindow;
+		for (int i = 0; i < 300 && !window.isUp; i++)
+			frames(1);
+		Assert.True(window.isUp);
+		frames(1);
+		click(offGrid);
+		frames(1);
+		string text = window.bodyText.GetComponent<tk2dTextMesh>().committedText;
+		click(offGrid);
+		Assert.False(window.isUp);
+		return text;
+	}
+
+	/// <summary>
+	/// Frames until the player can act: its own turn in a running grid, nothing under way. Texts
+	/// that come up meanwhile (clues and money found on the way) are read.
+	/// </summary>
+	static void waitForPlayer(GridManager grid)
+	{
+		for (int i = 0; i < 600; i++)
+		{
+			frames(1);
+			Player player = grid.player;
+			if (grid.textWindow != null && grid.textWindow.isUp)
+				readText(grid);
+			else if (grid.currentState == GridManager.GameState.RUN_STATE && player.isOurTurn && !player.endTurnNextSync && player.isTurnReady())
+				return;
+		}
+		Assert.Fail("the player's turn never came");
+	}
+
+	static ComputerNode findNode(GridManager grid, System.Predicate<ComputerNode> test)
+	{
+		for (int x = 0; x < grid.gridWidth; x++)
+		{
+			for (int y = 0; y < grid.gridHeight; y++)
+			{
+				ComputerNode node = grid.currentNode(new Vector2(x, y));
+				if (node != null && test(node))
+					return node;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Clicks the player one node a turn along the shortest walk that keeps off the enemies, until it
+	/// stands on the cell, or next to it unless onto is set.
+	/// </summary>
+	static void walk(GridManager grid, Vector2 cell, bool onto)
+	{
+		waitForPlayer(grid);
+		while (onto ? grid.player.gridPos != cell : !grid.currentNode(grid.player.gridPos).isNeighboringPos(cell))
+		{
+			Vector2[] path = grid.findAStarPath(grid.player.gridPos, cell, delegate(Vector2 step) {
+				return grid.enemies.Exists(delegate(GridPiece enemy) { return enemy.gridPos == step; }) ? 1000 : 1;
+			});
+			click(grid.toWorldPos(path[1]));
+			Assert.Equal(path[1], grid.player.nextPoint);
+			waitForPlayer(grid);
+		}
+	}
+
+	/// <summary>
+	/// Walks next to each enemy and frags its node with the frag program, until none is left.
+	/// </summary>
+	static void fragAllEnemies(GridManager grid)
+	{
+		FragProgram frag = single<FragProgram>();
+		while (grid.enemies.Count > 0)
+		{
+			GridPiece enemy = grid.enemies[0];
+			walk(grid, enemy.gridPos, false);
+			frag.SendMessage("programClicked");
+			Assert.True(frag.selected);
+			click(grid.toWorldPos(enemy.gridPos));
+			Assert.False(enemy.alive);
+			for (int i = 0; i < 120 && grid.enemies.Contains(enemy); i++)
+				frames(1);
+		}
+	}
+}
