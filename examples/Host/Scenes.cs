@@ -168,8 +168,8 @@ public static class Scenes
 		GameObject hub = EngineHost.newPrefab("Hub");
 		_hubPrefab = hub;
 		PersistentHubManager manager = hub.AddComponent<PersistentHubManager>();
-		hub.AddComponent<LevelLookup>();
-		hub.AddComponent<FollowingEnemyLookup>();
+		hub.AddComponent<LevelLookup>().levelNames = new string[0];
+		hub.AddComponent<FollowingEnemyLookup>().followingEnemyPrefabs = new GameObject[0];
 		manager.clickSound = new AudioClip();
 		manager.pixelSnapSpriteMaterial = new Material();
 		manager.nodePaletteMaterials = new Material[] { new Material() };

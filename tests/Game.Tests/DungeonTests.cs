@@ -5,9 +5,10 @@ using Xunit;
 
 /// <summary>
 /// The dungeon crawl and what runs in it: entering a network (J6), zones, turns, digging and exits
-/// (J7), programs (J8), the store (J10), NPC chats (J11), investments and fees (J12), tutorials and
-/// event files (J16) and the badge hall (J17). Each test builds the hub object, the dungeon prefab
-/// that DungeonLoader creates, and zone prefabs registered under the names a level set gives.
+/// (J7), programs (J8), the store (J10), NPC chats (J11), investments and fees (J12), the run's
+/// snapshot (J14), quitting mid-run (J15), tutorials and event files (J16) and the badge hall (J17).
+/// Each test makes the hub object from the host's hub prefab, builds the dungeon prefab that
+/// DungeonLoader creates, and zone prefabs registered under the names a level set gives.
 /// </summary>
 public class DungeonTests : GameTest
 {
@@ -26,7 +27,9 @@ public class DungeonTests : GameTest
 	}
 
 	/// <summary>
-	/// The prefabs every zone uses, the dungeon prefab, and the Hub and DungeonCrawl scenes.
+	/// The prefabs every zone uses, the dungeon prefab, the Hub and DungeonCrawl scenes, and the hub
+	/// object made from the hub prefab as HubLoader makes it (its Awake loads the slot, or resumes the
+	/// run in the snapshot).
 	/// </summary>
 	void setUp()
 	{
@@ -50,6 +53,8 @@ public class DungeonTests : GameTest
 		});
 		Application.LoadLevel("Hub");
 		frames(1);
+		_hub = ((GameObject)Object.Instantiate(Scenes.hubPrefab())).GetComponent<PersistentHubManager>();
+		Object.DontDestroyOnLoad(_hub.gameObject);
 	}
 
 	DungeonGridManager grid
@@ -96,7 +101,6 @@ public class DungeonTests : GameTest
 		place<DungeonExit>(first, new Vector2(1, 1), 0f);
 		place<DungeonEnemy>(first, new Vector2(2, 2), 1f).explosionPrefab = _blank;
 		place<DungeonExit>(zone(ZONE_B, new Vector2(0, 0)), new Vector2(1, 0), 0f);
-		makeHub(2);
 		hold("pentagram", false);
 		hold("apebadge", true);
 		enterNetwork("TestNet", ZONE_A, ZONE_B);
@@ -148,6 +152,10 @@ public class DungeonTests : GameTest
 		enterNetwork("TestNet", ZONE_A);
 		string layout = layoutOf();
 		int seed = grid.currentLevelSeed;
+		// Money and health as the run has left them, in the snapshot as loadNextLevel writes it.
+		grid.money = 55;
+		grid.health = 3;
+		_hub.saveMiddleOfDungeon();
 
 		// The game is closed mid-run and launched again: the hub finds the snapshot and resumes.
 		EngineHost.reset();
@@ -155,11 +163,14 @@ public class DungeonTests : GameTest
 		EngineHost.playerPrefsFile = Path.Combine(_root, "prefs.txt");
 		setUp();
 		randomZone();
-		makeHub(2);
 		frames(45);
 		Assert.Equal("DungeonCrawl", Application.loadedLevelName);
 		Assert.Equal(seed, grid.currentLevelSeed);
 		Assert.Equal(layout, layoutOf());
+		Assert.Equal("$55", grid.moneyPulseText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal("HP:3/6", grid.healthText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal(55, grid.money);
+		Assert.Equal(3, grid.health);
 		Assert.Empty(EngineHost.errors);
 
 		// A new run of the network seeds afresh.
@@ -169,6 +180,58 @@ public class DungeonTests : GameTest
 		Assert.Equal("Hub", Application.loadedLevelName);
 		enterNetwork("TestNet", ZONE_A);
 		Assert.NotEqual(layout, layoutOf());
+	}
+
+	[Fact]
+	public void theQuitConfirmOpensOnlyOnTheReadyTurnNoGivesTheTurnBackAndYesSavesAndLoadsLogin()
+	{
+		DungeonMission first = zone(ZONE_A, new Vector2(0, 0));
+		place<DungeonExit>(first, new Vector2(1, 1), 0f);
+		place<DungeonEnemy>(first, new Vector2(2, 2), 1f);
+		zone(ZONE_B, new Vector2(0, 0));
+		EngineHost.registerScene("Login", Scenes.login);
+		hold("pentagram", false);
+		enterNetwork("TestNet", ZONE_A, ZONE_B);
+
+		// The quit button: refused while the move lands and on the enemies' turn, then it opens.
+		clickCell(new Vector2(1, 1));
+		Assert.False(quitOpens());
+		frames(15);
+		Assert.Equal(GridManager.Turn.EnemyTurn, grid.currentTurn);
+		Assert.False(quitOpens());
+		frames(1);
+		Assert.True(quitOpens());
+		Assert.Equal(new Vector2(1, 1), grid.player.gridPos);
+		Assert.Equal(GridManager.GameState.TEXT_STATE, grid.currentState);
+		Assert.True(_hub.gameLocked);
+
+		// "no" shuts the window; the grid's state and the game come back at the end of the frame.
+		_hub.SendMessage("quitNoPressed");
+		Assert.False(_hub.quitConfirmWindow.activeSelf);
+		Assert.Equal(GridManager.GameState.TEXT_STATE, grid.currentState);
+		frames(1);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.False(_hub.gameLocked);
+
+		// Refused while the next zone loads, behind its window and in the glitch; open once it is up.
+		dig(45);
+		Assert.Equal(GridManager.GameState.TRANSITION_STATE, grid.currentState);
+		Assert.False(quitOpens());
+		frames(50);
+		Assert.True(GlobalAudio.instance.glitchAudioPlaying());
+		Assert.False(quitOpens());
+		frames(40);
+		Assert.Equal(ZONE_B + "(Clone)", grid.mission.name);
+		Assert.True(quitOpens());
+
+		// "yes" saves the slot, shuts the screen down and loads Login, where the hub and the dungeon end.
+		_hub.SendMessage("quitYesPressed");
+		Assert.Equal("pentagram", PlayerPrefs.GetString("2-inventory"));
+		frames(120);
+		Assert.Equal("Login", Application.loadedLevelName);
+		Assert.Empty(EngineHost.findAll<PersistentHubManager>());
+		Assert.Empty(EngineHost.findAll<DungeonGridManager>());
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -220,7 +283,6 @@ public class DungeonTests : GameTest
 	public void programsChargeTheirPriceAndDoTheirWorkAndATooDearOneDoesNothing()
 	{
 		place<DungeonEnemy>(zone(ZONE_A, new Vector2(0, 0)), new Vector2(2, 2), 1f);
-		makeHub(2);
 		StepProgram step = give<StepProgram>();
 		step.cost = 20;
 		step.warpButton = step.warpCancelButton = child(step.gameObject, "Buttons");
@@ -286,7 +348,9 @@ public class DungeonTests : GameTest
 		healOffer.costText = text(heal, "Cost");
 		healOffer.healthGainFlyTextPrefab = _flyText;
 		window.storeItemPrefabs = new GameObject[] { storeItem("pentagram", 20), storeItem("apebomb", 80), storeItem("eggbadge", 30), heal };
-		makeHub(1);
+		// Three of the inventory's four slots taken: the pentagram fills the last.
+		for (int i = 0; i < 3; i++)
+			hold("item" + i, false);
 		enterNetwork("TestNet", ZONE_A);
 
 		dig(60);
@@ -296,7 +360,7 @@ public class DungeonTests : GameTest
 
 		buy("pentagram");
 		Assert.Equal(70, grid.money);
-		Assert.Equal(new string[] { "pentagram" }, heldItems());
+		Assert.Equal(new string[] { "item0", "item1", "item2", "pentagram" }, heldItems());
 		buy("apebomb");
 		Assert.Equal("Not enough cash, mac!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
 		buy("eggbadge");
@@ -304,7 +368,7 @@ public class DungeonTests : GameTest
 		buy("instantheal");
 		Assert.Equal("You're all full, friend!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
 		Assert.Equal(70, grid.money);
-		Assert.Equal(new string[] { "pentagram" }, heldItems());
+		Assert.Equal(new string[] { "item0", "item1", "item2", "pentagram" }, heldItems());
 		frames(200);
 		Assert.Equal("Buy somethin' will ya!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
 
@@ -429,7 +493,6 @@ public class DungeonTests : GameTest
 		writeResource("Levels/Ratnet/resetfee.xml", "<chat><post name=\"Gekko\">A rebuild costs COST_VALUE.</post></chat>");
 		writeResource("Levels/Ratnet/secondresetfee.xml", "<chat><post name=\"Gekko\">Again? COST_VALUE.</post></chat>");
 		writeResource("Levels/Ratnet/outofmoney.xml", "<chat><post name=\"Gekko\">You're broke.</post></chat>");
-		makeHub(2);
 		EggProgram egg = give<EggProgram>();
 		egg.cost = 0;
 		enterNetwork("TestNet", ZONE_A);
@@ -521,7 +584,6 @@ public class DungeonTests : GameTest
 	{
 		DungeonMission hall = zone("Levels/Endgame/badge_hall", new Vector2(1, 1));
 		hall.gameObject.AddComponent<BadgeHall>().specialExit = place<DungeonExit>(hall, new Vector2(2, 2), 0f).gameObject;
-		makeHub(4);
 		GameObject placed = EngineHost.newPrefab("PlacedBadge");
 		piece<GridPiece>(placed, 1f);
 		foreach (string id in new string[] { "apebadge", "eggbadge", "ratbadge", "squidbadge" })
@@ -555,6 +617,16 @@ public class DungeonTests : GameTest
 	}
 
 	// ---- driving the game ----
+
+	/// <summary>
+	/// The quit button of a scene sends maybeOpenQuitConfirm to the hub object: true when the quit
+	/// confirm window came up.
+	/// </summary>
+	bool quitOpens()
+	{
+		_hub.maybeOpenQuitConfirm();
+		return _hub.quitConfirmWindow.activeSelf;
+	}
 
 	void clickCell(Vector2 cell)
 	{
@@ -629,58 +701,10 @@ public class DungeonTests : GameTest
 	/// </summary>
 	void enterNetwork(string networkName, params string[] levelNames)
 	{
-		if (_hub == null)
-			makeHub(2);
 		_hub.levelNameSet = levelNames;
 		_hub.levelName = networkName;
 		Application.LoadLevel("DungeonCrawl");
 		frames(45);
-	}
-
-	/// <summary>
-	/// The hub object the Hub scene keeps through loads, with its four storages and lookups; its
-	/// Awake loads the slot, or resumes the run in the snapshot.
-	/// </summary>
-	void makeHub(int itemSlots)
-	{
-		GameObject hubPrefab = EngineHost.newPrefab("Hub");
-		PersistentHubManager hub = hubPrefab.AddComponent<PersistentHubManager>();
-		Material material = new Material();
-		hub.pixelSnapSpriteMaterial = material;
-		hub.nodePaletteMaterials = new Material[] { material };
-		hub.nodeNormalLineMaterials = new Material[] { material };
-		hub.nodeAnimLineMaterials = new Material[] { material };
-		hub.nodeScreenMaterials = new Material[] { material };
-		hub.genericEnemyNames = new string[] { "GRUB" };
-		hub.passwords = new string[0];
-		hub.fakePasswords1 = new string[0];
-		hub.fakePasswords2 = new string[0];
-		hubPrefab.AddComponent<LevelLookup>().levelNames = new string[0];
-		hubPrefab.AddComponent<FollowingEnemyLookup>().followingEnemyPrefabs = new GameObject[0];
-		hub.inventory = part<Inventory>(hubPrefab, "Inventory");
-		hub.inventory._slots = slots<InventorySlot>(hub.inventory.gameObject, itemSlots);
-		hub.itemBank = part<ItemBank>(hubPrefab, "ItemBank");
-		hub.itemBank._slots = slots<InventorySlot>(hub.itemBank.gameObject, 2);
-		hub.programInventory = part<ProgramInventory>(hubPrefab, "ProgramInventory");
-		hub.programInventory._slots = slots<ProgramInventorySlot>(hub.programInventory.gameObject, 4);
-		hub.programBank = part<ProgramBank>(hubPrefab, "ProgramBank");
-		hub.programBank._slots = slots<ProgramInventorySlot>(hub.programBank.gameObject, 2);
-		_hub = ((GameObject)Object.Instantiate(hubPrefab)).GetComponent<PersistentHubManager>();
-		Object.DontDestroyOnLoad(_hub.gameObject);
-	}
-
-	T[] slots<T>(GameObject window, int count) where T : Component
-	{
-		T[] result = new T[count];
-		for (int i = 0; i < count; i++)
-		{
-			result[i] = part<T>(window, "Slot" + i);
-			result[i].transform.localPosition = new Vector3(i * 4f, 0f, 0f);
-			InventorySlot slot = result[i] as InventorySlot;
-			if (slot != null)
-				slot.quantityText = text(slot.gameObject, "Quantity");
-		}
-		return result;
 	}
 
 	/// <summary>
