@@ -130,7 +130,7 @@ public class Inventory : ItemBank
 	/// The item under the mouse on the "InventoryItem" layer, in this window or in the bank; null
 	/// when there is none.
 	/// </summary>
-	protected InventoryItem itemUnderMouse()
+	public static InventoryItem itemUnderMouse()
 	{
 		RaycastHit hit;
 		// Ray is limited to 1000 units, as for programs.

@@ -199,11 +199,6 @@ public class InventoryItem : MonoBehaviour
 	/// </summary>
 	protected bool mouseOver()
 	{
-		RaycastHit hit;
-		if (InputMan.mouseHovering && Physics.Raycast(InputCamera.main.ScreenPointToRay(InputMan.mousePosition), out hit, 1000f, 1 << LayerMask.NameToLayer("InventoryItem")))
-		{
-			return hit.transform.GetComponentInParent<InventoryItem>() == this;
-		}
-		return false;
+		return Inventory.itemUnderMouse() == this;
 	}
 }

@@ -54,9 +54,8 @@ public class MatchPiece: MonoBehaviour {
 	public const uint NON_TILE_TYPE = (uint)( 1 << 5 );
 	public const uint VIRUS_TYPE = (uint)( 1 << 6 );
 	public const uint FRAG_TYPE = (uint)( 1 << 7 );
-	public const uint ICE_TYPE = (uint)( 1 << 8 );
-	public const uint PROTECTIVE_BARRIER_TYPE = (uint)( 1 << 9 );		// tells the virus to skip over
-	public const uint ENEMY_DESTROYER_SOURCE_TYPE = (uint)( 1 << 10 );
+	public const uint PROTECTIVE_BARRIER_TYPE = (uint)( 1 << 8 );		// tells the virus to skip over
+	public const uint ENEMY_DESTROYER_SOURCE_TYPE = (uint)( 1 << 9 );
 	
 
 	// Turn state of the piece

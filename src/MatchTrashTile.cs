@@ -45,7 +45,7 @@ public class MatchTrashTile : MatchTile {
 					continue;
 				}
 				foreach (MatchPiece piece in MatchManager.instance.currentGridInhabitants(dirPoint)) {
-					if (piece.hasType(ICE_TYPE)) {
+					if (piece is MatchTile && (piece as MatchTile).matchType == MatchType.Ice) {
 						gonnaLight = true;
 					}
 				}

@@ -119,9 +119,12 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>
+	/// The window the game runs in: 1024 by 768 pixels.
+	/// </summary>
 	public static class Screen
 	{
-		public static int width { get; internal set; } = 1024;
-		public static int height { get; internal set; } = 768;
+		public static int width { get { return 1024; } }
+		public static int height { get { return 768; } }
 	}
 }

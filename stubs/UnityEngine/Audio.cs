@@ -58,7 +58,6 @@ namespace UnityEngine
 		}
 
 		public void Pause() { _paused = true; }
-		public void UnPause() { _paused = false; }
 
 		public void PlayOneShot(AudioClip clip) { lastOneShot = clip; }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { lastOneShot = clip; }

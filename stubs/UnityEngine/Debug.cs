@@ -10,11 +10,6 @@ namespace UnityEngine
 			Console.WriteLine(message);
 		}
 
-		public static void LogWarning(object message)
-		{
-			Console.Error.WriteLine("Warning: " + message);
-		}
-
 		/// <summary>
 		/// Also kept in EngineHost.errors.
 		/// </summary>

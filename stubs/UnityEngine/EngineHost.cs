@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// Not part of Unity: resets the world, steps frames, registers scene builders and prefabs, sets the
-	/// Resources root, the PlayerPrefs file, the mouse, keys and screen for the host example and tests.
+	/// Resources root, the PlayerPrefs file, the mouse and keys for the host example and tests.
 	/// </summary>
 	public static class EngineHost
 	{
@@ -130,8 +130,6 @@ namespace UnityEngine
 			_pendingAsync.Clear();
 			Time.reset();
 			Input.reset();
-			Screen.width = 1024;
-			Screen.height = 768;
 			Application._loadedLevel = -1;
 			Application._loadedLevelName = "";
 			quitRequested = false;
@@ -261,12 +259,6 @@ namespace UnityEngine
 		public static void pressKey(KeyCode key)
 		{
 			Input._hostKeys.Add(key);
-		}
-
-		public static void setScreen(int width, int height)
-		{
-			Screen.width = width;
-			Screen.height = height;
 		}
 
 		/// <summary>

@@ -278,16 +278,6 @@ namespace UnityEngine
 			return layer;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			foreach (KeyValuePair<string, int> kv in _layers)
-			{
-				if (kv.Value == layer)
-					return kv.Key;
-			}
-			return "";
-		}
-
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;

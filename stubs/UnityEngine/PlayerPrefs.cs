@@ -22,12 +22,6 @@ namespace UnityEngine
 			return _values.TryGetValue(key, out v) && v is int ? (int)v : 0;
 		}
 
-		public static float GetFloat(string key)
-		{
-			object v;
-			return _values.TryGetValue(key, out v) && v is float ? (float)v : 0f;
-		}
-
 		public static string GetString(string key)
 		{
 			object v;
@@ -35,7 +29,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { _values[key] = value; }
-		public static void SetFloat(string key, float value) { _values[key] = value; }
 		public static void SetString(string key, string value) { _values[key] = value ?? ""; }
 		public static void DeleteKey(string key) { _values.Remove(key); }
 
@@ -52,11 +45,6 @@ namespace UnityEngine
 				{
 					type = "i";
 					text = ((int)kv.Value).ToString(CultureInfo.InvariantCulture);
-				}
-				else if (kv.Value is float)
-				{
-					type = "f";
-					text = ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture);
 				}
 				else
 				{
@@ -83,8 +71,6 @@ namespace UnityEngine
 				string key = unescape(parts[1]), text = unescape(parts[2]);
 				if (parts[0] == "i")
 					_values[key] = int.Parse(text, CultureInfo.InvariantCulture);
-				else if (parts[0] == "f")
-					_values[key] = float.Parse(text, CultureInfo.InvariantCulture);
 				else
 					_values[key] = text;
 			}

@@ -171,12 +171,6 @@ namespace UnityEngine
 			Color c;
 			return _colors.TryGetValue(propertyName, out c) ? c : Color.white;
 		}
-
-		public float GetFloat(string propertyName)
-		{
-			float f;
-			return _floats.TryGetValue(propertyName, out f) ? f : 0f;
-		}
 	}
 
 	public class Shader : Object

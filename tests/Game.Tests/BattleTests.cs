@@ -876,27 +876,11 @@ public class BattleTests : GameTest
 
 	// ---- scene parts ----
 
-	/// <summary>
-	/// A child at the origin of its parent; under an inactive parent it gets no messages yet.
-	/// </summary>
-	static GameObject child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
 	static GameObject window(GameObject parent, string name)
 	{
 		GameObject go = child(parent, name);
 		go.transform.localPosition = new Vector3(0f, -48f, 0f);
 		return go;
-	}
-
-	static tk2dTextMesh text(GameObject parent, string name)
-	{
-		return child(parent, name).AddComponent<tk2dTextMesh>();
 	}
 
 	static PulseText pulse(GameObject parent, string name)

@@ -977,21 +977,9 @@ public class DungeonTests : GameTest
 		return obj.AddComponent<T>();
 	}
 
-	static GameObject child(GameObject parent, string name)
-	{
-		GameObject obj = new GameObject(name);
-		obj.transform.parent = parent.transform;
-		return obj;
-	}
-
 	static T part<T>(GameObject parent, string name) where T : Component
 	{
 		return child(parent, name).AddComponent<T>();
-	}
-
-	static tk2dTextMesh text(GameObject parent, string name)
-	{
-		return part<tk2dTextMesh>(parent, name);
 	}
 
 	static SpriteRenderer sprite(GameObject parent, string name, float alpha)

@@ -44,6 +44,22 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// A child at the origin of its parent; under an inactive parent it gets no messages yet.
+	/// </summary>
+	protected static GameObject child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	protected static tk2dTextMesh text(GameObject parent, string name)
+	{
+		return child(parent, name).AddComponent<tk2dTextMesh>();
+	}
+
+	/// <summary>
 	/// The mouse pressed over a world point for a frame and released the next.
 	/// </summary>
 	protected static void click(Vector3 world)
