@@ -589,10 +589,11 @@ using UnityEngine;
 		
 		/// <summary>
 		/// Only the slot-wide sets are written here. Storages, items and triggers stay in the
-		/// dungeon snapshot until saveGame writes the slot.
+		/// dungeon snapshot until saveGame writes the slot. A run of prefab zones (no level names)
+		/// can't be named in the snapshot, so it isn't taken.
 		/// </summary>
 		public void saveMiddleOfDungeon(){
-			if(!shouldSave){
+			if(!shouldSave || _levelNameSet == null){
 				return;
 			}
 			SaveData.setCompletedDungeons(indexToSave, _completedDungeons);
