@@ -10,7 +10,7 @@ using System.Globalization;
 public static class Host
 {
 	const float frameTime = 1f / 60f;
-	const string usage = "commands: click X Y (world units) | key NAME | frames N | show | quit";
+	const string usage = "commands: click X Y (world units) | drag X1 Y1 X2 Y2 | key NAME | frames N | show | quit";
 
 	public static void Main(string[] args)
 	{
@@ -28,6 +28,8 @@ public static class Host
 			{
 				if (words[0] == "click")
 					click(new Vector3(number(words[1]), number(words[2]), 0f));
+				else if (words[0] == "drag")
+					drag(new Vector3(number(words[1]), number(words[2]), 0f), new Vector3(number(words[3]), number(words[4]), 0f));
 				else if (words[0] == "key")
 				{
 					EngineHost.pressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
@@ -78,18 +80,54 @@ public static class Host
 	}
 
 	/// <summary>
-	/// What each active text mesh shows (its committed text), at its world position.
+	/// The button pressed over the first point, held while the mouse moves to the second over a
+	/// few frames, and released there.
+	/// </summary>
+	static void drag(Vector3 from, Vector3 to)
+	{
+		Vector3 start = Camera.main.WorldToScreenPoint(from);
+		Vector3 end = Camera.main.WorldToScreenPoint(to);
+		EngineHost.setMouse(start, true);
+		frames(2);
+		EngineHost.setMouse(Vector3.Lerp(start, end, 0.5f), true);
+		frames(2);
+		EngineHost.setMouse(end, true);
+		frames(2);
+		EngineHost.setMouse(end, false);
+		frames(1);
+	}
+
+	/// <summary>
+	/// What each active text mesh shows (its committed text), then each visible piece of the map
+	/// and of the board (tiles with their type), at their world positions.
 	/// </summary>
 	static void show()
 	{
 		Console.WriteLine("--- " + Application.loadedLevelName);
 		foreach (tk2dTextMesh mesh in EngineHost.findAll<tk2dTextMesh>())
 		{
-			if (mesh.committedText == "")
-				continue;
-			Vector3 p = mesh.transform.position;
-			string where = string.Format(CultureInfo.InvariantCulture, "{0,7:0.##} {1,7:0.##}  ", p.x, p.y);
-			Console.WriteLine(where + mesh.committedText.Replace("\n", "\n" + new string(' ', where.Length)));
+			if (mesh.committedText != "")
+				print(mesh, mesh.committedText);
 		}
+		foreach (GridPiece piece in EngineHost.findAll<GridPiece>())
+		{
+			if (piece.isVisible)
+				print(piece, "[" + piece.GetType().Name + "]");
+		}
+		foreach (MatchPiece piece in EngineHost.findAll<MatchPiece>())
+		{
+			SpriteRenderer sprite = piece.GetComponentInChildren<SpriteRenderer>();
+			if (sprite == null || !sprite.enabled || sprite.color.a <= 0f)
+				continue;
+			MatchTile tile = piece as MatchTile;
+			print(piece, "[" + piece.GetType().Name + (tile != null ? " " + tile.matchType : "") + "]");
+		}
+	}
+
+	static void print(Component shown, string what)
+	{
+		Vector3 p = shown.transform.position;
+		string where = string.Format(CultureInfo.InvariantCulture, "{0,7:0.##} {1,7:0.##}  ", p.x, p.y);
+		Console.WriteLine(where + what.Replace("\n", "\n" + new string(' ', where.Length)));
 	}
 }

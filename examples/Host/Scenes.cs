@@ -1,4 +1,6 @@
 using UnityEngine;
+using System.Collections.Generic;
+using System.Reflection;
 
 /// <summary>
 /// The scenes the host can set up, as Unity would load them from the project: each object a scene
@@ -36,12 +38,16 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// Registers the scenes below under the names the game loads them by.
+	/// Registers the scenes below under the names the game loads them by, and the desktop network's
+	/// zones under the level names its icon lists.
 	/// </summary>
 	public static void register()
 	{
 		EngineHost.registerScene("Login", login);
 		EngineHost.registerScene("Hub", hub);
+		EngineHost.registerScene("DungeonCrawl", dungeonCrawl);
+		EngineHost.registerScene("Hack3", battle);
+		localnet();
 	}
 
 	/// <summary>
@@ -66,8 +72,8 @@ public static class Scenes
 	/// <summary>
 	/// The desktop: HubLoader with the hub prefab, and HubManager with its windows (transition, text,
 	/// password, folder, quit menu) and icons: the DOCS folder (with a subfolder and a small maze),
-	/// PSWD.TXT, the locked SECRETS folder (with an archive), the banks and quit. Hidden windows wait
-	/// at y -48, as the game slides them.
+	/// PSWD.TXT, the locked SECRETS folder (with an archive), the banks, the LOCALNET network and
+	/// quit. Hidden windows wait at y -48, as the game slides them.
 	/// </summary>
 	public static void hub()
 	{
@@ -151,6 +157,12 @@ public static class Scenes
 		secretsLock.lockName = "secrets1";
 		button(root.transform, "BANK", 22f, 14f, root, "openBankWindow");
 		button(root.transform, "PROGRAMS", 22f, 8f, root, "openProgramBankWindow");
+		DungeonAccessButtonResourceLoad network = button(root.transform, "LOCALNET", 22f, 2f, null, "buttonPressed").AddComponent<DungeonAccessButtonResourceLoad>();
+		network.dungeonName = "Localnet";
+		network.dungeonLevelNames = new string[] { LOCALNET_ZONE_1, LOCALNET_ZONE_2 };
+		network.bgMusic = new AudioClip();
+		network.dungeonCheckMark = text(network.transform, "(done)", 0f, -2f).gameObject;
+		network.dungeonCheckMark.SetActive(false);
 		button(root.transform, "QUIT", 22f, -14f, root, "maybeQuitPressed");
 	}
 
@@ -202,6 +214,508 @@ public static class Scenes
 		manager.programBank._slots = programSlots(manager.programBank.transform, 4);
 		button(manager.programBank.transform, "close", 0f, -10f, hub, "progBankCloseButtonPressed");
 		return hub;
+	}
+
+	// ---- a network: the dungeon, its zones and the battle ----
+
+	public const string LOCALNET_ZONE_1 = "Levels/Localnet/zone_1";
+	public const string LOCALNET_ZONE_2 = "Levels/Localnet/zone_2";
+
+	/// <summary>
+	/// A network's zones: DungeonLoader with the dungeon prefab, and the quit button that asks the
+	/// hub object for its quit confirm.
+	/// </summary>
+	public static void dungeonCrawl()
+	{
+		globals();
+		Camera.main.orthographicSize = 24f;
+		GameObject root = new GameObject("DungeonLoader");
+		root.AddComponent<DungeonLoader>().dungeonPrefab = dungeonPrefab();
+		button(root.transform, "QUIT", 26f, -20f, PersistentHubManager.instance.gameObject, "maybeOpenQuitConfirm");
+	}
+
+	/// <summary>
+	/// The dungeon prefab, made once: the grid manager with its HUD left of the map (money, health,
+	/// the login program, the item buttons), its windows (battle transition, lose, leaving, confirm,
+	/// chat, text) and its prefabs.
+	/// </summary>
+	public static GameObject dungeonPrefab()
+	{
+		return prefab("Dungeon", delegate(GameObject root) {
+			GameObject gridObj = child(root.transform, "Grid", 0f, 0f, true);
+			gridObj.AddComponent<AudioSource>();
+			DungeonGridManager g = gridObj.AddComponent<DungeonGridManager>();
+			g.battleMusic = new AudioClip();
+			g.battleTransitionSound = new AudioClip(1f);
+			g.moneyText = text(root.transform, "", -22f, 20f);
+			g.moneyPulseText = g.moneyText.gameObject.AddComponent<PulseText>();
+			g.healthText = text(root.transform, "", -22f, 17f).gameObject.AddComponent<PulseText>();
+			g.moveMoneyText = text(root.transform, "", -22f, 14f);
+			g.securityIncreaseText = text(root.transform, "", -22f, 11f).gameObject.AddComponent<GlitchText>();
+			g.statusBar = child(root.transform, "StatusBar", -22f, 8f, true).AddComponent<StatusBar>();
+			g.ballZapPrefab = blankPrefab();
+			g.whiteFlash = sprite(root.transform, "WhiteFlash", 0f, 0f).gameObject;
+			g.whiteFlash.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
+
+			GameObject dig = button(root.transform, "login", -22f, 2f, null, "programClicked");
+			dig.AddComponent<AudioSource>();
+			g.digProgram = dig.AddComponent<DungeonDigProgram>();
+			g.digProgram.cost = 10;
+			g.digProgram.addToProgramInventory = false;
+			g.digProgram.programText = label(dig);
+			g.digProgram.dustPrefab = blankPrefab();
+			g.digProgram.flyTextPrefab = flyTextPrefab();
+			g.itemOpenButton = button(root.transform, "items", -22f, -4f, gridObj, "itemButtonPressed");
+			g.itemCloseButton = button(root.transform, "close", -22f, -4f, gridObj, "itemCancelButtonPressed");
+			g.itemCloseButton.SetActive(false);
+			g.inventoryWindow = child(root.transform, "SceneInventory", 0f, 0f, true).AddComponent<Inventory>();
+			g.inventoryWindow._slots = new InventorySlot[0];
+
+			g.battleTransitionWindow = child(root.transform, "BattleTransition", 0f, -48f, true);
+			g.battleWindowText = text(g.battleTransitionWindow.transform, "", 0f, 2f);
+			g.battleAlertText = text(g.battleTransitionWindow.transform, "", 0f, -2f);
+			g.loseWindow = child(root.transform, "LoseWindow", 0f, -48f, true);
+			button(g.loseWindow.transform, "retry", -6f, -2f, gridObj, "retryButtonPressed");
+			button(g.loseWindow.transform, "leave", 6f, -2f, gridObj, "quitButtonPressed");
+			g.leavingNetworkWindow = child(root.transform, "Leaving", 0f, 0f, false);
+			g.leavingNetworkText = text(g.leavingNetworkWindow.transform, "", -10f, 8f);
+
+			GameObject confirm = child(root.transform, "Confirm", 0f, 0f, false);
+			g.confirmWindow = confirm.AddComponent<ConfirmWindow>();
+			g.confirmWindow.promptText = text(confirm.transform, "", 0f, 2f);
+			button(confirm.transform, "yes", -6f, -4f, confirm, "yesButtonPressed");
+			button(confirm.transform, "no", 6f, -4f, confirm, "noButtonPressed");
+
+			GameObject chat = child(root.transform, "ChatWindow", 0f, -48f, true);
+			g.dungChatWindow = chat.AddComponent<DungeonChatWindow>();
+			g.dungChatWindow.spriteNames = new string[0];
+			g.dungChatWindow.sprites = new Sprite[0];
+			g.dungChatWindow.inactiveSprite = new Sprite();
+			g.dungChatWindow.normalSprite = new Sprite();
+			g.dungChatWindow.closeButtonSprite = sprite(chat.transform, "Close", 17f, 10f);
+			g.dungChatWindow.closeButton = g.dungChatWindow.closeButtonSprite.gameObject.AddComponent<SelranexButton>();
+			g.dungChatWindow.closeButton.targetObject = chat;
+			g.dungChatWindow.closeButton.messageName = "closeButtonPressed";
+			g.dungChatWindow.titleText = text(chat.transform, "", 0f, 10f);
+			g.dungChatWindow.chatbox1 = chatbox(chat.transform, "Box1");
+			g.dungChatWindow.chatbox2 = chatbox(chat.transform, "Box2");
+
+			GameObject textWindow = child(root.transform, "TextWindow", 0f, -48f, true);
+			g.dungTextWindow = textWindow.AddComponent<DungeonTextWindow>();
+			g.dungTextWindow.isUp = false;
+			g.dungTextWindow.closeButton = closeButton(textWindow, out g.dungTextWindow.closeButtonSprite);
+			g.dungTextWindow.titleText = text(textWindow.transform, "", 0f, 10f);
+			g.dungTextWindow.bodyText = scrollingText(textWindow.transform, -18f, 8f);
+			g.dungTextWindow.moreText = text(textWindow.transform, "", 0f, -10f).gameObject;
+		});
+	}
+
+	/// <summary>
+	/// A chat post's box: who wrote it (name, posts, member since, avatar) and the text.
+	/// </summary>
+	static Chatbox chatbox(Transform window, string name)
+	{
+		Chatbox box = child(window, name, 0f, 0f, true).AddComponent<Chatbox>();
+		box.userNameText = text(box.transform, "", -16f, 2f);
+		box.postsText = text(box.transform, "", -16f, 0f);
+		box.sinceText = text(box.transform, "", -16f, -2f);
+		box.userSprite = sprite(box.transform, "Avatar", -12f, 0f);
+		box.bodyText = scrollingText(box.transform, -8f, 2f);
+		return box;
+	}
+
+	static BasicScrollingText scrollingText(Transform window, float x, float y)
+	{
+		GameObject body = text(window, "", x, y).gameObject;
+		body.AddComponent<AudioSource>();
+		BasicScrollingText scroll = body.AddComponent<BasicScrollingText>();
+		scroll.scrollInterval = 0.01f;
+		return scroll;
+	}
+
+	/// <summary>
+	/// A dungeon node with its links, screen, alert sprite, border and the nine symbols (k icons for
+	/// k buried neighbours).
+	/// </summary>
+	static GameObject nodePrefab()
+	{
+		return prefab("Node", delegate(GameObject node) {
+			node.AddComponent<SpriteRenderer>().sprite = new Sprite();
+			node.AddComponent<Animator>();
+			DungeonComputerNode n = node.AddComponent<DungeonComputerNode>();
+			n.normalSprite = n.yellowSprite = n.greenSprite = n.brightWarpSprite = new Sprite();
+			GameObject[] lines = new GameObject[8];
+			for (int i = 0; i < 8; i++)
+			{
+				lines[i] = sprite(node.transform, "Line" + i, 0f, 0f).gameObject;
+				lines[i].AddComponent<Animator>();
+			}
+			n.upLine = lines[0];
+			n.upRightLine = lines[1];
+			n.rightLine = lines[2];
+			n.downRightLine = lines[3];
+			n.downLine = lines[4];
+			n.downLeftLine = lines[5];
+			n.leftLine = lines[6];
+			n.upLeftLine = lines[7];
+			n.distText = text(node.transform, "", 0f, 0f);
+			n.screenSprite = sprite(node.transform, "Screen", 0f, 0f).gameObject;
+			n.defconSprite = sprite(node.transform, "Defcon", 0f, 0f).gameObject;
+			n.selectedSpriteAnim = sprite(node.transform, "Selected", 0f, 0f).gameObject.AddComponent<Animator>();
+			n.dataTransferPrefab = n.smilingFacePrefab = n.zapPrefab = n.explosionPrefab = blankPrefab();
+			NodeSymbols[] symbols = new NodeSymbols[9];
+			for (int k = 0; k < 9; k++)
+			{
+				symbols[k] = child(node.transform, "Symbol" + k, 0f, 0f, false).AddComponent<NodeSymbols>();
+				symbols[k].dataInPrefab = blankPrefab();
+				for (int i = 0; i < k; i++)
+					sprite(symbols[k].transform, "Icon", 0f, 0f).gameObject.AddComponent<NodeSymbol>();
+			}
+			n.zeroSymbol = symbols[0];
+			n.oneSymbol = symbols[1];
+			n.twoSymbol = symbols[2];
+			n.threeSymbol = symbols[3];
+			n.fourSymbol = symbols[4];
+			n.fiveSymbol = symbols[5];
+			n.sixSymbol = symbols[6];
+			n.sevenSymbol = symbols[7];
+			n.eightSymbol = symbols[8];
+		});
+	}
+
+	/// <summary>
+	/// A zone prefab registered under its level name: a 3x3 network with every link, built by a
+	/// DungeonMission whose designed objects (added with place) and player cell are fixed, or, not
+	/// designed, generated from the seed.
+	/// </summary>
+	public static DungeonMission zone(string name, Vector2 playerCell, bool designed = true)
+	{
+		GameObject zoneObj = EngineHost.newPrefab(name);
+		DungeonMission mission = zoneObj.AddComponent<DungeonMission>();
+		mission.minWidth = mission.maxWidth = mission.minHeight = mission.maxHeight = 3;
+		mission.minEnemies = mission.maxEnemies = 0;
+		mission.numHighSecurity = 0;
+		mission.numViruses = 0;
+		mission.spawnStore = false;
+		mission.ratVirusAllowed = false;
+		mission._sparsity = 1f;
+		mission.nodePrefab = nodePrefab();
+		mission.playerPrefab = prefab("Player", delegate(GameObject player) {
+			player.AddComponent<AudioSource>();
+			player.AddComponent<Player>();
+			sprite(player.transform, "Body", 0f, 0f).gameObject.AddComponent<Animator>();
+		});
+		mission.exitPrefab = prefab("Exit", delegate(GameObject exit) { piece<DungeonExit>(exit, 0f); });
+		mission.enemyNames = new string[] { "GRUB" };
+		mission.cluefiles = new string[0];
+		mission.tilePrefabs = mission.lowEnergyTilePrefabs = mission.highCycleTilePrefabs = mission.startBattleTiles = new GameObject[0];
+		mission.mustSpawnEnemies = mission.maybeSpawnEnemies = mission.buriedPrefabs = new GameObject[0];
+		mission.buriedNums = new int[0];
+		if (designed)
+		{
+			DesignedObjectGenerator generator = zoneObj.AddComponent<DesignedObjectGenerator>();
+			generator.objectsParent = child(zoneObj.transform, "Objects", 0f, 0f, true).transform;
+			generator.playerSpawnPos = playerCell;
+		}
+		EngineHost.registerPrefab(name, zoneObj);
+		return mission;
+	}
+
+	/// <summary>
+	/// A designed piece of the zone on the given cell; buried pieces come with alpha 0 (hidden).
+	/// </summary>
+	public static T place<T>(DungeonMission zone, Vector2 cell, float alpha) where T : GridPiece
+	{
+		float half = GridManager.CELL_SIZE / 2f;
+		Transform objects = zone.GetComponent<DesignedObjectGenerator>().objectsParent;
+		return piece<T>(child(objects, typeof(T).Name, cell.x * GridManager.CELL_SIZE + half, cell.y * GridManager.CELL_SIZE + half, true), alpha);
+	}
+
+	public static T piece<T>(GameObject obj, float alpha) where T : GridPiece
+	{
+		obj.AddComponent<AudioSource>();
+		SpriteRenderer body = obj.AddComponent<SpriteRenderer>();
+		body.sprite = new Sprite();
+		body.color = new Color(1f, 1f, 1f, alpha);
+		return obj.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// The desktop network's two zones. Zone 1: the player in the lower left corner, a buried
+	/// treasure beside it, an NPC that talks in the lower right, a buried store in the upper left, an
+	/// enemy in the upper right whose bug hides at battle cell (2,3), where the store's bomb gets it,
+	/// and the exit buried in the middle of the top row; zone 2: the exit buried in the upper right.
+	/// </summary>
+	static void localnet()
+	{
+		DungeonMission first = zone(LOCALNET_ZONE_1, new Vector2(0, 0));
+		first.tilePrefabs = new GameObject[] { tilePrefab(MatchTile.MatchType.Research), tilePrefab(MatchTile.MatchType.Neighbor),
+			tilePrefab(MatchTile.MatchType.Treasure), tilePrefab(MatchTile.MatchType.Battery), tilePrefab(MatchTile.MatchType.Computer) };
+		DungeonTreasure treasure = place<DungeonTreasure>(first, new Vector2(1, 0), 0f);
+		treasure.zapPrefab = blankPrefab();
+		treasure.moneyGainFlyTextPrefab = flyTextPrefab();
+		BasicNPC npc = place<BasicNPC>(first, new Vector2(2, 0), 1f);
+		npc.npcName = "Ada";
+		npc.npcChatFilename = "Levels/Localnet/ada";
+		store(place<DungeonStore>(first, new Vector2(0, 2), 0f));
+		DungeonEnemy enemy = place<DungeonEnemy>(first, new Vector2(2, 2), 1f);
+		enemy.enemyNames = new string[] { "BITBUG" };
+		enemy.explosionPrefab = blankPrefab();
+		GameObject bug = matchEnemyPrefab<GlitchEnemy>(4);
+		bug.GetComponent<GlitchEnemy>().onRetreatChat = "Levels/Localnet/bugretreat";
+		enemy.matchEnemyPrefabs = new GameObject[] { bug };
+		place<DungeonExit>(first, new Vector2(1, 2), 0f);
+		place<DungeonExit>(zone(LOCALNET_ZONE_2, new Vector2(0, 0)), new Vector2(2, 2), 0f);
+	}
+
+	/// <summary>
+	/// The store's window under the store, waiting below the screen, with its offers: an instant
+	/// heal and a blood bomb.
+	/// </summary>
+	static void store(DungeonStore store)
+	{
+		GameObject windowObj = child(store.transform, "StoreWindow", 0f, 0f, true);
+		StoreWindow window = windowObj.AddComponent<StoreWindow>();
+		store.storeWindow = window;
+		store.storeWindowStartPos = new Vector3(0f, -43f, 0f);
+		window.storeObj = store;
+		window.shopKeeperText = text(windowObj.transform, window.basicText, 0f, 8f);
+		window.storeItemLocations = new Vector3[] { new Vector3(-4f, 0f, 0f), new Vector3(4f, 0f, 0f) };
+		HealStoreItem heal = offer<HealStoreItem>("heal");
+		heal.healthGainFlyTextPrefab = flyTextPrefab();
+		StoreItem bomb = offer<StoreItem>("bomb");
+		bomb.itemToSpawn = EngineHost.newPrefab("bloodbomb");
+		bomb.itemToSpawn.AddComponent<SpriteRenderer>().sprite = new Sprite(2f, 2f);
+		bomb.itemToSpawn.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		text(bomb.itemToSpawn.transform, "bomb", 0f, 0f);
+		BloodBomb item = bomb.itemToSpawn.AddComponent<BloodBomb>();
+		item.itemID = "bloodbomb";
+		item.hurtSound = new AudioClip();
+		item.normalBombSprite = new Sprite();
+		item.tilePrefab = tilePrefab(MatchTile.MatchType.Frag);
+		window.storeItemPrefabs = new GameObject[] { heal.transform.parent.gameObject, bomb.transform.parent.gameObject };
+		button(windowObj.transform, "leave", 0f, -6f, windowObj, "storeClosedButtonPressed");
+	}
+
+	/// <summary>
+	/// A store offer: a button with its name that buys it, and its price below.
+	/// </summary>
+	static T offer<T>(string name) where T : StoreItem
+	{
+		GameObject offerButton = button(EngineHost.newPrefab("Offer").transform, name, 0f, 0f, null, "buyItemPressed");
+		T item = offerButton.AddComponent<T>();
+		item.costText = text(offerButton.transform, "", 0f, -1f);
+		return item;
+	}
+
+	/// <summary>
+	/// The battle (Hack3): the match manager (the board: what it places by cell sits under it) with
+	/// its prefabs, the HUD and windows left of the board, and the retreat button on its right.
+	/// Hidden windows wait at y -48, as the game slides them.
+	/// </summary>
+	public static void battle()
+	{
+		globals();
+		Camera.main.orthographicSize = 20f;
+		GameObject board = new GameObject("MatchManager");
+		board.AddComponent<AudioSource>();
+		MatchManager m = board.AddComponent<MatchManager>();
+		blanks(m);
+		m.explosionSource = child(board.transform, "ExplosionSound", 0f, 0f, true).AddComponent<AudioSource>();
+		m.litSource = child(board.transform, "LitSound", 0f, 0f, true).AddComponent<AudioSource>();
+		m.rumbleSource = child(board.transform, "RumbleSound", 0f, 0f, true).AddComponent<AudioSource>();
+		List<GameObject> tiles = new List<GameObject>();
+		foreach (MatchTile.MatchType type in new MatchTile.MatchType[] { MatchTile.MatchType.Research, MatchTile.MatchType.Neighbor,
+			MatchTile.MatchType.Garbage, MatchTile.MatchType.Treasure, MatchTile.MatchType.Battery, MatchTile.MatchType.Computer,
+			MatchTile.MatchType.Ice, MatchTile.MatchType.Frag, MatchTile.MatchType.BigFrag, MatchTile.MatchType.BiggestFrag,
+			MatchTile.MatchType.ChargedBattery, MatchTile.MatchType.ApeBomb })
+			tiles.Add(tilePrefab(type));
+		m.everyTilePrefab = tiles.ToArray();
+		m.tilePrefabs = m.lowEnergyTilePrefabs = m.highCycleTilePrefabs = tiles.GetRange(0, 6).ToArray();
+		m.bigFragTilePrefab = tilePrefab(MatchTile.MatchType.BigFrag);
+		m.biggestFragTilePrefab = tilePrefab(MatchTile.MatchType.BiggestFrag);
+		m.ballZapPrefab = blankPrefab();
+		m.energyGainFlyTextPrefab = m.moneyGainFlyTextPrefab = m.actionGainFlyTextPrefab = flyTextPrefab();
+		m.energyGainFlySpritePrefab = m.moneyGainFlySpritePrefab = m.actionGainFlySpritePrefab = prefab("FlySprite", delegate(GameObject fly) {
+			fly.AddComponent<SpriteRenderer>().sprite = new Sprite();
+			fly.AddComponent<FlySprite>();
+		});
+		m.heldTileDropShadow = sprite(board.transform, "DropShadow", 0f, 0f);
+		m.targetReticle = sprite(board.transform, "Reticle", 0f, 0f);
+		m.targetReticle.gameObject.SetActive(false);
+		m.resourcesText = text(board.transform, "", 0f, 0f).gameObject.AddComponent<PulseText>();
+		m.localRedPulse = sprite(board.transform, "RedPulse", 0f, 0f).gameObject.AddComponent<PulseSprite>();
+		m.inventoryWindow = child(board.transform, "SceneInventory", 0f, 0f, true).AddComponent<Inventory>();
+		m.inventoryWindow._slots = new InventorySlot[0];
+
+		Transform hud = new GameObject("HUD").transform;
+		m.healthText = text(hud, "", -20f, 16f).gameObject.AddComponent<PulseText>();
+		m.energyText = text(hud, "", -20f, 13f).gameObject.AddComponent<PulseText>();
+		m.moneyText = text(hud, "", -20f, 10f).gameObject.AddComponent<PulseText>();
+		m.actionsText = text(hud, "", -20f, 6f).gameObject.AddComponent<PulseText>();
+		m.bigActionsTextParent = sprite(hud, "BigCycles", -12f, 7f).gameObject.AddComponent<RadialExpandSprite>();
+		m.bigActionsText = text(m.bigActionsTextParent.transform, "", 0f, 0f).gameObject.AddComponent<GlitchText>();
+		m.currentEnemyWindow = child(hud, "CurrentEnemy", -20f, 1f, true).transform;
+		m.nextEnemyWindow = child(hud, "NextEnemy", -14f, 1f, true).transform;
+		m.enemyHealthText = text(hud, "", -20f, -2f);
+		m.itemOpenButton = button(hud, "items", -20f, -8f, board, "itemButtonPressed");
+		m.itemCloseButton = button(hud, "close", -20f, -8f, board, "itemCancelButtonPressed");
+		m.itemCloseButton.SetActive(false);
+		m.hoverItem = sprite(hud, "HoverItem", 0f, 0f);
+		m.tooltip = child(hud, "Tooltip", -16f, -14f, true);
+		m.tooltipText = text(m.tooltip.transform, "", 0f, 0f);
+		m.smallTooltip = child(hud, "SmallTooltip", -16f, -14f, true);
+		m.smallTooltipText = text(m.smallTooltip.transform, "", 0f, 0f);
+		m.whiteFlash = sprite(hud, "WhiteFlash", 0f, 0f).gameObject;
+		m.enemyStatusWindow = child(hud, "EnemyStatus", -16f, -18f, false);
+		m.enemyNameText = text(m.enemyStatusWindow.transform, "", 0f, 1f);
+		m.enemyDefeatedText = text(m.enemyStatusWindow.transform, "", 0f, -1f);
+		m.enemyPortraitSprite = sprite(m.enemyStatusWindow.transform, "Portrait", -6f, 0f);
+
+		m.loseWindow = child(hud, "LoseWindow", 0f, -48f, true);
+		button(m.loseWindow.transform, "retry", -6f, -2f, board, "retryButtonPressed");
+		button(m.loseWindow.transform, "leave", 6f, -2f, board, "dangButtonPressed");
+		m.winWindow = child(hud, "WinWindow", 0f, -48f, true);
+		m.winOkayButton = button(m.winWindow.transform, "ok", 0f, -2f, board, "winButtonPressed");
+		m.winOkayButton.SetActive(false);
+		m.battleTransitionWindow = child(hud, "BattleTransition", 0f, -48f, true);
+		m.battleWindowText = text(m.battleTransitionWindow.transform, "", 0f, 2f);
+		m.battleAlertText = text(m.battleTransitionWindow.transform, "", 0f, -2f);
+		m.leavingNetworkWindow = child(hud, "Leaving", 0f, -48f, false);
+		m.leavingNetworkText = text(m.leavingNetworkWindow.transform, "", -10f, 8f);
+		GameObject approach = child(hud, "ApproachWindow", 0f, -48f, true);
+		m.enemyApproachWindow = approach.AddComponent<EnemyApproachWindow>();
+		blanks(m.enemyApproachWindow);
+		m.enemyApproachWindow.nameText = text(approach.transform, "", 0f, 4f);
+		m.enemyApproachWindow.behaviorText = text(approach.transform, "", 0f, 0f);
+		m.enemyApproachWindow.enemySprite = sprite(approach.transform, "Picture", -8f, 4f);
+		m.enemyNames = new string[] { "GRUB" };
+		m.enemyDefeatPhrases = new string[] { "Argh!" };
+		m.enemyTauntPhrases = new string[] { "Gotcha!" };
+		m.enemyUnhurtPhrases = new string[] { "Ha!" };
+
+		new GameObject("TileDatabase").AddComponent<TileDatabase>();
+
+		GameObject retreatObj = button(hud, "retreat", 22f, -6f, null, "retreatButtonPressed");
+		RetreatButton retreat = retreatObj.AddComponent<RetreatButton>();
+		retreat.energySymbolPrefab = m.energyGainFlySpritePrefab;
+		retreat.retreatButtonText = label(retreatObj);
+		retreat.barSprite = sprite(retreatObj.transform, "Bar", 0f, -2f);
+	}
+
+	/// <summary>
+	/// A battle tile of the given type, made once, with its sprite on a child where the tile slides
+	/// it; bombs explode when tapped, a big one over its 3x3 block; trash burns beside ice.
+	/// </summary>
+	public static GameObject tilePrefab(MatchTile.MatchType type)
+	{
+		return prefab(type + "Tile", delegate(GameObject tileObj) {
+			MatchTile tile;
+			if (type == MatchTile.MatchType.Frag || type == MatchTile.MatchType.BigFrag || type == MatchTile.MatchType.BiggestFrag
+				|| type == MatchTile.MatchType.ApeBomb)
+			{
+				MatchFragTile frag = type == MatchTile.MatchType.BigFrag ? tileObj.AddComponent<MatchBigFragTile>()
+					: type == MatchTile.MatchType.BiggestFrag ? tileObj.AddComponent<MatchBiggestFragTile>() : tileObj.AddComponent<MatchFragTile>();
+				frag.explosionPrefab = explosionPrefab();
+				tile = frag;
+			}
+			else if (type == MatchTile.MatchType.Garbage)
+			{
+				MatchTrashTile trash = tileObj.AddComponent<MatchTrashTile>();
+				trash.litSound = new AudioClip();
+				trash.flamePrefab = prefab("Flame", delegate(GameObject flame) {
+					sprite(flame.transform, "Sprite", 0f, 0f);
+					flame.AddComponent<MatchFlame>();
+					flame.AddComponent<ClipEnd>();
+				});
+				tile = trash;
+			}
+			else
+				tile = tileObj.AddComponent<MatchTile>();
+			tile.matchType = type;
+			tile.tileID = type.ToString().ToLower();
+			tile.flyTextPrefab = tile.nothingFlyTextPrefab = flyTextPrefab();
+			tile.clickMeTextPrefab = blankPrefab();
+			tile.useDatabaseDescription = true;
+			sprite(tileObj.transform, "Sprite", 0f, 0f);
+		});
+	}
+
+	/// <summary>
+	/// A bomb's blast: it takes what shares its cell and ends when its clip does.
+	/// </summary>
+	static GameObject explosionPrefab()
+	{
+		return prefab("Explosion", delegate(GameObject explosion) {
+			sprite(explosion.transform, "Sprite", 0f, 0f);
+			explosion.AddComponent<MatchExplosion>();
+			explosion.AddComponent<ClipEnd>();
+		});
+	}
+
+	/// <summary>
+	/// A battle enemy that stays put, gives the player the cycles a round (1 after an ambush) and
+	/// hits for 1 when they run out; its picture sits in the status bar.
+	/// </summary>
+	public static GameObject matchEnemyPrefab<T>(int cycles) where T : MatchEnemy
+	{
+		GameObject status = EngineHost.newPrefab("EnemyStatus");
+		status.AddComponent<EnemyStatusSprite>().shakeObj = sprite(status.transform, "Picture", 0f, 0f).transform;
+		GameObject prefab = EngineHost.newPrefab("Enemy");
+		prefab.AddComponent<AudioSource>();
+		prefab.AddComponent<SpriteRenderer>().sprite = new Sprite();
+		MatchEnemy enemy = prefab.AddComponent<T>();
+		blanks(enemy);
+		enemy.playerActions = cycles;
+		enemy.playerSneakAttackActions = 1;
+		enemy.statusBarSpritePrefab = status;
+		enemy.explosionPrefab = blankPrefab();
+		return prefab;
+	}
+
+	/// <summary>
+	/// A blank clip or sprite in each of the component's sound and picture fields, as a scene gives
+	/// each its own.
+	/// </summary>
+	public static void blanks(Component component)
+	{
+		foreach (FieldInfo field in component.GetType().GetFields())
+		{
+			if (field.FieldType == typeof(AudioClip))
+				field.SetValue(component, new AudioClip());
+			else if (field.FieldType == typeof(Sprite))
+				field.SetValue(component, new Sprite());
+		}
+	}
+
+	public static GameObject blankPrefab()
+	{
+		return prefab("Blank", delegate { });
+	}
+
+	static GameObject flyTextPrefab()
+	{
+		return prefab("FlyText", delegate(GameObject fly) {
+			fly.AddComponent<tk2dTextMesh>();
+			fly.AddComponent<FlyText>();
+		});
+	}
+
+	static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
+
+	/// <summary>
+	/// The prefab of that name, built once (and again once EngineHost.reset has destroyed it).
+	/// </summary>
+	static GameObject prefab(string name, System.Action<GameObject> build)
+	{
+		GameObject made;
+		if (!_prefabs.TryGetValue(name, out made) || made == null)
+		{
+			made = EngineHost.newPrefab(name);
+			_prefabs[name] = made;
+			build(made);
+		}
+		return made;
 	}
 
 	static InventorySlot[] itemSlots(Transform parent)

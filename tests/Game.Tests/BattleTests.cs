@@ -1,13 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Reflection;
 using Xunit;
 
 /// <summary>
 /// The match-3 battle (J13) and the items used in it (J9). Each test builds the hub object, the
-/// dungeon the battle comes from as far as the battle reads it, and the Hack3 scene (MatchManager
-/// with its windows and texts, tile and enemy prefabs, the retreat button), then plays the board
-/// with the mouse. Boards are written top row first, a letter a tile (see tileTypes).
+/// dungeon the battle comes from as far as the battle reads it, and loads the host's Hack3 scene
+/// with the host's tile and enemy prefabs, then plays the board with the mouse. Boards are written top row first, a letter a tile (see tileTypes).
 /// </summary>
 public class BattleTests : GameTest
 {
@@ -87,8 +85,6 @@ public class BattleTests : GameTest
 		"FIFIFIF",
 	};
 
-	readonly Dictionary<char, GameObject> _tilePrefabs = new Dictionary<char, GameObject>();
-	GameObject _blank, _flyText, _flySprite, _explosion;
 	GameObject[] _missionTiles;
 	GameObject[] _startTiles;
 
@@ -106,18 +102,6 @@ public class BattleTests : GameTest
 		PersistentHubManager.indexToSave = 0;
 		PersistentHubManager.shouldSave = true;
 		PersistentHubManager.loadButNotSave = false;
-		_blank = EngineHost.newPrefab("Blank");
-		_flyText = EngineHost.newPrefab("FlyText");
-		_flyText.AddComponent<tk2dTextMesh>();
-		_flyText.AddComponent<FlyText>();
-		_flySprite = EngineHost.newPrefab("FlySprite");
-		_flySprite.AddComponent<SpriteRenderer>().sprite = new Sprite();
-		_flySprite.AddComponent<FlySprite>();
-		_explosion = EngineHost.newPrefab("Explosion");
-		sprite(_explosion, "Sprite");
-		_explosion.AddComponent<MatchExplosion>();
-		foreach (KeyValuePair<char, MatchTile.MatchType> type in tileTypes)
-			_tilePrefabs[type.Key] = tilePrefab(type.Value);
 		_missionTiles = prefabs("RNG");
 	}
 
@@ -273,7 +257,7 @@ public class BattleTests : GameTest
 		TileReplaceInventoryItem item = give<TileReplaceInventoryItem>("treasuremaker");
 		give<TileReplaceInventoryItem>("treasuremaker");
 		item.usesQuantity = true;
-		item.tilePrefab = _tilePrefabs['T'];
+		item.tilePrefab = tile('T');
 		play(0.1f);
 		InventorySlot slot = item.ourSlot;
 		Vector2 target = new Vector2(3, 3);
@@ -397,7 +381,7 @@ public class BattleTests : GameTest
 		enterBattle(stripes);
 		closeApproachWindow();
 		BloodBomb bomb = give<BloodBomb>("bloodbomb");
-		bomb.tilePrefab = _tilePrefabs['F'];
+		bomb.tilePrefab = tile('F');
 		play(0.1f);
 
 		bombEnemy(bomb);
@@ -462,9 +446,9 @@ public class BattleTests : GameTest
 		enterBattle(stripes);
 		closeApproachWindow();
 		ApeBombInventoryItem apeBomb = give<ApeBombInventoryItem>("apebomb");
-		apeBomb.tilePrefab = _tilePrefabs['F'];
+		apeBomb.tilePrefab = tile('F');
 		BloodBomb bloodBomb = give<BloodBomb>("bloodbomb");
-		bloodBomb.tilePrefab = _tilePrefabs['F'];
+		bloodBomb.tilePrefab = tile('F');
 		play(0.1f);
 		Vector2 target = new Vector2(3, 3);
 
@@ -540,7 +524,7 @@ public class BattleTests : GameTest
 		GameObject gridObj = child(_dungeonRoot, "Grid");
 		gridObj.AddComponent<AudioSource>();
 		_dungeon = gridObj.AddComponent<Dungeon>();
-		blanks(_dungeon);
+		Scenes.blanks(_dungeon);
 		_dungeon.zone = zone;
 		_dungeon.startHealth = _health;
 		_dungeon.startMoney = _money;
@@ -558,13 +542,13 @@ public class BattleTests : GameTest
 		_dungeonRoot.SetActive(true);
 
 		BattleSettings settings = new BattleSettings();
-		settings.enemyPrefabs = _nextEnemyCycles == 0 ? new GameObject[] { enemyPrefab(_enemyCycles) }
-			: new GameObject[] { enemyPrefab(_enemyCycles), enemyPrefab(_nextEnemyCycles) };
+		settings.enemyPrefabs = _nextEnemyCycles == 0 ? new GameObject[] { Scenes.matchEnemyPrefab<MatchEnemy>(_enemyCycles) }
+			: new GameObject[] { Scenes.matchEnemyPrefab<MatchEnemy>(_enemyCycles), Scenes.matchEnemyPrefab<MatchEnemy>(_nextEnemyCycles) };
 		settings.firstEnemyName = "BITBUG";
 		settings.enemySneakAttack = _ambush;
 		_dungeon.enterBattle(enemy, settings);
 		_dungeonRoot.SetActive(false);
-		EngineHost.registerScene("Hack3", buildBattleScene);
+		EngineHost.registerScene("Hack3", Scenes.battle);
 		Application.LoadLevel("Hack3");
 		play(1f);
 	}
@@ -581,145 +565,19 @@ public class BattleTests : GameTest
 		_enemyTurns = 0;
 	}
 
-	/// <summary>
-	/// The Hack3 scene: the battle manager (the board: what it places by cell sits under it) with its
-	/// prefabs, the HUD and windows beside it, and the retreat button. Hidden windows wait at y -48,
-	/// as the game slides them.
-	/// </summary>
-	void buildBattleScene()
-	{
-		Scenes.globals();
-		Camera.main.orthographicSize = 20f;
-		GameObject board = new GameObject("MatchManager");
-		board.AddComponent<AudioSource>();
-		MatchManager m = board.AddComponent<MatchManager>();
-		blanks(m);
-		m.explosionSource = child(board, "ExplosionSound").AddComponent<AudioSource>();
-		m.litSource = child(board, "LitSound").AddComponent<AudioSource>();
-		m.rumbleSource = child(board, "RumbleSound").AddComponent<AudioSource>();
-		m.everyTilePrefab = new List<GameObject>(_tilePrefabs.Values).ToArray();
-		m.tilePrefabs = m.lowEnergyTilePrefabs = m.highCycleTilePrefabs = _missionTiles;
-		m.ballZapPrefab = _blank;
-		m.energyGainFlyTextPrefab = m.moneyGainFlyTextPrefab = m.actionGainFlyTextPrefab = _flyText;
-		m.energyGainFlySpritePrefab = m.moneyGainFlySpritePrefab = m.actionGainFlySpritePrefab = _flySprite;
-		m.bigFragTilePrefab = _tilePrefabs['Y'];
-		m.biggestFragTilePrefab = _tilePrefabs['X'];
-		m.heldTileDropShadow = sprite(board, "DropShadow");
-		m.targetReticle = sprite(board, "Reticle");
-		m.targetReticle.gameObject.SetActive(false);
-		m.resourcesText = pulse(board, "Resources");
-		m.localRedPulse = sprite(board, "RedPulse").gameObject.AddComponent<PulseSprite>();
-		m.inventoryWindow = child(board, "SceneInventory").AddComponent<Inventory>();
-		m.inventoryWindow._slots = new InventorySlot[0];
-
-		GameObject hud = new GameObject("HUD");
-		m.tooltip = child(hud, "Tooltip");
-		m.tooltipText = text(m.tooltip, "Text");
-		m.smallTooltip = child(hud, "SmallTooltip");
-		m.smallTooltipText = text(m.smallTooltip, "Text");
-		m.whiteFlash = sprite(hud, "WhiteFlash").gameObject;
-		m.currentEnemyWindow = child(hud, "CurrentEnemy").transform;
-		m.nextEnemyWindow = child(hud, "NextEnemy").transform;
-		m.hoverItem = sprite(hud, "HoverItem");
-		m.itemOpenButton = child(hud, "ItemOpen");
-		m.itemCloseButton = child(hud, "ItemClose");
-		m.healthText = pulse(hud, "Health");
-		m.energyText = pulse(hud, "Energy");
-		m.actionsText = pulse(hud, "Cycles");
-		m.moneyText = pulse(hud, "Money");
-		m.bigActionsTextParent = sprite(hud, "BigCycles").gameObject.AddComponent<RadialExpandSprite>();
-		m.bigActionsText = text(m.bigActionsTextParent.gameObject, "Text").gameObject.AddComponent<GlitchText>();
-		m.enemyHealthText = text(hud, "EnemyHealth");
-		m.loseWindow = window(hud, "LoseWindow");
-		m.winWindow = window(hud, "WinWindow");
-		m.winOkayButton = child(m.winWindow, "Okay");
-		m.battleTransitionWindow = window(hud, "BattleTransition");
-		m.battleWindowText = text(m.battleTransitionWindow, "Title");
-		m.battleAlertText = text(m.battleTransitionWindow, "Alert");
-		m.leavingNetworkWindow = window(hud, "Leaving");
-		m.leavingNetworkText = text(m.leavingNetworkWindow, "Text");
-		m.leavingNetworkWindow.SetActive(false);
-		m.enemyStatusWindow = child(hud, "EnemyStatus");
-		m.enemyNameText = text(m.enemyStatusWindow, "Name");
-		m.enemyDefeatedText = text(m.enemyStatusWindow, "Phrase");
-		m.enemyPortraitSprite = sprite(m.enemyStatusWindow, "Portrait");
-		m.enemyStatusWindow.SetActive(false);
-		GameObject approach = window(hud, "ApproachWindow");
-		m.enemyApproachWindow = approach.AddComponent<EnemyApproachWindow>();
-		blanks(m.enemyApproachWindow);
-		m.enemyApproachWindow.nameText = text(approach, "Name");
-		m.enemyApproachWindow.behaviorText = text(approach, "Behavior");
-		m.enemyApproachWindow.enemySprite = sprite(approach, "Picture");
-		m.enemyNames = new string[] { "GRUB" };
-		m.enemyDefeatPhrases = new string[] { "Argh!" };
-		m.enemyTauntPhrases = new string[] { "Gotcha!" };
-		m.enemyUnhurtPhrases = new string[] { "Ha!" };
-
-		new GameObject("TileDatabase").AddComponent<TileDatabase>();
-
-		GameObject retreatObj = child(hud, "RetreatButton");
-		retreatObj.transform.localPosition = new Vector3(20f, -6f, 0f);
-		RetreatButton retreat = retreatObj.AddComponent<RetreatButton>();
-		retreat.energySymbolPrefab = _flySprite;
-		retreat.retreatButtonText = text(retreatObj, "Text");
-		retreat.barSprite = sprite(retreatObj, "Bar");
-	}
-
 	// ---- the prefabs ----
-
-	/// <summary>
-	/// A tile of the given type with its sprite on a child, where the tile slides it; a Frag is a bomb
-	/// that explodes when tapped.
-	/// </summary>
-	GameObject tilePrefab(MatchTile.MatchType type)
-	{
-		GameObject prefab = EngineHost.newPrefab(type.ToString());
-		MatchTile tile;
-		if (type == MatchTile.MatchType.Frag || type == MatchTile.MatchType.BigFrag || type == MatchTile.MatchType.BiggestFrag)
-		{
-			MatchFragTile frag = prefab.AddComponent<MatchFragTile>();
-			frag.explosionPrefab = _explosion;
-			tile = frag;
-		}
-		else
-			tile = prefab.AddComponent<MatchTile>();
-		tile.matchType = type;
-		tile.tileID = type.ToString().ToLower();
-		tile.flyTextPrefab = tile.nothingFlyTextPrefab = _flyText;
-		tile.clickMeTextPrefab = _blank;
-		tile.useDatabaseDescription = true;
-		sprite(prefab, "Sprite");
-		return prefab;
-	}
 
 	GameObject[] prefabs(string letters)
 	{
 		GameObject[] result = new GameObject[letters.Length];
 		for (int i = 0; i < letters.Length; i++)
-			result[i] = _tilePrefabs[letters[i]];
+			result[i] = tile(letters[i]);
 		return result;
 	}
 
-	/// <summary>
-	/// An enemy that stays put, gives the player the cycles a round (1 after an ambush) and hits for
-	/// 1 when they run out; its picture sits in the status bar.
-	/// </summary>
-	GameObject enemyPrefab(int cycles)
+	static GameObject tile(char letter)
 	{
-		GameObject status = EngineHost.newPrefab("EnemyStatus");
-		EnemyStatusSprite statusSprite = status.AddComponent<EnemyStatusSprite>();
-		statusSprite.shakeObj = sprite(status, "Picture").transform;
-
-		GameObject prefab = EngineHost.newPrefab("Enemy");
-		prefab.AddComponent<AudioSource>();
-		prefab.AddComponent<SpriteRenderer>().sprite = new Sprite();
-		MatchEnemy enemy = prefab.AddComponent<MatchEnemy>();
-		blanks(enemy);
-		enemy.playerActions = cycles;
-		enemy.playerSneakAttackActions = 1;
-		enemy.statusBarSpritePrefab = status;
-		enemy.explosionPrefab = _blank;
-		return prefab;
+		return Scenes.tilePrefab(tileTypes[letter]);
 	}
 
 	/// <summary>
@@ -738,16 +596,13 @@ public class BattleTests : GameTest
 	// ---- playing ----
 
 	/// <summary>
-	/// Frames at 60 a second. An explosion ends when its animation does: here, on the frame after
-	/// it appears. Counts the times the turn passes to the enemies.
+	/// Frames at 60 a second, counting the times the turn passes to the enemies.
 	/// </summary>
 	void play(float seconds)
 	{
 		bool ourTurn = _battle == null || _battle.isOurTurn;
 		for (float t = 0f; t < seconds; t += 1f / 60f)
 		{
-			foreach (MatchExplosion explosion in EngineHost.findAll<MatchExplosion>())
-				explosion.done = true;
 			frames(1);
 			if (_battle != null && ourTurn && !_battle.isOurTurn)
 				_enemyTurns++;
@@ -872,41 +727,5 @@ public class BattleTests : GameTest
 	static string shown(Component hudText)
 	{
 		return hudText.GetComponent<tk2dTextMesh>().committedText;
-	}
-
-	// ---- scene parts ----
-
-	static GameObject window(GameObject parent, string name)
-	{
-		GameObject go = child(parent, name);
-		go.transform.localPosition = new Vector3(0f, -48f, 0f);
-		return go;
-	}
-
-	static PulseText pulse(GameObject parent, string name)
-	{
-		return text(parent, name).gameObject.AddComponent<PulseText>();
-	}
-
-	static SpriteRenderer sprite(GameObject parent, string name)
-	{
-		SpriteRenderer renderer = child(parent, name).AddComponent<SpriteRenderer>();
-		renderer.sprite = new Sprite();
-		return renderer;
-	}
-
-	/// <summary>
-	/// A blank clip or sprite in each of the component's sound and picture fields, as a scene gives
-	/// each its own.
-	/// </summary>
-	static void blanks(Component component)
-	{
-		foreach (FieldInfo field in component.GetType().GetFields())
-		{
-			if (field.FieldType == typeof(AudioClip))
-				field.SetValue(component, new AudioClip());
-			else if (field.FieldType == typeof(Sprite))
-				field.SetValue(component, new Sprite());
-		}
 	}
 }

@@ -7,8 +7,8 @@ using Xunit;
 /// The dungeon crawl and what runs in it: entering a network (J6), zones, turns, digging and exits
 /// (J7), programs (J8), the store (J10), NPC chats (J11), investments and fees (J12), the run's
 /// snapshot (J14), quitting mid-run (J15), tutorials and event files (J16) and the badge hall (J17).
-/// Each test makes the hub object from the host's hub prefab, builds the dungeon prefab that
-/// DungeonLoader creates, and zone prefabs registered under the names a level set gives.
+/// Each test plays the host's Hub and DungeonCrawl scenes, with zones of its own registered under
+/// the names a level set gives.
 /// </summary>
 public class DungeonTests : GameTest
 {
@@ -16,7 +16,7 @@ public class DungeonTests : GameTest
 	const string ZONE_B = "Levels/Test/zone_b";
 
 	PersistentHubManager _hub;
-	GameObject _blank, _flyText, _node, _playerPrefab, _exitPrefab;
+	GameObject _blank, _flyText;
 
 	public DungeonTests()
 	{
@@ -27,34 +27,19 @@ public class DungeonTests : GameTest
 	}
 
 	/// <summary>
-	/// The prefabs every zone uses, the dungeon prefab, the Hub and DungeonCrawl scenes, and the hub
-	/// object made from the hub prefab as HubLoader makes it (its Awake loads the slot, or resumes the
-	/// run in the snapshot).
+	/// The host's scenes, and the Hub scene loaded as the game opens it: HubLoader makes the hub
+	/// object from the hub prefab (its Awake loads the slot, or resumes the run in the snapshot).
 	/// </summary>
 	void setUp()
 	{
-		_blank = EngineHost.newPrefab("Blank");
+		_blank = Scenes.blankPrefab();
 		_flyText = EngineHost.newPrefab("FlyText");
 		_flyText.AddComponent<tk2dTextMesh>();
 		_flyText.AddComponent<FlyText>();
-		_node = nodePrefab();
-		_playerPrefab = EngineHost.newPrefab("Player");
-		_playerPrefab.AddComponent<AudioSource>();
-		_playerPrefab.AddComponent<Player>();
-		sprite(_playerPrefab, "Body", 1f).gameObject.AddComponent<Animator>();
-		_exitPrefab = EngineHost.newPrefab("Exit");
-		piece<DungeonExit>(_exitPrefab, 0f);
-		GameObject dungeon = dungeonPrefab();
-		EngineHost.registerScene("Hub", delegate { Scenes.globals(); });
-		EngineHost.registerScene("DungeonCrawl", delegate {
-			Scenes.globals();
-			Camera.main.orthographicSize = 24f;
-			new GameObject("DungeonLoader").AddComponent<DungeonLoader>().dungeonPrefab = dungeon;
-		});
+		Scenes.register();
 		Application.LoadLevel("Hub");
 		frames(1);
-		_hub = ((GameObject)Object.Instantiate(Scenes.hubPrefab())).GetComponent<PersistentHubManager>();
-		Object.DontDestroyOnLoad(_hub.gameObject);
+		_hub = PersistentHubManager.instance;
 	}
 
 	DungeonGridManager grid
@@ -67,8 +52,8 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void enteringANetworkHandsTheLevelSetToTheGridAndWritesTheRunSnapshot()
 	{
-		zone(ZONE_A, new Vector2(0, 2));
-		zone(ZONE_B, new Vector2(0, 0));
+		Scenes.zone(ZONE_A, new Vector2(0, 2));
+		Scenes.zone(ZONE_B, new Vector2(0, 0));
 		enterNetwork("TestNet", ZONE_A, ZONE_B);
 
 		Assert.Equal("DungeonCrawl", Application.loadedLevelName);
@@ -95,12 +80,100 @@ public class DungeonTests : GameTest
 	}
 
 	[Fact]
+	public void theDesktopsNetworkIsPlayedFromItsIconThroughTheStoreAndABattleBackToTheDesktop()
+	{
+		click(new Vector3(22f, 2f, 0f));
+		frames(150);
+		Assert.Equal("DungeonCrawl", Application.loadedLevelName);
+
+		// Up the left column to the buried store; of its two offers the heal is refused at full HP.
+		clickCell(new Vector2(0, 1));
+		frames(40);
+		clickCell(new Vector2(0, 2));
+		frames(40);
+		dig(90);
+		Assert.Equal(GridManager.GameState.STORE_STATE, grid.currentState);
+		click(new Vector3(-4f, 5f, 0f));
+		click(new Vector3(4f, 5f, 0f));
+		click(new Vector3(0f, -1f, 0f));
+		Assert.Equal(new string[] { "bloodbomb" }, heldItems());
+
+		// Onto the enemy: the battle, where the bomb goes on the bug's cell and is tapped.
+		clickCell(new Vector2(1, 2));
+		frames(40);
+		clickCell(new Vector2(2, 2));
+		frames(200);
+		Assert.Equal("Hack3", Application.loadedLevelName);
+		MatchManager battle = MatchManager.instance;
+		click(new Vector3(-20f, 15f, 0f));
+		frames(60);
+		click(battle.itemOpenButton.transform.position);
+		frames(40);
+		click(new List<InventoryItem>(_hub.inventory.allItems())[0].transform.position);
+		click(battle.toWorldCoord(new Vector2(2, 3)));
+		frames(120);
+		click(battle.toWorldCoord(new Vector2(2, 3)));
+		frames(600);
+		Assert.Equal("Battle Finished", battle.battleAlertText.committedText);
+		click(battle.winOkayButton.transform.position);
+		frames(150);
+		Assert.Equal("DungeonCrawl", Application.loadedLevelName);
+
+		// The exit in the top row, then the second zone's in its corner.
+		clickCell(new Vector2(1, 2));
+		frames(40);
+		dig(200);
+		Assert.Equal(Scenes.LOCALNET_ZONE_2 + "(Clone)", grid.mission.name);
+		clickCell(new Vector2(1, 1));
+		frames(40);
+		clickCell(new Vector2(2, 2));
+		frames(40);
+		dig(270);
+		Assert.Equal("Hub", Application.loadedLevelName);
+		Assert.Equal("VICTORY!", HubManager.instance.transitionLoadingText.committedText);
+		Assert.True(_hub.isDungeonCompleted("Localnet"));
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void aNetworkOfZonePrefabsIsNotSnapshottedAndPlaysOnIntoItsSecondZone()
+	{
+		DungeonMission first = Scenes.zone(ZONE_A, new Vector2(0, 0));
+		Scenes.place<DungeonExit>(first, new Vector2(1, 0), 0f);
+		DungeonMission second = Scenes.zone(ZONE_B, new Vector2(0, 0));
+		GameObject icon = child(HubManager.instance.gameObject, "PrefabNet");
+		icon.transform.position = new Vector3(0f, -14f, 0f);
+		icon.AddComponent<SpriteRenderer>().sprite = new Sprite(3f, 3f);
+		SelranexButton button = icon.AddComponent<SelranexButton>();
+		button.targetObject = icon;
+		button.messageName = "buttonPressed";
+		DungeonAccessButton access = icon.AddComponent<DungeonAccessButton>();
+		access.dungeonName = "PrefabNet";
+		access.dungeonLevels = new GameObject[] { first.gameObject, second.gameObject };
+		frames(1);
+
+		click(icon.transform.position);
+		frames(150);
+		Assert.Equal("DungeonCrawl", Application.loadedLevelName);
+		Assert.Null(_hub.levelNameSet);
+		clickCell(new Vector2(1, 0));
+		frames(40);
+		dig(200);
+
+		Assert.Equal(1, GridManager.levelNum);
+		Assert.Equal(ZONE_B + "(Clone)", grid.mission.name);
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Equal(0, PlayerPrefs.GetInt("inMiddleOfDungeon"));
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
 	public void aCrawlWalksDigsTheExitIntoTheNextZoneAndTheLastExitCompletesTheNetwork()
 	{
-		DungeonMission first = zone(ZONE_A, new Vector2(0, 0));
-		place<DungeonExit>(first, new Vector2(1, 1), 0f);
-		place<DungeonEnemy>(first, new Vector2(2, 2), 1f).explosionPrefab = _blank;
-		place<DungeonExit>(zone(ZONE_B, new Vector2(0, 0)), new Vector2(1, 0), 0f);
+		DungeonMission first = Scenes.zone(ZONE_A, new Vector2(0, 0));
+		Scenes.place<DungeonExit>(first, new Vector2(1, 1), 0f);
+		Scenes.place<DungeonEnemy>(first, new Vector2(2, 2), 1f).explosionPrefab = _blank;
+		Scenes.place<DungeonExit>(Scenes.zone(ZONE_B, new Vector2(0, 0)), new Vector2(1, 0), 0f);
 		hold("pentagram", false);
 		hold("apebadge", true);
 		enterNetwork("TestNet", ZONE_A, ZONE_B);
@@ -185,11 +258,10 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void theQuitConfirmOpensOnlyOnTheReadyTurnNoGivesTheTurnBackAndYesSavesAndLoadsLogin()
 	{
-		DungeonMission first = zone(ZONE_A, new Vector2(0, 0));
-		place<DungeonExit>(first, new Vector2(1, 1), 0f);
-		place<DungeonEnemy>(first, new Vector2(2, 2), 1f);
-		zone(ZONE_B, new Vector2(0, 0));
-		EngineHost.registerScene("Login", Scenes.login);
+		DungeonMission first = Scenes.zone(ZONE_A, new Vector2(0, 0));
+		Scenes.place<DungeonExit>(first, new Vector2(1, 1), 0f);
+		Scenes.place<DungeonEnemy>(first, new Vector2(2, 2), 1f);
+		Scenes.zone(ZONE_B, new Vector2(0, 0));
 		hold("pentagram", false);
 		enterNetwork("TestNet", ZONE_A, ZONE_B);
 
@@ -237,12 +309,12 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void aTreasurePaysAMineCostsHealthAndHealthAtZeroLoses()
 	{
-		DungeonMission first = zone(ZONE_A, new Vector2(0, 0));
-		DungeonTreasure treasure = place<DungeonTreasure>(first, new Vector2(0, 0), 0f);
+		DungeonMission first = Scenes.zone(ZONE_A, new Vector2(0, 0));
+		DungeonTreasure treasure = Scenes.place<DungeonTreasure>(first, new Vector2(0, 0), 0f);
 		treasure.zapPrefab = _blank;
 		treasure.moneyGainFlyTextPrefab = _flyText;
-		place<Mine>(first, new Vector2(1, 0), 0f).zapPrefab = _blank;
-		place<Mine>(first, new Vector2(2, 0), 0f).zapPrefab = _blank;
+		Scenes.place<Mine>(first, new Vector2(1, 0), 0f).zapPrefab = _blank;
+		Scenes.place<Mine>(first, new Vector2(2, 0), 0f).zapPrefab = _blank;
 		enterNetwork("TestNet", ZONE_A);
 
 		dig(60);
@@ -282,7 +354,7 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void programsChargeTheirPriceAndDoTheirWorkAndATooDearOneDoesNothing()
 	{
-		place<DungeonEnemy>(zone(ZONE_A, new Vector2(0, 0)), new Vector2(2, 2), 1f);
+		Scenes.place<DungeonEnemy>(Scenes.zone(ZONE_A, new Vector2(0, 0)), new Vector2(2, 2), 1f);
 		StepProgram step = give<StepProgram>();
 		step.cost = 20;
 		step.warpButton = step.warpCancelButton = child(step.gameObject, "Buttons");
@@ -337,7 +409,7 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void theStoreSellsForMoneyIntoTheInventoryAndRefusesWithItsLines()
 	{
-		DungeonStore store = place<DungeonStore>(zone(ZONE_A, new Vector2(0, 0)), new Vector2(0, 0), 0f);
+		DungeonStore store = Scenes.place<DungeonStore>(Scenes.zone(ZONE_A, new Vector2(0, 0)), new Vector2(0, 0), 0f);
 		StoreWindow window = part<StoreWindow>(store.gameObject, "StoreWindow");
 		store.storeWindow = window;
 		window.storeObj = store;
@@ -380,7 +452,7 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void talkingToAnNpcOpensItsChatAndAdvancesPostByPost()
 	{
-		BasicNPC npc = place<BasicNPC>(zone(ZONE_A, new Vector2(0, 0)), new Vector2(1, 0), 1f);
+		BasicNPC npc = Scenes.place<BasicNPC>(Scenes.zone(ZONE_A, new Vector2(0, 0)), new Vector2(1, 0), 1f);
 		npc.npcName = "Bob";
 		npc.npcChatFilename = "npc/bob";
 		writeResource("npc/bob.xml", "<chat><post name=\"Bob\" posts=\"12\" since=\"2001\">Hello there.</post>"
@@ -414,7 +486,7 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void aMoneyDemandingNpcTakesTheMoneyOnlyOnYes()
 	{
-		MoneyDemandingNPC npc = place<MoneyDemandingNPC>(zone(ZONE_A, new Vector2(0, 0)), new Vector2(0, 0), 1f);
+		MoneyDemandingNPC npc = Scenes.place<MoneyDemandingNPC>(Scenes.zone(ZONE_A, new Vector2(0, 0)), new Vector2(0, 0), 1f);
 		npc.npcName = "Toll";
 		npc.npcChatFilename = "npc/toll";
 		npc.onMoneyGiveChatFile = "npc/thanks";
@@ -451,11 +523,10 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void anInvestmentStepsWithinItsBoundsAndBuysCyclesForTheBattle()
 	{
-		RatDungeonBoss boss = place<RatDungeonBoss>(ratZone(), new Vector2(0, 0), 1f);
+		RatDungeonBoss boss = Scenes.place<RatDungeonBoss>(ratZone(), new Vector2(0, 0), 1f);
 		boss.npcName = "Gekko";
 		boss.npcChatFilename = "npc/gekko";
-		boss.matchEnemyPrefabs = new GameObject[] { EngineHost.newPrefab("MatchRat") };
-		boss.matchEnemyPrefabs[0].AddComponent<MatchEnemy>();
+		boss.matchEnemyPrefabs = new GameObject[] { Scenes.matchEnemyPrefab<MatchEnemy>(1) };
 		boss.moneyGainFlyTextPrefab = _flyText;
 		writeResource("npc/gekko.xml", "<chat><post name=\"Gekko\">Invest in me.</post></chat>");
 		enterNetwork("TestNet", ZONE_A);
@@ -520,8 +591,8 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void anEventFilesStepsRunInOrderAndSetTheirTriggers()
 	{
-		DungeonMission first = zone(ZONE_A, new Vector2(0, 0));
-		place<DungeonExit>(first, new Vector2(2, 2), 0f);
+		DungeonMission first = Scenes.zone(ZONE_A, new Vector2(0, 0));
+		Scenes.place<DungeonExit>(first, new Vector2(2, 2), 0f);
 		EventSequence sequence = first.gameObject.AddComponent<EventSequence>();
 		sequence.eventSequenceFile = "events/opening";
 		writeResource("events/opening.xml", "<event><chat filename=\"events/hello\" title=\"TUT.CHAT\"/>"
@@ -547,7 +618,7 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void aSeenTutorialDoesNotPlayAgainOnTheNextVisit()
 	{
-		zone(ZONE_A, new Vector2(0, 0)).gameObject.AddComponent<TownIntro>();
+		Scenes.zone(ZONE_A, new Vector2(0, 0)).gameObject.AddComponent<TownIntro>();
 		string intro = "FWD: welcome to town.";
 		for (int i = 1; i < 25; i++)
 			intro += "\nline " + i;
@@ -582,10 +653,10 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void registeringAllFourBadgesRevealsTheSpecialExit()
 	{
-		DungeonMission hall = zone("Levels/Endgame/badge_hall", new Vector2(1, 1));
-		hall.gameObject.AddComponent<BadgeHall>().specialExit = place<DungeonExit>(hall, new Vector2(2, 2), 0f).gameObject;
+		DungeonMission hall = Scenes.zone("Levels/Endgame/badge_hall", new Vector2(1, 1));
+		hall.gameObject.AddComponent<BadgeHall>().specialExit = Scenes.place<DungeonExit>(hall, new Vector2(2, 2), 0f).gameObject;
 		GameObject placed = EngineHost.newPrefab("PlacedBadge");
-		piece<GridPiece>(placed, 1f);
+		Scenes.piece<GridPiece>(placed, 1f);
 		foreach (string id in new string[] { "apebadge", "eggbadge", "ratbadge", "squidbadge" })
 		{
 			GameObject badge = EngineHost.newPrefab(id);
@@ -708,189 +779,11 @@ public class DungeonTests : GameTest
 	}
 
 	/// <summary>
-	/// The dungeon prefab: the grid manager with its HUD, windows and the dig ("login") program.
-	/// </summary>
-	GameObject dungeonPrefab()
-	{
-		GameObject root = EngineHost.newPrefab("Dungeon");
-		GameObject gridObj = child(root, "Grid");
-		gridObj.AddComponent<AudioSource>();
-		DungeonGridManager g = gridObj.AddComponent<DungeonGridManager>();
-		g.battleMusic = new AudioClip();
-		g.battleTransitionSound = new AudioClip(1f);
-		g.moneyText = text(root, "Money");
-		g.moneyPulseText = g.moneyText.gameObject.AddComponent<PulseText>();
-		g.moveMoneyText = text(root, "MoveMoney");
-		g.healthText = text(root, "Health").gameObject.AddComponent<PulseText>();
-		g.securityIncreaseText = text(root, "Security").gameObject.AddComponent<GlitchText>();
-		g.statusBar = part<StatusBar>(root, "StatusBar");
-		g.battleTransitionWindow = child(root, "BattleTransition");
-		g.battleTransitionWindow.transform.localPosition = new Vector3(0f, -48f, 0f);
-		g.battleWindowText = text(g.battleTransitionWindow, "Title");
-		g.battleAlertText = text(g.battleTransitionWindow, "Alert");
-		g.ballZapPrefab = _blank;
-		g.whiteFlash = sprite(root, "WhiteFlash", 0f).gameObject;
-		g.loseWindow = child(root, "LoseWindow");
-		g.loseWindow.transform.localPosition = new Vector3(0f, -48f, 0f);
-		g.leavingNetworkWindow = child(root, "Leaving");
-		g.leavingNetworkText = text(g.leavingNetworkWindow, "Text");
-		g.leavingNetworkWindow.SetActive(false);
-		g.itemOpenButton = child(root, "ItemOpen");
-		g.itemCloseButton = child(root, "ItemClose");
-		g.inventoryWindow = part<Inventory>(root, "SceneInventory");
-		g.inventoryWindow._slots = new InventorySlot[0];
-
-		GameObject confirm = child(root, "Confirm");
-		g.confirmWindow = confirm.AddComponent<ConfirmWindow>();
-		g.confirmWindow.promptText = text(confirm, "Prompt");
-		confirm.SetActive(false);
-
-		GameObject chat = child(root, "ChatWindow");
-		chat.transform.localPosition = new Vector3(0f, -48f, 0f);
-		g.dungChatWindow = chat.AddComponent<DungeonChatWindow>();
-		g.dungChatWindow.spriteNames = new string[0];
-		g.dungChatWindow.sprites = new Sprite[0];
-		g.dungChatWindow.closeButtonSprite = sprite(chat, "Close", 1f);
-		g.dungChatWindow.closeButton = g.dungChatWindow.closeButtonSprite.gameObject.AddComponent<SelranexButton>();
-		g.dungChatWindow.closeButton.targetObject = chat;
-		g.dungChatWindow.closeButton.messageName = "closeButtonPressed";
-		g.dungChatWindow.inactiveSprite = new Sprite();
-		g.dungChatWindow.normalSprite = new Sprite();
-		g.dungChatWindow.titleText = text(chat, "Title");
-		g.dungChatWindow.chatbox1 = chatbox(chat, "Box1");
-		g.dungChatWindow.chatbox2 = chatbox(chat, "Box2");
-
-		GameObject textWindow = child(root, "TextWindow");
-		textWindow.transform.localPosition = new Vector3(0f, -48f, 0f);
-		g.dungTextWindow = textWindow.AddComponent<DungeonTextWindow>();
-		g.dungTextWindow.isUp = false;
-		g.dungTextWindow.closeButtonSprite = part<tk2dSprite>(textWindow, "Close");
-		g.dungTextWindow.closeButton = g.dungTextWindow.closeButtonSprite.gameObject.AddComponent<tk2dButton>();
-		g.dungTextWindow.titleText = text(textWindow, "Title");
-		g.dungTextWindow.bodyText = scrollingText(textWindow);
-		g.dungTextWindow.moreText = text(textWindow, "More").gameObject;
-
-		GameObject dig = child(root, "LoginProgram");
-		dig.AddComponent<AudioSource>();
-		g.digProgram = dig.AddComponent<DungeonDigProgram>();
-		g.digProgram.cost = 10;
-		g.digProgram.addToProgramInventory = false;
-		g.digProgram.programText = text(dig, "Label");
-		g.digProgram.dustPrefab = _blank;
-		g.digProgram.flyTextPrefab = _flyText;
-		return root;
-	}
-
-	Chatbox chatbox(GameObject window, string name)
-	{
-		Chatbox box = part<Chatbox>(window, name);
-		box.userNameText = text(box.gameObject, "User");
-		box.postsText = text(box.gameObject, "Posts");
-		box.sinceText = text(box.gameObject, "Since");
-		box.userSprite = sprite(box.gameObject, "Avatar", 1f);
-		box.bodyText = scrollingText(box.gameObject);
-		return box;
-	}
-
-	BasicScrollingText scrollingText(GameObject window)
-	{
-		GameObject body = text(window, "Body").gameObject;
-		body.AddComponent<AudioSource>();
-		BasicScrollingText scroll = body.AddComponent<BasicScrollingText>();
-		scroll.scrollInterval = 0.01f;
-		return scroll;
-	}
-
-	/// <summary>
-	/// A dungeon node with its links, screen, alert sprite, border and the nine symbols (k icons for
-	/// k buried neighbours).
-	/// </summary>
-	GameObject nodePrefab()
-	{
-		GameObject node = EngineHost.newPrefab("Node");
-		node.AddComponent<SpriteRenderer>().sprite = new Sprite();
-		node.AddComponent<Animator>();
-		DungeonComputerNode n = node.AddComponent<DungeonComputerNode>();
-		n.normalSprite = n.yellowSprite = n.greenSprite = n.brightWarpSprite = new Sprite();
-		GameObject[] lines = new GameObject[8];
-		for (int i = 0; i < 8; i++)
-		{
-			lines[i] = sprite(node, "Line" + i, 1f).gameObject;
-			lines[i].AddComponent<Animator>();
-		}
-		n.upLine = lines[0];
-		n.upRightLine = lines[1];
-		n.rightLine = lines[2];
-		n.downRightLine = lines[3];
-		n.downLine = lines[4];
-		n.downLeftLine = lines[5];
-		n.leftLine = lines[6];
-		n.upLeftLine = lines[7];
-		n.distText = text(node, "Dist");
-		n.screenSprite = sprite(node, "Screen", 1f).gameObject;
-		n.defconSprite = sprite(node, "Defcon", 1f).gameObject;
-		n.selectedSpriteAnim = sprite(node, "Selected", 1f).gameObject.AddComponent<Animator>();
-		n.dataTransferPrefab = n.smilingFacePrefab = n.zapPrefab = n.explosionPrefab = _blank;
-		NodeSymbols[] symbols = new NodeSymbols[9];
-		for (int k = 0; k < 9; k++)
-		{
-			symbols[k] = part<NodeSymbols>(node, "Symbol" + k);
-			symbols[k].dataInPrefab = _blank;
-			for (int i = 0; i < k; i++)
-				sprite(symbols[k].gameObject, "Icon", 1f).gameObject.AddComponent<NodeSymbol>();
-			symbols[k].gameObject.SetActive(false);
-		}
-		n.zeroSymbol = symbols[0];
-		n.oneSymbol = symbols[1];
-		n.twoSymbol = symbols[2];
-		n.threeSymbol = symbols[3];
-		n.fourSymbol = symbols[4];
-		n.fiveSymbol = symbols[5];
-		n.sixSymbol = symbols[6];
-		n.sevenSymbol = symbols[7];
-		n.eightSymbol = symbols[8];
-		return node;
-	}
-
-	/// <summary>
-	/// A zone prefab registered under its level name: a 3x3 network with every link, built by a
-	/// DungeonMission whose designed objects (added with place) and player cell are fixed.
-	/// </summary>
-	DungeonMission zone(string name, Vector2 playerCell, bool designed = true)
-	{
-		GameObject zoneObj = EngineHost.newPrefab(name);
-		DungeonMission mission = zoneObj.AddComponent<DungeonMission>();
-		mission.minWidth = mission.maxWidth = mission.minHeight = mission.maxHeight = 3;
-		mission.minEnemies = mission.maxEnemies = 0;
-		mission.numHighSecurity = 0;
-		mission.numViruses = 0;
-		mission.spawnStore = false;
-		mission.ratVirusAllowed = false;
-		mission._sparsity = 1f;
-		mission.nodePrefab = _node;
-		mission.playerPrefab = _playerPrefab;
-		mission.exitPrefab = _exitPrefab;
-		mission.enemyNames = new string[] { "GRUB" };
-		mission.cluefiles = new string[0];
-		mission.tilePrefabs = mission.lowEnergyTilePrefabs = mission.highCycleTilePrefabs = mission.startBattleTiles = new GameObject[0];
-		mission.mustSpawnEnemies = mission.maybeSpawnEnemies = mission.buriedPrefabs = new GameObject[0];
-		mission.buriedNums = new int[0];
-		if (designed)
-		{
-			DesignedObjectGenerator generator = zoneObj.AddComponent<DesignedObjectGenerator>();
-			generator.objectsParent = child(zoneObj, "Objects").transform;
-			generator.playerSpawnPos = playerCell;
-		}
-		EngineHost.registerPrefab(name, zoneObj);
-		return mission;
-	}
-
-	/// <summary>
 	/// A 4x4 zone generated from the seed: links, player side, exit and three buried treasures.
 	/// </summary>
 	void randomZone()
 	{
-		DungeonMission mission = zone(ZONE_A, Vector2.zero, false);
+		DungeonMission mission = Scenes.zone(ZONE_A, Vector2.zero, false);
 		mission.minWidth = mission.maxWidth = mission.minHeight = mission.maxHeight = 4;
 		mission._sparsity = 0.5f;
 		mission.buriedPrefabs = new GameObject[] { treasurePrefab() };
@@ -939,7 +832,7 @@ public class DungeonTests : GameTest
 	/// </summary>
 	DungeonMission ratZone()
 	{
-		DungeonMission mission = zone(ZONE_A, new Vector2(0, 0));
+		DungeonMission mission = Scenes.zone(ZONE_A, new Vector2(0, 0));
 		RatTutorial tutorial = mission.gameObject.AddComponent<RatTutorial>();
 		tutorial.moneyGainFlyTextPrefab = _flyText;
 		tutorial.investmentWindow = part<InvestmentWindow>(mission.gameObject, "InvestmentWindow");
@@ -952,29 +845,10 @@ public class DungeonTests : GameTest
 	GameObject treasurePrefab()
 	{
 		GameObject obj = EngineHost.newPrefab("Treasure");
-		DungeonTreasure treasure = piece<DungeonTreasure>(obj, 0f);
+		DungeonTreasure treasure = Scenes.piece<DungeonTreasure>(obj, 0f);
 		treasure.zapPrefab = _blank;
 		treasure.moneyGainFlyTextPrefab = _flyText;
 		return obj;
-	}
-
-	/// <summary>
-	/// A designed piece of the zone on the given cell; buried pieces come with alpha 0 (hidden).
-	/// </summary>
-	T place<T>(DungeonMission zone, Vector2 cell, float alpha) where T : GridPiece
-	{
-		GameObject obj = child(zone.GetComponent<DesignedObjectGenerator>().objectsParent.gameObject, typeof(T).Name);
-		obj.transform.localPosition = new Vector3(cell.x * GridManager.CELL_SIZE + GridManager.CELL_SIZE / 2f, cell.y * GridManager.CELL_SIZE + GridManager.CELL_SIZE / 2f, 0f);
-		return piece<T>(obj, alpha);
-	}
-
-	T piece<T>(GameObject obj, float alpha) where T : GridPiece
-	{
-		obj.AddComponent<AudioSource>();
-		SpriteRenderer body = obj.AddComponent<SpriteRenderer>();
-		body.sprite = new Sprite();
-		body.color = new Color(1f, 1f, 1f, alpha);
-		return obj.AddComponent<T>();
 	}
 
 	static T part<T>(GameObject parent, string name) where T : Component

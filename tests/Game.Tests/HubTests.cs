@@ -215,6 +215,8 @@ public class HubTests : GameTest
 	[Fact]
 	public void returningToTheHubShowsTheBannerSavesTheSlotAndCanOpenTheSecrets()
 	{
+		// The network itself is not played here: its scene loads empty.
+		EngineHost.registerScene("DungeonCrawl", null);
 		PersistentHubManager hub = openHub(slot);
 		Assert.Equal("", PlayerPrefs.GetString(slot + "-completedDungeons"));
 		HubManager.instance.loadDungeonScene();
@@ -342,6 +344,7 @@ public class HubTests : GameTest
 		PlayerPrefs.SetString("middleOfDungeonProgramBank", "");
 		PlayerPrefs.SetString("middleOfDungeonSequenceTriggers", "unlockedRetreat");
 		PlayerPrefs.SetString("middleOfDungeonFollowingEnemies", "");
+		EngineHost.registerScene("DungeonCrawl", null);
 
 		PersistentHubManager hub = openHub(1);
 
