@@ -16,7 +16,8 @@ public static class Host
 	{
 		EngineHost.playerPrefsFile = "playerprefs.txt";
 		Scenes.register();
-		EngineHost.loadScene("Login");
+		// The scene to start at, as opening it in Unity would: Login unless one is named.
+		EngineHost.loadScene(args.Length > 0 ? args[0] : "Login");
 		frames(1);
 		string line;
 		while (!EngineHost.quitRequested && (line = Console.ReadLine()) != null)

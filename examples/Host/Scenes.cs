@@ -42,6 +42,7 @@ public static class Scenes
 	{
 		EngineHost.registerScene("Login", login);
 		EngineHost.registerScene("Hub", hub);
+		registerLegacy();
 	}
 
 	/// <summary>
@@ -316,5 +317,413 @@ public static class Scenes
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child.AddComponent<AudioSource>();
+	}
+
+	// ---- the older flow ----
+
+	/// <summary>
+	/// The older flow, which the current game no longer loads: MainMenuScene, HubScene and the
+	/// missions of PlayScene; the network map (NetworkScene) and its missions (MissionScene); and
+	/// the title and trailer sequences.
+	/// </summary>
+	static void registerLegacy()
+	{
+		EngineHost.registerScene("MainMenuScene", mainMenuScene);
+		EngineHost.registerScene("HubScene", hubScene);
+		EngineHost.registerScene("PlayScene", playScene);
+		EngineHost.registerScene("NetworkScene", networkScene);
+		EngineHost.registerScene("MissionScene", missionScene);
+		EngineHost.registerScene("Title", titleScene);
+		EngineHost.registerScene("Trailer", trailerScene);
+	}
+
+	/// <summary>
+	/// The main menu with the menu music, start and instructions; the instructions panel waits at
+	/// y -48. The intro window stays empty: MainMenu.started starts true, so the intro is skipped.
+	/// </summary>
+	public static void mainMenuScene()
+	{
+		globals();
+		Camera.main.orthographicSize = 20f;
+		GameObject music = new GameObject("GlobalMusic");
+		music.AddComponent<AudioSource>();
+		music.AddComponent<GlobalMusic>();
+		GameObject root = new GameObject("MainMenu");
+		MainMenu menu = root.AddComponent<MainMenu>();
+		menu.clickSound = new AudioClip();
+		menu.music = new AudioClip();
+		menu.introWindow = child(root.transform, "IntroWindow", 0f, 0f, true);
+		text(root.transform, "MAIN MENU", 0f, 12f);
+		button(root.transform, "START", 0f, 4f, root, "startButtonPressed");
+		button(root.transform, "INSTRUCTIONS", 0f, -4f, root, "instructionsClicked");
+		menu.instructions = child(root.transform, "Instructions", 0f, -48f, true);
+		text(menu.instructions.transform, "HOW TO PLAY", 0f, 10f);
+		button(menu.instructions.transform, "BACK", 0f, -10f, root, "backClicked");
+	}
+
+	/// <summary>
+	/// The mission hub: tutorial, frag, treasure, trap and network buttons, info panels that slide
+	/// up from y -48 with their buttons, and quit with its prompt.
+	/// </summary>
+	public static void hubScene()
+	{
+		globals();
+		Camera.main.orthographicSize = 20f;
+		GameObject root = new GameObject("Hub");
+		Hub hub = root.AddComponent<Hub>();
+		hub.clickSound = new AudioClip();
+		text(root.transform, "MISSIONS", 0f, 16f);
+		hub.missionButtons = child(root.transform, "MissionButtons", 0f, 0f, true);
+		Transform missions = hub.missionButtons.transform;
+		button(missions, "TUTORIAL", -16f, 10f, root, "tutorialPressed");
+		button(missions, "FRAG", -16f, 4f, root, "fragMissionPressed");
+		button(missions, "?", -8f, 4f, root, "fragInfoPressed");
+		button(missions, "TREASURE", -16f, -2f, root, "treasureMissionPressed");
+		button(missions, "?", -8f, -2f, root, "treasureInfoPressed");
+		button(missions, "TRAP", -16f, -8f, root, "trapMissionPressed");
+		button(missions, "NETWORK", -16f, -14f, root, "networkPressed");
+		hub.tutorialInfo = infoPanel(root, "TUTORIAL: frag the one enemy", "OK", "tutorialOkayPressed");
+		hub.fragInfo = infoPanel(root, "FRAG: frag every enemy", "BACK", "fragInfoBackPressed");
+		hub.treasureInfo = infoPanel(root, "TREASURE: find the data", "BACK", "treasureInfoBackPressed");
+		hub.stakeoutInfo = child(root.transform, "StakeoutInfo", 0f, -48f, true);
+
+		button(root.transform, "QUIT", 20f, -16f, root, "quitButtonPressed");
+		hub.quitConfirm = child(root.transform, "QuitConfirm", 0f, 0f, false);
+		text(hub.quitConfirm.transform, "quit?", 8f, -12f);
+		button(hub.quitConfirm.transform, "YES", 4f, -16f, root, "quitYesPressed");
+		button(hub.quitConfirm.transform, "NO", 12f, -16f, root, "quitNoPressed");
+	}
+
+	/// <summary>
+	/// A hub info panel, waiting at y -48 until the hub slides it up, with its one button.
+	/// </summary>
+	static GameObject infoPanel(GameObject hub, string about, string label, string message)
+	{
+		GameObject panel = child(hub.transform, "Info", 0f, -48f, true);
+		text(panel.transform, about, 6f, 4f);
+		button(panel.transform, label, 6f, -4f, hub, message);
+		return panel;
+	}
+
+	/// <summary>
+	/// A mission of the hub: the grid with the end button (next) and the menu's quit.
+	/// </summary>
+	public static void playScene()
+	{
+		gridScene("NEXT", "nextButtonPressed", "QUIT", "quitButtonPressed");
+	}
+
+	/// <summary>
+	/// A mission of the network map: as the hub's, ended back on the map (done) or aborted from the
+	/// menu.
+	/// </summary>
+	public static void missionScene()
+	{
+		gridScene("DONE", "endMissionButtonPressed", "ABORT", "abortButtonPressed");
+	}
+
+	/// <summary>
+	/// The grid with the mission prefabs (frag, treasure, trap), the text window, status bar, money
+	/// texts, the frag program and, on the left, the menu and end buttons. The menu waits at y -48.
+	/// </summary>
+	static void gridScene(string endLabel, string endMessage, string leaveLabel, string leaveMessage)
+	{
+		globals();
+		Camera.main.orthographicSize = 20f;
+		GameObject root = new GameObject("Grid");
+		GridManager grid = root.AddComponent<GridManager>();
+		grid.missionTypes = new GameObject[] { fragMissionPrefab(), treasureMissionPrefab(), null, trapMissionPrefab() };
+		grid.clickSound = new AudioClip();
+		grid.nothingSound = new AudioClip();
+		grid.textWindow = missionTextWindow();
+		grid.statusBar = new GameObject("StatusBar").AddComponent<StatusBar>();
+		grid.statusBar.transform.position = new Vector3(-6f, 17f, 0f);
+		grid.moneyText = text(null, "", -20f, 14f);
+		grid.moveMoneyText = text(root.transform, "", 0f, 0f);
+
+		GameObject frag = child(null, "FragProgram", -20f, 6f, true);
+		frag.AddComponent<AudioSource>();
+		text(frag.transform, "", 0f, 3f);
+		FragProgram program = frag.AddComponent<FragProgram>();
+		program.startFragSound = new AudioClip();
+		program.explosionSound = new AudioClip();
+		program.addToProgramInventory = false;
+		program.cost = 10;
+		program.fragButton = button(frag.transform, "FRAG", 0f, 0f, frag, "programClicked");
+		program.fragCancelButton = button(frag.transform, "CANCEL", 0f, 0f, frag, "programClicked");
+		program.fragCancelButton.SetActive(false);
+
+		button(null, "MENU", -20f, -6f, root, "menuButtonPressed");
+		button(null, endLabel, -20f, -12f, root, endMessage);
+		grid.menu = child(null, "Menu", 0f, -48f, true);
+		text(grid.menu.transform, "PAUSED", 0f, 6f);
+		button(grid.menu.transform, "RESUME", -5f, 0f, root, "resumeButtonPressed");
+		button(grid.menu.transform, leaveLabel, 5f, 0f, root, leaveMessage);
+	}
+
+	/// <summary>
+	/// The mission's text window, down at y -48 until a text comes up.
+	/// </summary>
+	static TextWindow missionTextWindow()
+	{
+		GameObject windowObj = child(null, "TextWindow", 0f, -48f, true);
+		TextWindow window = windowObj.AddComponent<TextWindow>();
+		window.isUp = false;
+		window.clickSound = new AudioClip();
+		window.closeButton = closeButton(windowObj, out window.closeButtonSprite);
+		GameObject body = child(windowObj.transform, "Body", -18f, 8f, true);
+		body.AddComponent<AudioSource>();
+		body.AddComponent<tk2dTextMesh>();
+		window.bodyText = body.AddComponent<BasicScrollingText>();
+		window.bodyText.typeSound = new AudioClip();
+		window.bodyText.scrollInterval = 0.01f;
+		window.moreText = text(windowObj.transform, "", 0f, -10f).gameObject;
+		window.moreText.SetActive(false);
+		return window;
+	}
+
+	/// <summary>
+	/// A grid piece prefab: its sprite on the first child, an AudioSource for its sounds.
+	/// </summary>
+	static T gridPiecePrefab<T>(string name) where T : GridPiece
+	{
+		GameObject prefab = EngineHost.newPrefab(name);
+		child(prefab.transform, "Sprite", 0f, 0f, true).AddComponent<SpriteRenderer>().sprite = new Sprite();
+		prefab.AddComponent<AudioSource>();
+		return prefab.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// A node prefab: its lines a direction, distance text and screen (both hidden), sprites and
+	/// money texts.
+	/// </summary>
+	static T computerNodePrefab<T>(string name) where T : ComputerNode
+	{
+		GameObject prefab = EngineHost.newPrefab(name);
+		prefab.AddComponent<SpriteRenderer>();
+		T node = prefab.AddComponent<T>();
+		node.upLine = child(prefab.transform, "UpLine", 0f, 0f, true);
+		node.upRightLine = child(prefab.transform, "UpRightLine", 0f, 0f, true);
+		node.rightLine = child(prefab.transform, "RightLine", 0f, 0f, true);
+		node.downRightLine = child(prefab.transform, "DownRightLine", 0f, 0f, true);
+		node.downLine = child(prefab.transform, "DownLine", 0f, 0f, true);
+		node.downLeftLine = child(prefab.transform, "DownLeftLine", 0f, 0f, true);
+		node.leftLine = child(prefab.transform, "LeftLine", 0f, 0f, true);
+		node.upLeftLine = child(prefab.transform, "UpLeftLine", 0f, 0f, true);
+		node.distText = child(prefab.transform, "DistText", 0f, 0f, false).AddComponent<tk2dTextMesh>();
+		node.screenSprite = child(prefab.transform, "Screen", 0f, 0f, false);
+		node.screenSprite.AddComponent<SpriteRenderer>();
+		node.normalSprite = new Sprite();
+		node.yellowSprite = new Sprite();
+		node.greenSprite = new Sprite();
+		node.redSprite = new Sprite();
+		node.brightRedSprite = new Sprite();
+		node.explosionPrefab = EngineHost.newPrefab("Explosion");
+		node.moneyfiles = new string[] { "money1" };
+		return node;
+	}
+
+	static GameObject _legacyEnemyPrefab;
+
+	/// <summary>
+	/// The missions' one kind of enemy, made once, with its status bar sprite.
+	/// </summary>
+	static GameObject legacyEnemyPrefab()
+	{
+		if (_legacyEnemyPrefab != null)
+			return _legacyEnemyPrefab;
+		Enemy enemy = gridPiecePrefab<Enemy>("Enemy");
+		enemy.enemyCost = 20;
+		enemy.explosionPrefab = EngineHost.newPrefab("Explosion");
+		enemy.statusBarSpritePrefab = EngineHost.newPrefab("EnemyStatus");
+		child(enemy.statusBarSpritePrefab.transform, "Sprite", 0f, 0f, true).AddComponent<SpriteRenderer>();
+		enemy.statusBarSpritePrefab.AddComponent<EnemyStatusSprite>().shakeObj = enemy.statusBarSpritePrefab.transform;
+		_legacyEnemyPrefab = enemy.gameObject;
+		return _legacyEnemyPrefab;
+	}
+
+	/// <summary>
+	/// A mission prefab with what every mission reads: its nodes, player and enemies (of one plain
+	/// kind, standing still unless engaged), enemy names and clue files.
+	/// </summary>
+	static T legacyMissionPrefab<T>(params string[] cluefiles) where T : Mission
+	{
+		T mission = EngineHost.newPrefab(typeof(T).Name).AddComponent<T>();
+		mission.nodePrefab = computerNodePrefab<ComputerNode>("Node").gameObject;
+		mission.playerPrefab = gridPiecePrefab<Player>("Player").gameObject;
+		mission.stationaryEnemyPrefab = legacyEnemyPrefab();
+		mission.aggresiveEnemyPrefab = legacyEnemyPrefab();
+		mission.clockwiseEnemyPrefab = legacyEnemyPrefab();
+		mission.randomEnemyPrefab = legacyEnemyPrefab();
+		mission.enemyNames = new string[] { "VIRUS.EXE" };
+		mission.cluefiles = cluefiles;
+		return mission;
+	}
+
+	static GameObject statusTextPrefab(string shown)
+	{
+		GameObject prefab = EngineHost.newPrefab("Text");
+		prefab.AddComponent<tk2dTextMesh>().text = shown;
+		return prefab;
+	}
+
+	/// <summary>
+	/// A frag mission (or the trap mission, a frag mission); the scan, warp and probe buttons that
+	/// later levels show are blank.
+	/// </summary>
+	static GameObject fragMission<T>() where T : FragMission
+	{
+		T mission = legacyMissionPrefab<T>("clue1");
+		mission.introFiles = new string[] { "intro1" };
+		mission.duoIntroFiles = new string[] { "duo1" };
+		mission.neededMoney = 5;
+		mission.targetText = statusTextPrefab("TARGET:");
+		mission.scanButton = child(mission.transform, "ScanButton", 0f, 0f, false);
+		mission.warpButton = child(mission.transform, "WarpButton", 0f, 0f, false);
+		mission.probeButton = child(mission.transform, "ProbeButton", 0f, 0f, false);
+		return mission.gameObject;
+	}
+
+	static GameObject _fragMissionPrefab;
+	static GameObject _trapMissionPrefab;
+	static GameObject _treasureMissionPrefab;
+
+	static GameObject fragMissionPrefab()
+	{
+		if (_fragMissionPrefab == null)
+			_fragMissionPrefab = fragMission<FragMission>();
+		return _fragMissionPrefab;
+	}
+
+	static GameObject trapMissionPrefab()
+	{
+		if (_trapMissionPrefab == null)
+			_trapMissionPrefab = fragMission<TrapMission>();
+		return _trapMissionPrefab;
+	}
+
+	static GameObject treasureMissionPrefab()
+	{
+		if (_treasureMissionPrefab != null)
+			return _treasureMissionPrefab;
+		TreasureHuntMission mission = legacyMissionPrefab<TreasureHuntMission>("treasureclue1", "treasureclue1", "treasureclue1");
+		mission.introFiles = new string[] { "intro1" };
+		mission.duoIntroFiles = new string[] { "duo1" };
+		mission.neededMoney = 5;
+		mission.targetText = statusTextPrefab("");
+		Treasure treasure = gridPiecePrefab<Treasure>("Treasure");
+		treasure.statusBarSpritePrefab = EngineHost.newPrefab("TreasureStatus");
+		child(treasure.statusBarSpritePrefab.transform, "Sprite", 0f, 0f, true).AddComponent<SpriteRenderer>();
+		mission.treasurePrefab = treasure.gameObject;
+		_treasureMissionPrefab = mission.gameObject;
+		return _treasureMissionPrefab;
+	}
+
+	/// <summary>
+	/// The network map: NetworkLoader with the network prefab, which it keeps through the mission
+	/// scenes.
+	/// </summary>
+	public static void networkScene()
+	{
+		globals();
+		Camera.main.orthographicSize = 20f;
+		new GameObject("NetworkLoader").AddComponent<NetworkLoader>().networkPrefab = networkPrefab();
+	}
+
+	static GameObject _networkPrefab;
+
+	/// <summary>
+	/// The network, made once: its grid with the network mission (enemy-held nodes, the player,
+	/// banks and an enemy), the money, bank and quit on the left, and the prepare and banking
+	/// windows, which the map places over a node.
+	/// </summary>
+	static GameObject networkPrefab()
+	{
+		if (_networkPrefab != null)
+			return _networkPrefab;
+		GameObject network = EngineHost.newPrefab("Network");
+		GameObject gridObj = child(network.transform, "NetworkGrid", 0f, 0f, true);
+		NetworkGridManager grid = gridObj.AddComponent<NetworkGridManager>();
+		grid.clickSound = new AudioClip();
+		grid.nothingSound = new AudioClip();
+		grid.moneyText = text(network.transform, "", -20f, 14f);
+		grid.moveMoneyText = text(gridObj.transform, "", 0f, 0f);
+		grid.bankButton = button(network.transform, "BANK", -20f, 2f, gridObj, "bankButtonPressed");
+		button(network.transform, "QUIT", -20f, -14f, gridObj, "quitButtonPressed");
+
+		GameObject prepare = child(network.transform, "PrepareWindow", 0f, 0f, false);
+		grid.prepareWindow = prepare.AddComponent<MissionPrepareWindow>();
+		grid.prepareWindow.statusText = text(prepare.transform, "", -6f, 7.5f);
+		grid.prepareWindow.firstEnemySprite = sprite(prepare.transform, "FirstEnemy", 2f, 5f);
+		grid.prepareWindow.secondEnemySprite = sprite(prepare.transform, "SecondEnemy", 5f, 5f);
+		grid.prepareWindow.investmentText = text(prepare.transform, "", 0f, 1f);
+		grid.prepareWindow.invasionControls = child(prepare.transform, "InvasionControls", 0f, 0f, true);
+		button(grid.prepareWindow.invasionControls.transform, "-", -6f, 1f, prepare, "minusInvestmentButtonPressed");
+		button(grid.prepareWindow.invasionControls.transform, "+", 6f, 1f, prepare, "addInvestmentButtonPressed");
+		button(grid.prepareWindow.invasionControls.transform, "INVADE", -5f, -4f, prepare, "invadeButtonPressed");
+		button(prepare.transform, "CANCEL", 5f, -4f, prepare, "cancelButtonPressed");
+
+		GameObject banking = child(network.transform, "BankingWindow", 0f, 0f, false);
+		grid.bankingWindow = banking.AddComponent<BankingWindow>();
+		grid.bankingWindow.interestRateText = text(banking.transform, "", -6f, 5f);
+		grid.bankingWindow.investmentText = text(banking.transform, "", 0f, 1f);
+		button(banking.transform, "-", -6f, 1f, banking, "minusInvestmentButtonPressed");
+		button(banking.transform, "+", 6f, 1f, banking, "addInvestmentButtonPressed");
+		button(banking.transform, "OK", 0f, -4f, banking, "okayButtonPressed");
+
+		NetworkMission mission = EngineHost.newPrefab("NetworkMission").AddComponent<NetworkMission>();
+		NetworkNode node = computerNodePrefab<NetworkNode>("NetworkNode");
+		node.owner = NetworkNode.Ownership.Enemy;
+		node.playerColor = new Color(0f, 1f, 0f);
+		node.enemyColor = new Color(1f, 0f, 0f);
+		node.tvStatic = child(node.transform, "Static", 0f, 0f, true);
+		node.stationaryEnemyPrefab = legacyEnemyPrefab();
+		node.aggresiveEnemyPrefab = legacyEnemyPrefab();
+		node.clockwiseEnemyPrefab = legacyEnemyPrefab();
+		node.randomEnemyPrefab = legacyEnemyPrefab();
+		mission.nodePrefab = node.gameObject;
+		mission.playerPrefab = gridPiecePrefab<NetworkPlayer>("NetworkPlayer").gameObject;
+		mission.treasurePrefab = gridPiecePrefab<NetworkTreasure>("Bank").gameObject;
+		NetworkEnemy enemy = gridPiecePrefab<NetworkEnemy>("NetworkEnemy");
+		enemy.enemyPrefabs = new GameObject[] { legacyEnemyPrefab() };
+		enemy.explosionPrefab = EngineHost.newPrefab("Explosion");
+		mission.networkEnemyPrefab = enemy.gameObject;
+		grid.missionTypes = new GameObject[] { mission.gameObject };
+		_networkPrefab = network;
+		return _networkPrefab;
+	}
+
+	/// <summary>
+	/// The title sequence: tiles falling over the screen until Space glitches in the title, the
+	/// release date and the website, one after another.
+	/// </summary>
+	public static void titleScene()
+	{
+		globals();
+		Camera.main.gameObject.AddComponent<VizCameraResize>();
+		GameObject tile = EngineHost.newPrefab("FallingTile");
+		tile.AddComponent<SpriteRenderer>();
+		tile.AddComponent<FallingTileObject>();
+		Visualizer title = new GameObject("Visualizer").AddComponent<Visualizer>();
+		title.availableSprites = new Sprite[] { new Sprite(), new Sprite() };
+		title.fallingTilePrefab = tile;
+		title.titleText = text(title.transform, "TITLE", 0f, 0f).gameObject;
+		title.releaseDateText = text(title.transform, "RELEASE DATE", 0f, 0f).gameObject;
+		title.websiteText = text(title.transform, "WEBSITE", 0f, 0f).gameObject;
+		title.titleText.SetActive(false);
+		title.releaseDateText.SetActive(false);
+		title.websiteText.SetActive(false);
+	}
+
+	/// <summary>
+	/// The trailer's transition: Space glitches out and slides the window up from y -48.
+	/// </summary>
+	public static void trailerScene()
+	{
+		globals();
+		Camera.main.orthographicSize = 20f;
+		TransitionSequence trailer = new GameObject("TransitionSequence").AddComponent<TransitionSequence>();
+		trailer.transitionWindow = child(trailer.transform, "TransitionWindow", 0f, -48f, true);
+		text(trailer.transitionWindow.transform, "TRANSITION", 0f, 0f);
 	}
 }

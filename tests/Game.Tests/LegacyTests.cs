@@ -10,30 +10,13 @@ public class LegacyTests : GameTest
 {
 	static readonly Vector3 offGrid = new Vector3(-10000f, -10000f, 0f);
 
-	readonly GameObject _enemyPrefab;
-	readonly GameObject _fragMissionPrefab;
-	readonly GameObject _trapMissionPrefab;
-	readonly GameObject _treasureMissionPrefab;
-
 	public LegacyTests()
 	{
 		Random.seed = 7;
 		GridManager.levelNum = 1;
 		GridManager.missionType = 0;
 		GridManager.totalProfit = 0;
-		writeResource("introtext/intro1.txt", "ENEMY holds MONEY of ours.");
-		writeResource("introtext/duo1.txt", "ENEMY1 and ENEMY2 hold MONEY.");
-		writeResource("introtext/networkinvadeintro.txt", "Invading ENEMY with MONEY.");
-		writeResource("cluetext/clue1.txt", "ENEMY was seen DIR of here.");
-		writeResource("cluetext/treasureclue1.txt", "The data is DIR you, on a node of N links by the LOC.");
-		writeResource("moneytext/money1.txt", "Found MONEY dropped by ENEMY.");
-		writeResource("wintext.txt", "ENEMY is gone. You keep MONEY.");
-		writeResource("networkwintext.txt", "Node taken from ENEMY, MONEY left.");
-		writeResource("nomoneytext.txt", "Only MONEY left. ENEMY got away.");
-		_enemyPrefab = enemyPrefab();
-		_fragMissionPrefab = fragMissionPrefab<FragMission>();
-		_trapMissionPrefab = fragMissionPrefab<TrapMission>();
-		_treasureMissionPrefab = treasureMissionPrefab();
+		Scenes.register();
 	}
 
 	// ---- J18: main menu, hub and frag missions ----
@@ -41,7 +24,6 @@ public class LegacyTests : GameTest
 	[Fact]
 	public void tutorialFragMissionIsWonWhenItsEnemyIsGone()
 	{
-		registerMenuScenes();
 		EngineHost.loadScene("MainMenuScene");
 		frames(2);
 		single<MainMenu>().SendMessage("startButtonPressed");
@@ -87,7 +69,6 @@ public class LegacyTests : GameTest
 	[Fact]
 	public void hubButtonsActOnlyInTheirStateAndStartTheirMission()
 	{
-		registerMenuScenes();
 		EngineHost.loadScene("HubScene");
 		frames(1);
 		Hub hub = single<Hub>();
@@ -200,9 +181,9 @@ public class LegacyTests : GameTest
 	[Fact]
 	public void brokeFragMissionIsLostAndEndsTheRun()
 	{
-		_fragMissionPrefab.GetComponent<FragMission>().neededMoney = 1000;
 		GridManager.totalProfit = 70;
 		GridManager grid = startPlayScene(3);
+		grid.missionTypes[Mission.FRAG_MISSION].GetComponent<FragMission>().neededMoney = 1000;
 		readText(grid);
 		Assert.Equal("Only $70 left. VIRUS.EXE got away.", readText(grid));
 		Assert.Equal(GridManager.GameState.LOSE_STATE, grid.currentState);
@@ -220,7 +201,6 @@ public class LegacyTests : GameTest
 	[Fact]
 	public void networkNodeIsInvadedWonAndBanked()
 	{
-		registerNetworkScenes();
 		EngineHost.loadScene("HubScene");
 		single<Hub>().SendMessage("networkPressed");
 		frames(5);
@@ -388,22 +368,9 @@ public class LegacyTests : GameTest
 	[Fact]
 	public void titleSequenceStepsThroughItsTextsOnSpace()
 	{
-		Visualizer title = null;
-		EngineHost.registerScene("Title", delegate {
-			Scenes.globals();
-			Camera.main.gameObject.AddComponent<VizCameraResize>();
-			GameObject tile = EngineHost.newPrefab("FallingTile");
-			tile.AddComponent<SpriteRenderer>();
-			tile.AddComponent<FallingTileObject>();
-			title = new GameObject("Visualizer").AddComponent<Visualizer>();
-			title.availableSprites = new Sprite[] { new Sprite(), new Sprite() };
-			title.fallingTilePrefab = tile;
-			title.titleText = hidden("Title");
-			title.releaseDateText = hidden("ReleaseDate");
-			title.websiteText = hidden("Website");
-		});
 		EngineHost.loadScene("Title");
 		frames(1);
+		Visualizer title = single<Visualizer>();
 		Assert.NotEmpty(EngineHost.findAll<FallingTileObject>());
 		frames(20, 0.1f);
 		Assert.False(title.titleText.activeSelf);
@@ -428,14 +395,9 @@ public class LegacyTests : GameTest
 	[Fact]
 	public void trailerTransitionSlidesItsWindowInOnSpace()
 	{
-		TransitionSequence trailer = null;
-		EngineHost.registerScene("Trailer", delegate {
-			Scenes.globals();
-			trailer = new GameObject("TransitionSequence").AddComponent<TransitionSequence>();
-			trailer.transitionWindow = panel("TransitionWindow");
-		});
 		EngineHost.loadScene("Trailer");
 		frames(10, 0.1f);
+		TransitionSequence trailer = single<TransitionSequence>();
 		Assert.Equal(-48f, trailer.transitionWindow.transform.position.y);
 
 		EngineHost.pressKey(KeyCode.Space);
@@ -448,7 +410,7 @@ public class LegacyTests : GameTest
 		noErrors();
 	}
 
-	// ---- helpers: scenes and prefabs ----
+	// ---- helpers: scenes ----
 
 	static void noErrors()
 	{
@@ -465,179 +427,6 @@ public class LegacyTests : GameTest
 		return all[0];
 	}
 
-	static GameObject part(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		return go;
-	}
-
-	/// <summary>
-	/// A grid piece prefab: its sprite on the first child, an AudioSource for its sounds.
-	/// </summary>
-	static T piecePrefab<T>(string name) where T : GridPiece
-	{
-		GameObject prefab = EngineHost.newPrefab(name);
-		part(prefab, "Sprite").AddComponent<SpriteRenderer>().sprite = new Sprite();
-		prefab.AddComponent<AudioSource>();
-		return prefab.AddComponent<T>();
-	}
-
-	static T nodePrefab<T>(string name) where T : ComputerNode
-	{
-		GameObject prefab = EngineHost.newPrefab(name);
-		prefab.AddComponent<SpriteRenderer>();
-		T node = prefab.AddComponent<T>();
-		node.upLine = part(prefab, "UpLine");
-		node.upRightLine = part(prefab, "UpRightLine");
-		node.rightLine = part(prefab, "RightLine");
-		node.downRightLine = part(prefab, "DownRightLine");
-		node.downLine = part(prefab, "DownLine");
-		node.downLeftLine = part(prefab, "DownLeftLine");
-		node.leftLine = part(prefab, "LeftLine");
-		node.upLeftLine = part(prefab, "UpLeftLine");
-		GameObject distText = part(prefab, "DistText");
-		node.distText = distText.AddComponent<tk2dTextMesh>();
-		distText.SetActive(false);
-		node.screenSprite = part(prefab, "Screen");
-		node.screenSprite.AddComponent<SpriteRenderer>();
-		node.screenSprite.SetActive(false);
-		node.normalSprite = new Sprite();
-		node.yellowSprite = new Sprite();
-		node.greenSprite = new Sprite();
-		node.redSprite = new Sprite();
-		node.brightRedSprite = new Sprite();
-		node.explosionPrefab = EngineHost.newPrefab("Explosion");
-		node.moneyfiles = new string[] { "money1" };
-		return node;
-	}
-
-	static GameObject textPrefab(string text)
-	{
-		GameObject prefab = EngineHost.newPrefab("Text");
-		prefab.AddComponent<tk2dTextMesh>().text = text;
-		return prefab;
-	}
-
-	static GameObject enemyPrefab()
-	{
-		Enemy enemy = piecePrefab<Enemy>("Enemy");
-		enemy.enemyCost = 20;
-		enemy.explosionPrefab = EngineHost.newPrefab("Explosion");
-		enemy.statusBarSpritePrefab = EngineHost.newPrefab("EnemyStatus");
-		part(enemy.statusBarSpritePrefab, "Sprite").AddComponent<SpriteRenderer>();
-		enemy.statusBarSpritePrefab.AddComponent<EnemyStatusSprite>().shakeObj = enemy.statusBarSpritePrefab.transform;
-		return enemy.gameObject;
-	}
-
-	/// <summary>
-	/// A mission prefab with what every mission reads: its nodes, player and enemies (of one plain
-	/// kind, standing still unless engaged), enemy names and clue files.
-	/// </summary>
-	T missionPrefab<T>(params string[] cluefiles) where T : Mission
-	{
-		T mission = EngineHost.newPrefab(typeof(T).Name).AddComponent<T>();
-		mission.nodePrefab = nodePrefab<ComputerNode>("Node").gameObject;
-		mission.playerPrefab = piecePrefab<Player>("Player").gameObject;
-		mission.stationaryEnemyPrefab = _enemyPrefab;
-		mission.aggresiveEnemyPrefab = _enemyPrefab;
-		mission.clockwiseEnemyPrefab = _enemyPrefab;
-		mission.randomEnemyPrefab = _enemyPrefab;
-		mission.enemyNames = new string[] { "VIRUS.EXE" };
-		mission.cluefiles = cluefiles;
-		return mission;
-	}
-
-	GameObject fragMissionPrefab<T>() where T : FragMission
-	{
-		T mission = missionPrefab<T>("clue1");
-		mission.introFiles = new string[] { "intro1" };
-		mission.duoIntroFiles = new string[] { "duo1" };
-		mission.neededMoney = 5;
-		mission.targetText = textPrefab("TARGET:");
-		mission.scanButton = part(mission.gameObject, "ScanButton");
-		mission.warpButton = part(mission.gameObject, "WarpButton");
-		mission.probeButton = part(mission.gameObject, "ProbeButton");
-		mission.scanButton.SetActive(false);
-		mission.warpButton.SetActive(false);
-		mission.probeButton.SetActive(false);
-		return mission.gameObject;
-	}
-
-	GameObject treasureMissionPrefab()
-	{
-		TreasureHuntMission mission = missionPrefab<TreasureHuntMission>("treasureclue1", "treasureclue1", "treasureclue1");
-		mission.introFiles = new string[] { "intro1" };
-		mission.duoIntroFiles = new string[] { "duo1" };
-		mission.neededMoney = 5;
-		mission.targetText = textPrefab("");
-		Treasure treasure = piecePrefab<Treasure>("Treasure");
-		treasure.statusBarSpritePrefab = EngineHost.newPrefab("TreasureStatus");
-		part(treasure.statusBarSpritePrefab, "Sprite").AddComponent<SpriteRenderer>();
-		mission.treasurePrefab = treasure.gameObject;
-		return mission.gameObject;
-	}
-
-	void registerMenuScenes()
-	{
-		EngineHost.registerScene("MainMenuScene", delegate {
-			Scenes.globals();
-			GameObject music = new GameObject("GlobalMusic");
-			music.AddComponent<AudioSource>();
-			music.AddComponent<GlobalMusic>();
-			MainMenu menu = new GameObject("MainMenu").AddComponent<MainMenu>();
-			menu.introWindow = new GameObject("IntroWindow");
-			menu.instructions = new GameObject("Instructions");
-		});
-		EngineHost.registerScene("HubScene", delegate {
-			Scenes.globals();
-			Hub hub = new GameObject("Hub").AddComponent<Hub>();
-			hub.quitConfirm = new GameObject("QuitConfirm");
-			hub.quitConfirm.SetActive(false);
-			hub.tutorialInfo = panel("TutorialInfo");
-			hub.fragInfo = panel("FragInfo");
-			hub.treasureInfo = panel("TreasureInfo");
-			hub.stakeoutInfo = panel("StakeoutInfo");
-		});
-		EngineHost.registerScene("PlayScene", playScene);
-	}
-
-	static GameObject panel(string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.position = new Vector3(0f, -48f, 0f);
-		return go;
-	}
-
-	/// <summary>
-	/// The play scene (and the network's mission scene): the grid with the mission prefabs, its text
-	/// window, status bar and money texts, and the frag program's button.
-	/// </summary>
-	void playScene()
-	{
-		Scenes.globals();
-		GridManager grid = new GameObject("Grid").AddComponent<GridManager>();
-		grid.missionTypes = new GameObject[] { _fragMissionPrefab, _treasureMissionPrefab, null, _trapMissionPrefab };
-		grid.clickSound = new AudioClip();
-		grid.nothingSound = new AudioClip();
-		grid.textWindow = textWindow();
-		grid.statusBar = new GameObject("StatusBar").AddComponent<StatusBar>();
-		grid.moneyText = new GameObject("MoneyText").AddComponent<tk2dTextMesh>();
-		grid.moveMoneyText = new GameObject("MoveMoneyText").AddComponent<tk2dTextMesh>();
-		grid.menu = new GameObject("Menu");
-
-		GameObject frag = new GameObject("FragProgram");
-		frag.AddComponent<AudioSource>();
-		part(frag, "Label").AddComponent<tk2dTextMesh>();
-		FragProgram program = frag.AddComponent<FragProgram>();
-		program.addToProgramInventory = false;
-		program.cost = 10;
-		program.fragButton = part(frag, "FragButton");
-		program.fragCancelButton = part(frag, "CancelButton");
-		program.fragCancelButton.SetActive(false);
-	}
-
 	/// <summary>
 	/// Game time, in frames of a tenth of a second, until the condition holds.
 	/// </summary>
@@ -652,107 +441,19 @@ public class LegacyTests : GameTest
 		return float.PositiveInfinity;
 	}
 
-	static GameObject hidden(string name)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		return go;
-	}
-
-	static TextWindow textWindow()
-	{
-		GameObject windowObj = panel("TextWindow");
-		TextWindow window = windowObj.AddComponent<TextWindow>();
-		window.clickSound = new AudioClip();
-		GameObject close = part(windowObj, "Close");
-		window.closeButtonSprite = close.AddComponent<tk2dSprite>();
-		window.closeButton = close.AddComponent<tk2dButton>();
-		GameObject body = part(windowObj, "Body");
-		body.AddComponent<AudioSource>();
-		body.AddComponent<tk2dTextMesh>();
-		window.bodyText = body.AddComponent<BasicScrollingText>();
-		window.moreText = part(windowObj, "More");
-		window.moreText.AddComponent<tk2dTextMesh>();
-		return window;
-	}
-
 	/// <summary>
 	/// The play scene loaded at a level of a mission kind (frag unless given), as the hub loads it.
 	/// </summary>
-	GridManager startPlayScene(int level, int missionType = Mission.FRAG_MISSION)
+	static GridManager startPlayScene(int level, int missionType = Mission.FRAG_MISSION)
 	{
-		registerMenuScenes();
 		GridManager.levelNum = level;
 		GridManager.missionType = missionType;
 		EngineHost.loadScene("PlayScene");
 		return GridManager.instance;
 	}
 
-	void registerNetworkScenes()
+	static NetworkGridManager startNetwork()
 	{
-		registerMenuScenes();
-		GameObject network = networkPrefab();
-		EngineHost.registerScene("NetworkScene", delegate {
-			Scenes.globals();
-			new GameObject("NetworkLoader").AddComponent<NetworkLoader>().networkPrefab = network;
-		});
-		EngineHost.registerScene("MissionScene", playScene);
-	}
-
-	/// <summary>
-	/// The network kept through scene loads: its grid with the network mission (enemy-held nodes,
-	/// the player, banks and an enemy) and the windows and button over the map.
-	/// </summary>
-	GameObject networkPrefab()
-	{
-		GameObject network = EngineHost.newPrefab("Network");
-		NetworkGridManager grid = part(network, "NetworkGrid").AddComponent<NetworkGridManager>();
-		grid.clickSound = new AudioClip();
-		grid.nothingSound = new AudioClip();
-		grid.moneyText = part(network, "MoneyText").AddComponent<tk2dTextMesh>();
-		grid.moveMoneyText = part(network, "MoveMoneyText").AddComponent<tk2dTextMesh>();
-		grid.bankButton = part(network, "BankButton");
-
-		GameObject prepare = part(network, "PrepareWindow");
-		grid.prepareWindow = prepare.AddComponent<MissionPrepareWindow>();
-		grid.prepareWindow.firstEnemySprite = part(prepare, "FirstEnemy").AddComponent<SpriteRenderer>();
-		grid.prepareWindow.secondEnemySprite = part(prepare, "SecondEnemy").AddComponent<SpriteRenderer>();
-		grid.prepareWindow.statusText = part(prepare, "Status").AddComponent<tk2dTextMesh>();
-		grid.prepareWindow.investmentText = part(prepare, "Investment").AddComponent<tk2dTextMesh>();
-		grid.prepareWindow.invasionControls = part(prepare, "InvasionControls");
-		prepare.SetActive(false);
-
-		GameObject banking = part(network, "BankingWindow");
-		grid.bankingWindow = banking.AddComponent<BankingWindow>();
-		grid.bankingWindow.interestRateText = part(banking, "Interest").AddComponent<tk2dTextMesh>();
-		grid.bankingWindow.investmentText = part(banking, "Investment").AddComponent<tk2dTextMesh>();
-		banking.SetActive(false);
-
-		GameObject missionPrefab = EngineHost.newPrefab("NetworkMission");
-		NetworkMission mission = missionPrefab.AddComponent<NetworkMission>();
-		NetworkNode node = nodePrefab<NetworkNode>("NetworkNode");
-		node.owner = NetworkNode.Ownership.Enemy;
-		node.playerColor = new Color(0f, 1f, 0f);
-		node.enemyColor = new Color(1f, 0f, 0f);
-		node.tvStatic = part(node.gameObject, "Static");
-		node.stationaryEnemyPrefab = _enemyPrefab;
-		node.aggresiveEnemyPrefab = _enemyPrefab;
-		node.clockwiseEnemyPrefab = _enemyPrefab;
-		node.randomEnemyPrefab = _enemyPrefab;
-		mission.nodePrefab = node.gameObject;
-		mission.playerPrefab = piecePrefab<NetworkPlayer>("NetworkPlayer").gameObject;
-		mission.treasurePrefab = piecePrefab<NetworkTreasure>("Bank").gameObject;
-		NetworkEnemy enemy = piecePrefab<NetworkEnemy>("NetworkEnemy");
-		enemy.enemyPrefabs = new GameObject[] { _enemyPrefab };
-		enemy.explosionPrefab = EngineHost.newPrefab("Explosion");
-		mission.networkEnemyPrefab = enemy.gameObject;
-		grid.missionTypes = new GameObject[] { missionPrefab };
-		return network;
-	}
-
-	NetworkGridManager startNetwork()
-	{
-		registerNetworkScenes();
 		EngineHost.loadScene("NetworkScene");
 		frames(5);
 		return NetworkGridManager.netInstance;
