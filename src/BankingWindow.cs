@@ -64,6 +64,7 @@ public class BankingWindow : MonoBehaviour {
 		GridManager.instance.playClickSound();
         GridManager.instance.player.locked = false;
         Program.selectedProgram = null;
+		gameObject.SetActive(false);
     }
 
     void Update () {

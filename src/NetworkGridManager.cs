@@ -10,6 +10,25 @@ public class NetworkGridManager : GridManager
 	public BankingWindow bankingWindow;
 	public GameObject bankButton;
 	
+	/// <summary>
+	/// Sent by the bank button: the banking window opens on the bank at the player's node, placed
+	/// over the node as the prepare window is, and the player is locked until its OK.
+	/// </summary>
+	public void bankButtonPressed()
+	{
+		foreach (GridPiece piece in currentGridInhabitants(player.gridPos))
+		{
+			if (piece is NetworkTreasure)
+			{
+				bankingWindow.bank = (NetworkTreasure)piece;
+			}
+		}
+		Vector3 node = currentNode(player.gridPos).transform.position;
+		bankingWindow.setPosition(node.x, node.y + 11.5f);
+		player.locked = true;
+		bankingWindow.gameObject.SetActive(true);
+	}
+	
 	//Singleton
 	protected static NetworkGridManager _netInstance = null;
 	public static NetworkGridManager netInstance

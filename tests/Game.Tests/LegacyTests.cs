@@ -214,19 +214,24 @@ public class LegacyTests : GameTest
 		Assert.True(grid.bankButton.activeSelf);
 		Assert.Equal("$0", home.distText.committedText);
 
-		// The bank, as its button would open it: $5 a press moves from the player's money.
+		// The bank button opens the bank at the player's node: $5 a press moves from the player's
+		// money and back; OK puts the window away and lets the player move again.
+		click(grid.bankButton.transform.position);
 		BankingWindow banking = grid.bankingWindow;
-		banking.bank = bank;
-		banking.gameObject.SetActive(true);
-		for (int i = 0; i < 20; i++)
+		Assert.Same(bank, banking.bank);
+		Assert.True(banking.gameObject.activeSelf);
+		Assert.True(player.locked);
+		for (int i = 0; i < 21; i++)
 			banking.SendMessage("addInvestmentButtonPressed");
+		banking.SendMessage("minusInvestmentButtonPressed");
 		frames(1);
 		float rate = bank.interestPerTreasure * home.levelSettings.numTreasure;
 		Assert.Equal(400, grid.money);
 		Assert.Equal("$100", banking.investmentText.committedText);
 		Assert.Equal(string.Format("^C3ede00ffBank\n^Cd8b257ffInterest: {0}%", (rate * 100).ToString("f3")), banking.interestRateText.committedText);
 		banking.SendMessage("okayButtonPressed");
-		banking.gameObject.SetActive(false);
+		Assert.False(banking.gameObject.activeSelf);
+		Assert.False(player.locked);
 
 		// Invading an enemy neighbour: the prepare window asks at least 30; the investment is paid.
 		// (The seed's map keeps the network enemy away from the player's node, or it would walk in
@@ -326,8 +331,7 @@ public class LegacyTests : GameTest
 
 		// The bank moves $5 a press and never takes either side below nothing.
 		BankingWindow banking = grid.bankingWindow;
-		banking.bank = bankOn(grid, home);
-		banking.gameObject.SetActive(true);
+		grid.SendMessage("bankButtonPressed");
 		banking.SendMessage("minusInvestmentButtonPressed");
 		for (int i = 0; i < 101; i++)
 			banking.SendMessage("addInvestmentButtonPressed");
