@@ -84,7 +84,7 @@ public static class Host
 	/// The button pressed over the first point, held while the mouse moves to the second over a
 	/// few frames, and released there.
 	/// </summary>
-	static void drag(Vector3 from, Vector3 to)
+	public static void drag(Vector3 from, Vector3 to)
 	{
 		Vector3 start = Camera.main.WorldToScreenPoint(from);
 		Vector3 end = Camera.main.WorldToScreenPoint(to);

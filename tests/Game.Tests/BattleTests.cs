@@ -642,21 +642,12 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>
-	/// Presses on the tile in cell from, drags the given share of the way to cell to over a few
-	/// frames and lets go there.
+	/// Presses on the tile in cell from, drags the given share of the way to cell to, as the host's
+	/// drag does, and lets go there.
 	/// </summary>
 	void drag(Vector2 from, Vector2 to, float share)
 	{
-		Vector3 start = Camera.main.WorldToScreenPoint(world(from));
-		Vector3 end = Camera.main.WorldToScreenPoint(world(from + (to - from) * share));
-		EngineHost.setMouse(start, true);
-		frames(2);
-		EngineHost.setMouse(Vector3.Lerp(start, end, 0.5f), true);
-		frames(2);
-		EngineHost.setMouse(end, true);
-		frames(2);
-		EngineHost.setMouse(end, false);
-		frames(1);
+		Host.drag(world(from), world(from + (to - from) * share));
 	}
 
 	// ---- reading the board ----

@@ -113,8 +113,11 @@ public class DungeonTests : GameTest
 		click(battle.toWorldCoord(new Vector2(2, 3)));
 		frames(120);
 		click(battle.toWorldCoord(new Vector2(2, 3)));
-		frames(600);
+		frames(120);
 		Assert.Equal("Battle Finished", battle.battleAlertText.committedText);
+		// The win window's button shows once the shaken board has settled.
+		for (int i = 0; i < 1800 && !battle.winOkayButton.activeSelf; i++)
+			frames(1);
 		click(battle.winOkayButton.transform.position);
 		frames(150);
 		Assert.Equal("DungeonCrawl", Application.loadedLevelName);
@@ -854,13 +857,5 @@ public class DungeonTests : GameTest
 	static T part<T>(GameObject parent, string name) where T : Component
 	{
 		return child(parent, name).AddComponent<T>();
-	}
-
-	static SpriteRenderer sprite(GameObject parent, string name, float alpha)
-	{
-		SpriteRenderer renderer = part<SpriteRenderer>(parent, name);
-		renderer.sprite = new Sprite();
-		renderer.color = new Color(1f, 1f, 1f, alpha);
-		return renderer;
 	}
 }
