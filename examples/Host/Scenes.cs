@@ -98,12 +98,7 @@ public static class Scenes
 		manager.textWindow.clickSound = new AudioClip();
 		manager.textWindow.closeButton = closeButton(textWindow, out manager.textWindow.closeButtonSprite);
 		manager.textWindow.titleText = text(textWindow.transform, "", 0f, 10f);
-		GameObject body = child(textWindow.transform, "Body", -18f, 8f, true);
-		body.AddComponent<tk2dTextMesh>();
-		body.AddComponent<AudioSource>();
-		manager.textWindow.bodyText = body.AddComponent<BasicScrollingText>();
-		manager.textWindow.bodyText.typeSound = new AudioClip();
-		manager.textWindow.bodyText.scrollInterval = 0.01f;
+		manager.textWindow.bodyText = scrollingText(textWindow.transform, -18f, 8f);
 		manager.textWindow.moreText = text(textWindow.transform, "", 0f, -10f).gameObject;
 		manager.textWindow.moreText.SetActive(false);
 
@@ -325,11 +320,15 @@ public static class Scenes
 		return box;
 	}
 
+	/// <summary>
+	/// A window's body text, typed out a character at a time with its sound.
+	/// </summary>
 	static BasicScrollingText scrollingText(Transform window, float x, float y)
 	{
 		GameObject body = text(window, "", x, y).gameObject;
 		body.AddComponent<AudioSource>();
 		BasicScrollingText scroll = body.AddComponent<BasicScrollingText>();
+		scroll.typeSound = new AudioClip();
 		scroll.scrollInterval = 0.01f;
 		return scroll;
 	}
@@ -345,20 +344,7 @@ public static class Scenes
 			node.AddComponent<Animator>();
 			DungeonComputerNode n = node.AddComponent<DungeonComputerNode>();
 			n.normalSprite = n.yellowSprite = n.greenSprite = n.brightWarpSprite = new Sprite();
-			GameObject[] lines = new GameObject[8];
-			for (int i = 0; i < 8; i++)
-			{
-				lines[i] = sprite(node.transform, "Line" + i, 0f, 0f).gameObject;
-				lines[i].AddComponent<Animator>();
-			}
-			n.upLine = lines[0];
-			n.upRightLine = lines[1];
-			n.rightLine = lines[2];
-			n.downRightLine = lines[3];
-			n.downLine = lines[4];
-			n.downLeftLine = lines[5];
-			n.leftLine = lines[6];
-			n.upLeftLine = lines[7];
+			links(n);
 			n.distText = text(node.transform, "", 0f, 0f);
 			n.screenSprite = sprite(node.transform, "Screen", 0f, 0f).gameObject;
 			n.defconSprite = sprite(node.transform, "Defcon", 0f, 0f).gameObject;
@@ -382,6 +368,27 @@ public static class Scenes
 			n.sevenSymbol = symbols[7];
 			n.eightSymbol = symbols[8];
 		});
+	}
+
+	/// <summary>
+	/// A node's eight links, up first and on clockwise, each a line sprite with its animations.
+	/// </summary>
+	static void links(ComputerNode node)
+	{
+		GameObject[] lines = new GameObject[8];
+		for (int i = 0; i < 8; i++)
+		{
+			lines[i] = sprite(node.transform, "Line" + i, 0f, 0f).gameObject;
+			lines[i].AddComponent<Animator>();
+		}
+		node.upLine = lines[0];
+		node.upRightLine = lines[1];
+		node.rightLine = lines[2];
+		node.downRightLine = lines[3];
+		node.downLine = lines[4];
+		node.downLeftLine = lines[5];
+		node.leftLine = lines[6];
+		node.upLeftLine = lines[7];
 	}
 
 	/// <summary>
@@ -694,7 +701,7 @@ public static class Scenes
 		return prefab("Blank", delegate { });
 	}
 
-	static GameObject flyTextPrefab()
+	public static GameObject flyTextPrefab()
 	{
 		return prefab("FlyText", delegate(GameObject fly) {
 			fly.AddComponent<tk2dTextMesh>();
@@ -705,18 +712,29 @@ public static class Scenes
 	static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
 
 	/// <summary>
-	/// The prefab of that name, built once (and again once EngineHost.reset has destroyed it).
+	/// The prefab kept under that key, made once (and again once EngineHost.reset has destroyed it).
+	/// </summary>
+	static GameObject cached(string key, System.Func<GameObject> make)
+	{
+		GameObject made;
+		if (!_prefabs.TryGetValue(key, out made) || made == null)
+		{
+			made = make();
+			_prefabs[key] = made;
+		}
+		return made;
+	}
+
+	/// <summary>
+	/// The prefab of that name, built once by build.
 	/// </summary>
 	static GameObject prefab(string name, System.Action<GameObject> build)
 	{
-		GameObject made;
-		if (!_prefabs.TryGetValue(name, out made) || made == null)
-		{
-			made = EngineHost.newPrefab(name);
-			_prefabs[name] = made;
+		return cached(name, delegate {
+			GameObject made = EngineHost.newPrefab(name);
 			build(made);
-		}
-		return made;
+			return made;
+		});
 	}
 
 	static InventorySlot[] itemSlots(Transform parent)
@@ -985,12 +1003,7 @@ public static class Scenes
 		window.isUp = false;
 		window.clickSound = new AudioClip();
 		window.closeButton = closeButton(windowObj, out window.closeButtonSprite);
-		GameObject body = child(windowObj.transform, "Body", -18f, 8f, true);
-		body.AddComponent<AudioSource>();
-		body.AddComponent<tk2dTextMesh>();
-		window.bodyText = body.AddComponent<BasicScrollingText>();
-		window.bodyText.typeSound = new AudioClip();
-		window.bodyText.scrollInterval = 0.01f;
+		window.bodyText = scrollingText(windowObj.transform, -18f, 8f);
 		window.moreText = text(windowObj.transform, "", 0f, -10f).gameObject;
 		window.moreText.SetActive(false);
 		return window;
@@ -1008,7 +1021,7 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// A node prefab: its lines a direction, distance text and screen (both hidden), sprites and
+	/// A node prefab: its links, distance text and screen (both hidden), sprites and
 	/// money texts.
 	/// </summary>
 	static T computerNodePrefab<T>(string name) where T : ComputerNode
@@ -1016,14 +1029,7 @@ public static class Scenes
 		GameObject prefab = EngineHost.newPrefab(name);
 		prefab.AddComponent<SpriteRenderer>();
 		T node = prefab.AddComponent<T>();
-		node.upLine = child(prefab.transform, "UpLine", 0f, 0f, true);
-		node.upRightLine = child(prefab.transform, "UpRightLine", 0f, 0f, true);
-		node.rightLine = child(prefab.transform, "RightLine", 0f, 0f, true);
-		node.downRightLine = child(prefab.transform, "DownRightLine", 0f, 0f, true);
-		node.downLine = child(prefab.transform, "DownLine", 0f, 0f, true);
-		node.downLeftLine = child(prefab.transform, "DownLeftLine", 0f, 0f, true);
-		node.leftLine = child(prefab.transform, "LeftLine", 0f, 0f, true);
-		node.upLeftLine = child(prefab.transform, "UpLeftLine", 0f, 0f, true);
+		links(node);
 		node.distText = child(prefab.transform, "DistText", 0f, 0f, false).AddComponent<tk2dTextMesh>();
 		node.screenSprite = child(prefab.transform, "Screen", 0f, 0f, false);
 		node.screenSprite.AddComponent<SpriteRenderer>();
@@ -1032,28 +1038,25 @@ public static class Scenes
 		node.greenSprite = new Sprite();
 		node.redSprite = new Sprite();
 		node.brightRedSprite = new Sprite();
-		node.explosionPrefab = EngineHost.newPrefab("Explosion");
+		node.explosionPrefab = blankPrefab();
 		node.moneyfiles = new string[] { "money1" };
 		return node;
 	}
-
-	static GameObject _legacyEnemyPrefab;
 
 	/// <summary>
 	/// The missions' one kind of enemy, made once, with its status bar sprite.
 	/// </summary>
 	static GameObject legacyEnemyPrefab()
 	{
-		if (_legacyEnemyPrefab != null)
-			return _legacyEnemyPrefab;
-		Enemy enemy = gridPiecePrefab<Enemy>("Enemy");
-		enemy.enemyCost = 20;
-		enemy.explosionPrefab = EngineHost.newPrefab("Explosion");
-		enemy.statusBarSpritePrefab = EngineHost.newPrefab("EnemyStatus");
-		child(enemy.statusBarSpritePrefab.transform, "Sprite", 0f, 0f, true).AddComponent<SpriteRenderer>();
-		enemy.statusBarSpritePrefab.AddComponent<EnemyStatusSprite>().shakeObj = enemy.statusBarSpritePrefab.transform;
-		_legacyEnemyPrefab = enemy.gameObject;
-		return _legacyEnemyPrefab;
+		return cached("Enemy", delegate {
+			Enemy enemy = gridPiecePrefab<Enemy>("Enemy");
+			enemy.enemyCost = 20;
+			enemy.explosionPrefab = blankPrefab();
+			enemy.statusBarSpritePrefab = EngineHost.newPrefab("EnemyStatus");
+			child(enemy.statusBarSpritePrefab.transform, "Sprite", 0f, 0f, true).AddComponent<SpriteRenderer>();
+			enemy.statusBarSpritePrefab.AddComponent<EnemyStatusSprite>().shakeObj = enemy.statusBarSpritePrefab.transform;
+			return enemy.gameObject;
+		});
 	}
 
 	/// <summary>
@@ -1098,28 +1101,23 @@ public static class Scenes
 		return mission.gameObject;
 	}
 
-	static GameObject _fragMissionPrefab;
-	static GameObject _trapMissionPrefab;
-	static GameObject _treasureMissionPrefab;
-
 	static GameObject fragMissionPrefab()
 	{
-		if (_fragMissionPrefab == null)
-			_fragMissionPrefab = fragMission<FragMission>();
-		return _fragMissionPrefab;
+		return cached("FragMission", fragMission<FragMission>);
 	}
 
 	static GameObject trapMissionPrefab()
 	{
-		if (_trapMissionPrefab == null)
-			_trapMissionPrefab = fragMission<TrapMission>();
-		return _trapMissionPrefab;
+		return cached("TrapMission", fragMission<TrapMission>);
 	}
 
 	static GameObject treasureMissionPrefab()
 	{
-		if (_treasureMissionPrefab != null)
-			return _treasureMissionPrefab;
+		return cached("TreasureHuntMission", treasureMission);
+	}
+
+	static GameObject treasureMission()
+	{
 		TreasureHuntMission mission = legacyMissionPrefab<TreasureHuntMission>("treasureclue1", "treasureclue1", "treasureclue1");
 		mission.introFiles = new string[] { "intro1" };
 		mission.duoIntroFiles = new string[] { "duo1" };
@@ -1129,8 +1127,7 @@ public static class Scenes
 		treasure.statusBarSpritePrefab = EngineHost.newPrefab("TreasureStatus");
 		child(treasure.statusBarSpritePrefab.transform, "Sprite", 0f, 0f, true).AddComponent<SpriteRenderer>();
 		mission.treasurePrefab = treasure.gameObject;
-		_treasureMissionPrefab = mission.gameObject;
-		return _treasureMissionPrefab;
+		return mission.gameObject;
 	}
 
 	/// <summary>
@@ -1141,20 +1138,16 @@ public static class Scenes
 	{
 		globals();
 		Camera.main.orthographicSize = 20f;
-		new GameObject("NetworkLoader").AddComponent<NetworkLoader>().networkPrefab = networkPrefab();
+		new GameObject("NetworkLoader").AddComponent<NetworkLoader>().networkPrefab = cached("Network", networkPrefab);
 	}
 
-	static GameObject _networkPrefab;
-
 	/// <summary>
-	/// The network, made once: its grid with the network mission (enemy-held nodes, the player,
+	/// The network: its grid with the network mission (enemy-held nodes, the player,
 	/// banks and an enemy), the money, bank and quit on the left, and the prepare and banking
 	/// windows, which the map places over a node.
 	/// </summary>
 	static GameObject networkPrefab()
 	{
-		if (_networkPrefab != null)
-			return _networkPrefab;
 		GameObject network = EngineHost.newPrefab("Network");
 		GameObject gridObj = child(network.transform, "NetworkGrid", 0f, 0f, true);
 		NetworkGridManager grid = gridObj.AddComponent<NetworkGridManager>();
@@ -1200,11 +1193,10 @@ public static class Scenes
 		mission.treasurePrefab = gridPiecePrefab<NetworkTreasure>("Bank").gameObject;
 		NetworkEnemy enemy = gridPiecePrefab<NetworkEnemy>("NetworkEnemy");
 		enemy.enemyPrefabs = new GameObject[] { legacyEnemyPrefab() };
-		enemy.explosionPrefab = EngineHost.newPrefab("Explosion");
+		enemy.explosionPrefab = blankPrefab();
 		mission.networkEnemyPrefab = enemy.gameObject;
 		grid.missionTypes = new GameObject[] { mission.gameObject };
-		_networkPrefab = network;
-		return _networkPrefab;
+		return network;
 	}
 
 	/// <summary>

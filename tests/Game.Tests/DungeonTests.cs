@@ -33,9 +33,7 @@ public class DungeonTests : GameTest
 	void setUp()
 	{
 		_blank = Scenes.blankPrefab();
-		_flyText = EngineHost.newPrefab("FlyText");
-		_flyText.AddComponent<tk2dTextMesh>();
-		_flyText.AddComponent<FlyText>();
+		_flyText = Scenes.flyTextPrefab();
 		Scenes.register();
 		Application.LoadLevel("Hub");
 		frames(1);
