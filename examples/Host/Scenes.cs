@@ -38,8 +38,8 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// Registers the scenes below under the names the game loads them by, and the desktop network's
-	/// zones under the level names its icon lists.
+	/// Registers the scenes below under the names the game loads them by, the item table's prefabs
+	/// under its paths, and the desktop networks' zones under the level names their icons list.
 	/// </summary>
 	public static void register()
 	{
@@ -47,7 +47,11 @@ public static class Scenes
 		EngineHost.registerScene("Hub", hub);
 		EngineHost.registerScene("DungeonCrawl", dungeonCrawl);
 		EngineHost.registerScene("Hack3", battle);
+		EngineHost.registerScene("Credits", globals);
+		items();
 		localnet();
+		ratnet();
+		badgehall();
 		registerLegacy();
 	}
 
@@ -73,8 +77,8 @@ public static class Scenes
 	/// <summary>
 	/// The desktop: HubLoader with the hub prefab, and HubManager with its windows (transition, text,
 	/// password, folder, quit menu) and icons: the DOCS folder (with a subfolder and a small maze),
-	/// PSWD.TXT, the locked SECRETS folder (with an archive), the banks, the LOCALNET network and
-	/// quit. Hidden windows wait at y -48, as the game slides them.
+	/// PSWD.TXT, the locked SECRETS folder (with an archive), the banks, the LOCALNET, RATNET and
+	/// BADGEHALL networks and quit. Hidden windows wait at y -48, as the game slides them.
 	/// </summary>
 	public static void hub()
 	{
@@ -153,13 +157,24 @@ public static class Scenes
 		secretsLock.lockName = "secrets1";
 		button(root.transform, "BANK", 22f, 14f, root, "openBankWindow");
 		button(root.transform, "PROGRAMS", 22f, 8f, root, "openProgramBankWindow");
-		DungeonAccessButtonResourceLoad network = button(root.transform, "LOCALNET", 22f, 2f, null, "buttonPressed").AddComponent<DungeonAccessButtonResourceLoad>();
-		network.dungeonName = "Localnet";
-		network.dungeonLevelNames = new string[] { LOCALNET_ZONE_1, LOCALNET_ZONE_2 };
+		network(root.transform, "LOCALNET", 2f, "Localnet", LOCALNET_ZONE_1, LOCALNET_ZONE_2);
+		network(root.transform, "RATNET", -4f, "RatNet", RATNET_ENTRY, RATNET_GATE, RATNET_BOSS, RATNET_VAULT, RATNET_ARCHIVE);
+		network(root.transform, "BADGEHALL", -10f, "Badgehall", BADGE_HALL, WITCH_ROOM);
+		button(root.transform, "QUIT", 22f, -14f, root, "maybeQuitPressed");
+	}
+
+	/// <summary>
+	/// A network's icon on the right of the desktop: its name, its zones by level name, and the
+	/// mark it shows once the network is done.
+	/// </summary>
+	static void network(Transform desktop, string label, float y, string name, params string[] levelNames)
+	{
+		DungeonAccessButtonResourceLoad network = button(desktop, label, 22f, y, null, "buttonPressed").AddComponent<DungeonAccessButtonResourceLoad>();
+		network.dungeonName = name;
+		network.dungeonLevelNames = levelNames;
 		network.bgMusic = new AudioClip();
 		network.dungeonCheckMark = text(network.transform, "(done)", 0f, -2f).gameObject;
 		network.dungeonCheckMark.SetActive(false);
-		button(root.transform, "QUIT", 22f, -14f, root, "maybeQuitPressed");
 	}
 
 	static GameObject _hubPrefab;
@@ -167,7 +182,7 @@ public static class Scenes
 	/// <summary>
 	/// The hub prefab, made once: PersistentHubManager with the lookups, the quit-confirm window,
 	/// the inventory and item bank (four slots each) and the program inventory and bank, placed
-	/// where the banks slide from. Passwords are placeholders, one a security level.
+	/// where the banks slide from. Passwords are placeholders, one a security level (0 to 9).
 	/// </summary>
 	public static GameObject hubPrefab()
 	{
@@ -186,7 +201,9 @@ public static class Scenes
 		manager.nodeAnimLineMaterials = new Material[] { new Material() };
 		manager.nodeScreenMaterials = new Material[] { new Material() };
 		manager.genericEnemyNames = new string[] { "enemy" };
-		manager.passwords = new string[] { "password0", "password1", "password2", "password3", "password4" };
+		manager.passwords = new string[10];
+		for (int i = 0; i < manager.passwords.Length; i++)
+			manager.passwords[i] = "password" + i;
 		manager.fakePasswords1 = new string[] { "guess" };
 		manager.fakePasswords2 = new string[] { "word" };
 
@@ -303,6 +320,24 @@ public static class Scenes
 			g.dungTextWindow.titleText = text(textWindow.transform, "", 0f, 10f);
 			g.dungTextWindow.bodyText = scrollingText(textWindow.transform, -18f, 8f);
 			g.dungTextWindow.moreText = text(textWindow.transform, "", 0f, -10f).gameObject;
+
+			GameObject itemGet = child(root.transform, "ItemGetWindow", 0f, -48f, true);
+			itemGet.AddComponent<SpriteRenderer>();
+			ItemGetWindow window = itemGet.AddComponent<ItemGetWindow>();
+			blanks(window);
+			g.itemGetWindow = window;
+			window.titleText = text(itemGet.transform, "", 0f, 10f);
+			window.getText = text(itemGet.transform, "", 0f, 7f);
+			window.itemGetObjs = child(itemGet.transform, "Item", 0f, 0f, true);
+			window.itemSprite = sprite(window.itemGetObjs.transform, "Picture", -12f, 2f);
+			window.quantityText = text(window.itemGetObjs.transform, "", -12f, -1f);
+			window.descriptionText = text(window.itemGetObjs.transform, "", -8f, 3f);
+			window.programGetObjs = child(itemGet.transform, "Program", 0f, 0f, false);
+			window.programSprite = sprite(window.programGetObjs.transform, "Picture", -12f, 2f);
+			window.programNameText = text(window.programGetObjs.transform, "", -12f, -1f);
+			window.programDescriptionText = text(window.programGetObjs.transform, "", -8f, 3f);
+			window.closeButton = closeButton(itemGet, out window.closeButtonSprite);
+			window.closeButtonSpriteFlash = sprite(itemGet.transform, "CloseFlash", 17f, 10f);
 		});
 	}
 
@@ -457,11 +492,8 @@ public static class Scenes
 	static void localnet()
 	{
 		DungeonMission first = zone(LOCALNET_ZONE_1, new Vector2(0, 0));
-		first.tilePrefabs = new GameObject[] { tilePrefab(MatchTile.MatchType.Research), tilePrefab(MatchTile.MatchType.Neighbor),
-			tilePrefab(MatchTile.MatchType.Treasure), tilePrefab(MatchTile.MatchType.Battery), tilePrefab(MatchTile.MatchType.Computer) };
-		DungeonTreasure treasure = place<DungeonTreasure>(first, new Vector2(1, 0), 0f);
-		treasure.zapPrefab = blankPrefab();
-		treasure.moneyGainFlyTextPrefab = flyTextPrefab();
+		first.tilePrefabs = localnetTiles();
+		treasure(first, new Vector2(1, 0));
 		BasicNPC npc = place<BasicNPC>(first, new Vector2(2, 0), 1f);
 		npc.npcName = "Ada";
 		npc.npcChatFilename = "Levels/Localnet/ada";
@@ -474,6 +506,16 @@ public static class Scenes
 		enemy.matchEnemyPrefabs = new GameObject[] { bug };
 		place<DungeonExit>(first, new Vector2(1, 2), 0f);
 		place<DungeonExit>(zone(LOCALNET_ZONE_2, new Vector2(0, 0)), new Vector2(2, 2), 0f);
+	}
+
+	/// <summary>
+	/// A battle's tiles with no bombs among them, so that only a bomb the player brings can merge
+	/// into none and stays where it is put.
+	/// </summary>
+	static GameObject[] localnetTiles()
+	{
+		return new GameObject[] { tilePrefab(MatchTile.MatchType.Research), tilePrefab(MatchTile.MatchType.Neighbor),
+			tilePrefab(MatchTile.MatchType.Treasure), tilePrefab(MatchTile.MatchType.Battery), tilePrefab(MatchTile.MatchType.Computer) };
 	}
 
 	/// <summary>
@@ -492,15 +534,9 @@ public static class Scenes
 		HealStoreItem heal = offer<HealStoreItem>("heal");
 		heal.healthGainFlyTextPrefab = flyTextPrefab();
 		StoreItem bomb = offer<StoreItem>("bomb");
-		bomb.itemToSpawn = EngineHost.newPrefab("bloodbomb");
-		bomb.itemToSpawn.AddComponent<SpriteRenderer>().sprite = new Sprite(2f, 2f);
-		bomb.itemToSpawn.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-		text(bomb.itemToSpawn.transform, "bomb", 0f, 0f);
-		BloodBomb item = bomb.itemToSpawn.AddComponent<BloodBomb>();
-		item.itemID = "bloodbomb";
-		item.hurtSound = new AudioClip();
-		item.normalBombSprite = new Sprite();
+		BloodBomb item = item<BloodBomb>("bloodbomb");
 		item.tilePrefab = tilePrefab(MatchTile.MatchType.Frag);
+		bomb.itemToSpawn = item.gameObject;
 		window.storeItemPrefabs = new GameObject[] { heal.transform.parent.gameObject, bomb.transform.parent.gameObject };
 		button(windowObj.transform, "leave", 0f, -6f, windowObj, "storeClosedButtonPressed");
 	}
@@ -514,6 +550,195 @@ public static class Scenes
 		T item = offerButton.AddComponent<T>();
 		item.costText = text(offerButton.transform, "", 0f, -1f);
 		return item;
+	}
+
+	// ---- what the player owns, and the networks that give it ----
+
+	static readonly string[] BADGES = { "apebadge", "eggbadge", "ratbadge", "squidbadge" };
+
+	/// <summary>
+	/// The cells of the badge hall where the badges hang, in the order of BADGES.
+	/// </summary>
+	public static readonly Vector2[] BADGE_CELLS = { new Vector2(0, 0), new Vector2(1, 0), new Vector2(2, 0), new Vector2(2, 1) };
+
+	/// <summary>
+	/// The item table's prefabs under the paths of its Prefab column: the ape bomb, the pentagram,
+	/// the four badges, each hung on its own cell of the badge hall, and the chat, egg and retreat
+	/// programs. Retreat only unlocks the battle's retreat, so it takes no slot.
+	/// </summary>
+	static void items()
+	{
+		ApeBombInventoryItem apeBomb = item<ApeBombInventoryItem>("apebomb");
+		apeBomb.usesQuantity = true;
+		apeBomb.tilePrefab = tilePrefab(MatchTile.MatchType.ApeBomb);
+		EngineHost.registerPrefab("Items/apebomb", apeBomb.gameObject);
+		PentagramInventoryItem pentagram = item<PentagramInventoryItem>("pentagram");
+		pentagram.usesQuantity = true;
+		pentagram.tilePrefab = tilePrefab(MatchTile.MatchType.Pentagram);
+		EngineHost.registerPrefab("Items/pentagram", pentagram.gameObject);
+		for (int i = 0; i < BADGES.Length; i++)
+		{
+			BadgeInventoryItem badge = item<BadgeInventoryItem>(BADGES[i]);
+			badge.isPermanent = true;
+			badge.gridPosToUse = BADGE_CELLS[i];
+			badge.badgePlacedPrefab = prefab("PlacedBadge", delegate(GameObject placed) { piece<GridPiece>(placed, 1f); });
+			badge.ballZapPrefab = blankPrefab();
+			EngineHost.registerPrefab("Items/" + BADGES[i], badge.gameObject);
+		}
+		program<ChatProgram>("chatprogram");
+		program<EggProgram>("eggprogram");
+		RetreatProgram retreat = program<RetreatProgram>("retreatprogram");
+		retreat.addToProgramInventory = false;
+		retreat.snapWhenReceived = false;
+	}
+
+	/// <summary>
+	/// An item's prefab: its picture with its ID written on it, and the collider the inventory's
+	/// pick finds.
+	/// </summary>
+	static T item<T>(string itemID) where T : InventoryItem
+	{
+		GameObject obj = EngineHost.newPrefab(itemID);
+		obj.AddComponent<SpriteRenderer>().sprite = new Sprite(2f, 2f);
+		obj.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		text(obj.transform, itemID, 0f, 0f);
+		T item = obj.AddComponent<T>();
+		blanks(item);
+		item.itemID = itemID;
+		return item;
+	}
+
+	/// <summary>
+	/// A program's prefab, registered under Programs/: an icon with its name that sends
+	/// programClicked when clicked, at the table's cost (0).
+	/// </summary>
+	static T program<T>(string programID) where T : Program
+	{
+		GameObject obj = EngineHost.newPrefab(programID);
+		obj.AddComponent<SpriteRenderer>().sprite = new Sprite(2f, 2f);
+		obj.AddComponent<AudioSource>();
+		T program = obj.AddComponent<T>();
+		program.programID = programID;
+		program.cost = 0;
+		program.programText = text(obj.transform, programID, 0f, 0f);
+		SelranexButton button = obj.AddComponent<SelranexButton>();
+		button.targetObject = obj;
+		button.messageName = "programClicked";
+		button.targetScale = 1.1f;
+		EngineHost.registerPrefab("Programs/" + programID, obj);
+		return program;
+	}
+
+	public const string RATNET_ENTRY = "Levels/Ratnet/ratnet_entry";
+	public const string RATNET_GATE = "Levels/Ratnet/ratnet_gate";
+	public const string RATNET_BOSS = "Levels/Ratnet/rat_boss_level";
+	public const string RATNET_VAULT = "Levels/Ratnet/ratnet_vault";
+	public const string RATNET_ARCHIVE = "Levels/Ratnet/ratnet_archive";
+
+	/// <summary>
+	/// The rat network's five zones, the player starting in the lower left of each. The entry: the
+	/// forum's intro text, shown once, and along the bottom row the egg badge buried under the
+	/// player, a treasure and the exit. The gate: Gekko's event gives the egg program and the ape
+	/// badge and opens the exit beside the player. The boss zone: rebuilds cost a fee, a treasure
+	/// lies under the player, a store above it, and Gekko in the middle sells the battle's cycles;
+	/// beating him opens the exit on his right. The vault
+	/// gives the chat program and the rat badge and unlocks the desktop's secrets; the archive gives
+	/// the retreat program and the squid badge. Each opens its exit beside the player.
+	/// </summary>
+	static void ratnet()
+	{
+		DungeonMission entry = zone(RATNET_ENTRY, new Vector2(0, 0));
+		entry.gameObject.AddComponent<TownIntro>();
+		BuriedItem eggBadge = place<BuriedItem>(entry, new Vector2(0, 0), 0f);
+		typeof(BuriedItem).GetField("_itemToSpawn", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(eggBadge, Resources.Load("Items/eggbadge"));
+		eggBadge.zapPrefab = blankPrefab();
+		eggBadge.cashSound = new AudioClip();
+		treasure(entry, new Vector2(1, 0));
+		place<DungeonExit>(entry, new Vector2(2, 0), 0f);
+
+		ratnetEvent(RATNET_GATE, "Levels/Ratnet/intro_event", "apebadge", "eggprogram");
+
+		DungeonMission boss = zone(RATNET_BOSS, new Vector2(0, 0));
+		boss.tilePrefabs = localnetTiles();
+		RatTutorial fees = boss.gameObject.AddComponent<RatTutorial>();
+		blanks(fees);
+		fees.moneyGainFlyTextPrefab = flyTextPrefab();
+		GameObject investment = child(boss.transform, "InvestmentWindow", 6f, -48f, true);
+		fees.investmentWindow = investment.AddComponent<InvestmentWindow>();
+		fees.investmentWindow.titleText = text(investment.transform, "INVEST", 0f, 6f);
+		fees.investmentWindow.descriptionText = text(investment.transform, "", 0f, 3f);
+		fees.investmentWindow.moneyText = text(investment.transform, "", 0f, -9f);
+		button(investment.transform, "-", -5f, -9f, investment, "minusButtonPressed");
+		button(investment.transform, "+", 5f, -9f, investment, "plusButtonPressed");
+		button(investment.transform, "ok", -3f, -13f, investment, "okayButtonPressed");
+		button(investment.transform, "cancel", 3f, -13f, investment, "cancelButtonPressed");
+		treasure(boss, new Vector2(0, 0));
+		store(place<DungeonStore>(boss, new Vector2(0, 1), 0f));
+		RatDungeonBoss gekko = place<RatDungeonBoss>(boss, new Vector2(1, 1), 1f);
+		gekko.cashSound = new AudioClip();
+		gekko.npcName = "Gekko";
+		gekko.enemyNames = new string[] { "GEKKO" };
+		gekko.npcChatFilename = "Levels/Ratnet/ratboss";
+		gekko.moneyGainFlyTextPrefab = flyTextPrefab();
+		gekko.explosionPrefab = blankPrefab();
+		gekko.onDefeatedFunction = "bossDefeated";
+		GameObject rat = matchEnemyPrefab<GlitchEnemy>(1);
+		rat.GetComponent<GlitchEnemy>().onRetreatChat = "Levels/Ratnet/ratretreat";
+		gekko.matchEnemyPrefabs = new GameObject[] { rat };
+		place<DungeonExit>(boss, new Vector2(2, 1), 0f).gameObject.SetActive(false);
+
+		ratnetEvent(RATNET_VAULT, "Levels/Ratnet/rat_outro_event", "ratbadge", "chatprogram");
+		ratnetEvent(RATNET_ARCHIVE, "Levels/Ratnet/archive_event", "squidbadge", "retreatprogram");
+	}
+
+	/// <summary>
+	/// A zone whose event file plays when it loads and gives the item and the program of those IDs;
+	/// its exit, beside the player, stays hidden until the event opens it.
+	/// </summary>
+	static void ratnetEvent(string name, string eventFile, string itemID, string programID)
+	{
+		DungeonMission mission = zone(name, new Vector2(0, 0));
+		EventSequence sequence = mission.gameObject.AddComponent<EventSequence>();
+		blanks(sequence);
+		sequence.eventSequenceFile = eventFile;
+		sequence.itemToGive = Resources.Load("Items/" + itemID) as GameObject;
+		sequence.programToGive = Resources.Load("Programs/" + programID) as GameObject;
+		place<DungeonExit>(mission, new Vector2(1, 0), 0f).gameObject.SetActive(false);
+	}
+
+	static void treasure(DungeonMission zone, Vector2 cell)
+	{
+		DungeonTreasure treasure = place<DungeonTreasure>(zone, cell, 0f);
+		treasure.zapPrefab = blankPrefab();
+		treasure.moneyGainFlyTextPrefab = flyTextPrefab();
+	}
+
+	public const string BADGE_HALL = "Levels/Endgame/badge_hall";
+	public const string WITCH_ROOM = "Levels/Endgame/witch_room";
+
+	/// <summary>
+	/// The badge hall: the player starts in the middle of the left column, each badge hangs on its
+	/// cell (BADGE_CELLS, along the wall from the lower left), and the special exit in the upper
+	/// right opens once all four hang. Its event plays on arrival when the ape, rat and squid badges have been given. Then the
+	/// witch's room, where the witch waits above the player.
+	/// </summary>
+	static void badgehall()
+	{
+		DungeonMission hall = zone(BADGE_HALL, new Vector2(0, 1));
+		BadgeHall badges = hall.gameObject.AddComponent<BadgeHall>();
+		EventSequence sequence = hall.gameObject.AddComponent<EventSequence>();
+		blanks(sequence);
+		sequence.requiresManualTrigger = true;
+		sequence.eventSequenceFile = "Levels/Endgame/badge_hall_event";
+		badges.specialExit = place<DungeonExit>(hall, new Vector2(2, 2), 0f).gameObject;
+		badges.specialExit.SetActive(false);
+
+		DungeonMission room = zone(WITCH_ROOM, new Vector2(1, 0));
+		GlitchWitch witch = place<GlitchWitch>(room, new Vector2(1, 1), 1f);
+		witch.npcName = "Witch";
+		witch.enemyNames = new string[] { "WITCH" };
+		witch.npcChatFilename = "Levels/Endgame/witch";
+		witch.explosionPrefab = blankPrefab();
 	}
 
 	/// <summary>
