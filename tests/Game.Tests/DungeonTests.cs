@@ -175,8 +175,8 @@ public class DungeonTests : GameTest
 		Scenes.place<DungeonExit>(first, new Vector2(1, 1), 0f);
 		Scenes.place<DungeonEnemy>(first, new Vector2(2, 2), 1f).explosionPrefab = _blank;
 		Scenes.place<DungeonExit>(Scenes.zone(ZONE_B, new Vector2(0, 0)), new Vector2(1, 0), 0f);
-		hold("pentagram", false);
-		hold("apebadge", true);
+		own("pentagram");
+		own("apebadge");
 		enterNetwork("TestNet", ZONE_A, ZONE_B);
 
 		// One move: the player's turn ends when it lands, the enemy takes its turn, then the player.
@@ -263,7 +263,7 @@ public class DungeonTests : GameTest
 		Scenes.place<DungeonExit>(first, new Vector2(1, 1), 0f);
 		Scenes.place<DungeonEnemy>(first, new Vector2(2, 2), 1f);
 		Scenes.zone(ZONE_B, new Vector2(0, 0));
-		hold("pentagram", false);
+		own("pentagram");
 		enterNetwork("TestNet", ZONE_A, ZONE_B);
 
 		// The quit button: refused while the move lands and on the enemies' turn, then it opens.
@@ -420,10 +420,11 @@ public class DungeonTests : GameTest
 		HealStoreItem healOffer = heal.AddComponent<HealStoreItem>();
 		healOffer.costText = text(heal, "Cost");
 		healOffer.healthGainFlyTextPrefab = _flyText;
-		window.storeItemPrefabs = new GameObject[] { storeItem("pentagram", 20), storeItem("apebomb", 80), storeItem("eggbadge", 30), heal };
+		window.storeItemPrefabs = new GameObject[] { storeItem("pentagram", 20), storeItem("eggbadge", 80), storeItem("apebomb", 30), heal };
 		// Three of the inventory's four slots taken: the pentagram fills the last.
-		for (int i = 0; i < 3; i++)
-			hold("item" + i, false);
+		own("apebadge");
+		own("ratbadge");
+		own("squidbadge");
 		enterNetwork("TestNet", ZONE_A);
 
 		dig(60);
@@ -433,15 +434,15 @@ public class DungeonTests : GameTest
 
 		buy("pentagram");
 		Assert.Equal(70, grid.money);
-		Assert.Equal(new string[] { "item0", "item1", "item2", "pentagram" }, heldItems());
-		buy("apebomb");
-		Assert.Equal("Not enough cash, mac!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
+		Assert.Equal(new string[] { "apebadge", "ratbadge", "squidbadge", "pentagram" }, heldItems());
 		buy("eggbadge");
+		Assert.Equal("Not enough cash, mac!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
+		buy("apebomb");
 		Assert.Equal("Ya got no room, bud!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
 		buy("instantheal");
 		Assert.Equal("You're all full, friend!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
 		Assert.Equal(70, grid.money);
-		Assert.Equal(new string[] { "item0", "item1", "item2", "pentagram" }, heldItems());
+		Assert.Equal(new string[] { "apebadge", "ratbadge", "squidbadge", "pentagram" }, heldItems());
 		frames(200);
 		Assert.Equal("Buy somethin' will ya!", EngineHost.findAll<StoreWindow>()[0].shopKeeperText.committedText);
 
@@ -524,33 +525,34 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void anInvestmentStepsWithinItsBoundsAndBuysCyclesForTheBattle()
 	{
-		RatDungeonBoss boss = Scenes.place<RatDungeonBoss>(ratZone(), new Vector2(0, 0), 1f);
-		boss.npcName = "Gekko";
-		boss.npcChatFilename = "npc/gekko";
-		boss.matchEnemyPrefabs = new GameObject[] { Scenes.matchEnemyPrefab<MatchEnemy>(1) };
-		boss.moneyGainFlyTextPrefab = _flyText;
-		writeResource("npc/gekko.xml", "<chat><post name=\"Gekko\">Invest in me.</post></chat>");
-		enterNetwork("TestNet", ZONE_A);
-
+		enterNetwork("RatNet", Scenes.RATNET_BOSS);
+		RatDungeonBoss boss = EngineHost.findAll<RatDungeonBoss>()[0];
+		clickCell(new Vector2(0, 1));
+		frames(40);
+		clickCell(new Vector2(1, 1));
+		frames(40);
+		Assert.Equal("talk", grid.digProgram.programText.committedText);
 		dig(60);
+		Assert.Equal("GEKKO.CHAT", grid.dungChatWindow.titleText.committedText);
 		clickAside();
 		InvestmentWindow investment = EngineHost.findAll<InvestmentWindow>()[0];
 		Assert.True(investment.isUp);
 		Assert.Equal(20, investment.moneyToInvest);
-		investment.SendMessage("minusButtonPressed");
+
+		// The amount steps by $20 between the $20 minimum and the $90 the player has.
+		click(investment.transform.Find("-").position);
 		Assert.Equal(20, investment.moneyToInvest);
 		for (int i = 0; i < 5; i++)
-			investment.SendMessage("plusButtonPressed");
-		Assert.Equal(100, investment.moneyToInvest);
-		investment.SendMessage("minusButtonPressed");
+			click(investment.transform.Find("+").position);
+		Assert.Equal(80, investment.moneyToInvest);
+		click(investment.transform.Find("-").position);
 		frames(1);
-		Assert.Equal("Purchasing 4 Cycles for the battle", investment.descriptionText.text);
-		Assert.Equal("$80", investment.moneyText.text);
+		Assert.Equal("Purchasing 3 Cycles for the battle", investment.descriptionText.text);
+		Assert.Equal("$60", investment.moneyText.text);
 
-		investment.SendMessage("okayButtonPressed");
-		frames(1);
-		Assert.Equal(20, grid.money);
-		Assert.Equal(4, boss.matchEnemyPrefabs[0].GetComponent<MatchEnemy>().playerActions);
+		click(investment.transform.Find("ok").position);
+		Assert.Equal(30, grid.money);
+		Assert.Equal(3, boss.matchEnemyPrefabs[0].GetComponent<MatchEnemy>().playerActions);
 		Assert.Equal("Loading Battle...", grid.battleWindowText.committedText);
 		Assert.Equal("An Enemy\nApproaches!", grid.battleAlertText.committedText);
 		frames(120);
@@ -561,82 +563,97 @@ public class DungeonTests : GameTest
 	[Fact]
 	public void rebuildingTheRatZoneChargesAGrowingFeeAndTooLittleMoneyLoses()
 	{
-		ratZone().GetComponent<RatTutorial>().neededMoney = 45;
-		writeResource("Levels/Ratnet/resetfee.xml", "<chat><post name=\"Gekko\">A rebuild costs COST_VALUE.</post></chat>");
-		writeResource("Levels/Ratnet/secondresetfee.xml", "<chat><post name=\"Gekko\">Again? COST_VALUE.</post></chat>");
-		writeResource("Levels/Ratnet/outofmoney.xml", "<chat><post name=\"Gekko\">You're broke.</post></chat>");
-		EggProgram egg = give<EggProgram>();
-		egg.cost = 0;
-		enterNetwork("TestNet", ZONE_A);
+		((GameObject)Resources.Load(Scenes.RATNET_BOSS)).GetComponent<RatTutorial>().neededMoney = 45;
+		Program egg = own("eggprogram").GetComponent<Program>();
+		enterNetwork("RatNet", Scenes.RATNET_BOSS);
 
 		press(egg);
 		frames(60);
-		Assert.Equal("A rebuild costs $20.", grid.dungChatWindow.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal("Rebuilding my zone? That will be $20.", chatText());
 		clickAside();
 		Assert.Equal(80, grid.money);
 		press(egg);
 		frames(60);
-		Assert.Equal("Again? $40.", grid.dungChatWindow.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal("Again? The fee has gone up: $40.", chatText());
 		Assert.Equal(80, grid.money);
 		clickAside();
 		Assert.Equal(40, grid.money);
 		Assert.Equal(120, RatTutorial.resetFee);
 
 		Assert.Equal("@GEKKO.CHAT", grid.dungChatWindow.titleText.committedText);
-		Assert.Equal("You're broke.", grid.dungChatWindow.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		frames(60);
+		Assert.Equal("You're under $45. No money, no network. Out you go.", chatText());
 		clickAside();
 		Assert.Equal(GridManager.GameState.LOSE_STATE, grid.currentState);
 		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
-	public void anEventFilesStepsRunInOrderAndSetTheirTriggers()
+	public void anEventFilesStepsRunInOrderAndGiveTheirItemAndProgramOncePerSave()
 	{
-		DungeonMission first = Scenes.zone(ZONE_A, new Vector2(0, 0));
-		Scenes.place<DungeonExit>(first, new Vector2(2, 2), 0f);
-		EventSequence sequence = first.gameObject.AddComponent<EventSequence>();
-		sequence.eventSequenceFile = "events/opening";
-		writeResource("events/opening.xml", "<event><chat filename=\"events/hello\" title=\"TUT.CHAT\"/>"
-			+ "<sequencetrigger name=\"saidHello\"/><delay time=\"1\"/><unlockfile name=\"notes\"/><unlockexit/></event>");
-		writeResource("events/hello.xml", "<chat><post name=\"Tut\">Welcome.</post></chat>");
-		enterNetwork("TestNet", ZONE_A);
-
-		Assert.Equal("TUT.CHAT", grid.dungChatWindow.titleText.committedText);
+		enterNetwork("RatNet", Scenes.RATNET_VAULT);
+		Assert.Equal("@GEKKO.CHAT", grid.dungChatWindow.titleText.committedText);
 		Assert.Equal(GridManager.GameState.TEXT_STATE, grid.currentState);
-		Assert.False(_hub.hasSeenSequenceTrigger("saidHello"));
 		clickAside();
-		Assert.True(_hub.hasSeenSequenceTrigger("saidHello"));
-		Assert.Equal(GridManager.GameState.EVENT_SEQUENCE_STATE, grid.currentState);
-		Assert.False(_hub.isFileUnlocked("notes"));
-		Assert.Equal(0f, grid.exit.alpha);
-		frames(40);
-		Assert.True(_hub.isFileUnlocked("notes"));
+		clickAside();
+		Assert.Equal("PROGRAM UNLOCKED!", grid.itemGetWindow.titleText.committedText);
+		Assert.Equal(GridManager.GameState.ITEM_STATE, grid.currentState);
+		// An important find can't be closed for its first seconds.
+		clickAside();
+		Assert.True(grid.itemGetWindow.isUp);
+		frames(200);
+		clickAside();
+		Assert.Equal("ITEM GET!", grid.itemGetWindow.titleText.committedText);
+		Assert.Equal("chatprogram", grid.programInventory._slots[0].program.GetComponent<Program>().programID);
+		Assert.False(_hub.hasSeenSequenceTrigger("openedGekkosVault"));
+		frames(220);
+		clickAside();
+		Assert.True(_hub.hasSeenSequenceTrigger("openedGekkosVault"));
+		Assert.True(_hub.isFileUnlocked("secrets1"));
+		Assert.True(grid.exit.gameObject.activeSelf);
 		Assert.True(grid.exit.alpha > 0f);
 		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Equal(new string[] { "ratbadge" }, heldItems());
+		Assert.True(_hub.isPermanentItemReceived("ratbadge") && _hub.isPermanentItemReceived("chatprogram"));
+
+		// The next run: nothing is given again.
+		grid.maybeQuitPressed();
+		grid.confirmWindow.SendMessage("yesButtonPressed");
+		frames(240);
+		enterNetwork("RatNet", Scenes.RATNET_VAULT);
+		clickAside();
+		clickAside();
+		Assert.Equal("NOTHING GET!", grid.itemGetWindow.titleText.committedText);
+		frames(220);
+		clickAside();
+		Assert.Equal("NOTHING GET!", grid.itemGetWindow.titleText.committedText);
+		frames(220);
+		clickAside();
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.Equal(new string[] { "ratbadge" }, heldItems());
+		Assert.Single(EngineHost.findAll<Program>().FindAll(p => p.programID == "chatprogram"));
 		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
 	public void aSeenTutorialDoesNotPlayAgainOnTheNextVisit()
 	{
-		Scenes.zone(ZONE_A, new Vector2(0, 0)).gameObject.AddComponent<TownIntro>();
-		string intro = "FWD: welcome to town.";
-		for (int i = 1; i < 25; i++)
-			intro += "\nline " + i;
-		writeResource("town/townintro.txt", intro);
-		enterNetwork("TestNet", ZONE_A);
+		enterNetwork("RatNet", Scenes.RATNET_ENTRY);
 		DungeonTextWindow window = grid.dungTextWindow;
 		Assert.Equal("FWD:FORUM", window.titleText.committedText);
 		Assert.Equal(GridManager.GameState.TEXT_STATE, grid.currentState);
 		clickAside();
-		Assert.Equal("<more--click>", window.moreText.GetComponent<tk2dTextMesh>().committedText);
-		Assert.StartsWith("FWD: welcome to town.\nline 1\n", window.bodyText.GetComponent<tk2dTextMesh>().committedText);
-		clickAside();
 		clickAside();
 		Assert.Equal("<end of file>", window.moreText.GetComponent<tk2dTextMesh>().committedText);
-		Assert.EndsWith("\nline 24", window.bodyText.GetComponent<tk2dTextMesh>().committedText);
+		Assert.StartsWith("FWD: welcome to Ratnet\n", window.bodyText.GetComponent<tk2dTextMesh>().committedText);
 		clickAside();
 		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+
+		// What lies under the player is an item: it comes up into the inventory.
+		dig(60);
+		Assert.Equal("ITEM GET!", grid.itemGetWindow.titleText.committedText);
+		clickAside();
+		Assert.Equal(new string[] { "eggbadge" }, heldItems());
 
 		grid.maybeQuitPressed();
 		grid.confirmWindow.SendMessage("yesButtonPressed");
@@ -645,46 +662,70 @@ public class DungeonTests : GameTest
 		Assert.Equal("SO IT GOES", _hub.returnTitle);
 		Assert.Contains("town/townintro", PlayerPrefs.GetString("2-tutorialsSeen"));
 
-		enterNetwork("TestNet", ZONE_A);
-		Assert.Equal("", grid.dungTextWindow.titleText.committedText);
+		enterNetwork("RatNet", Scenes.RATNET_ENTRY);
 		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.False(grid.dungTextWindow.isUp);
 		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
-	public void registeringAllFourBadgesRevealsTheSpecialExit()
+	public void theBadgeHallsEventPlaysAndEachBadgeHangsOnlyOnItsCellUntilAllFourRevealTheExit()
 	{
-		DungeonMission hall = Scenes.zone("Levels/Endgame/badge_hall", new Vector2(1, 1));
-		hall.gameObject.AddComponent<BadgeHall>().specialExit = Scenes.place<DungeonExit>(hall, new Vector2(2, 2), 0f).gameObject;
-		GameObject placed = EngineHost.newPrefab("PlacedBadge");
-		Scenes.piece<GridPiece>(placed, 1f);
-		foreach (string id in new string[] { "apebadge", "eggbadge", "ratbadge", "squidbadge" })
-		{
-			GameObject badge = EngineHost.newPrefab(id);
-			badge.AddComponent<BoxCollider>();
-			BadgeInventoryItem item = badge.AddComponent<BadgeInventoryItem>();
-			item.itemID = id;
-			item.isPermanent = true;
-			item.gridPosToUse = new Vector2(1, 1);
-			item.badgePlacedPrefab = placed;
-			item.ballZapPrefab = _blank;
-			Object.Instantiate(badge);
-		}
-		frames(1);
-		enterNetwork("Badgehall", "Levels/Endgame/badge_hall");
+		string[] badges = { "apebadge", "eggbadge", "ratbadge", "squidbadge" };
+		foreach (string badge in badges)
+			own(badge);
+		foreach (string given in new string[] { "apebadge", "ratbadge", "squidbadge" })
+			_hub.receivedPermanentItem(given);
+		enterNetwork("Badgehall", Scenes.BADGE_HALL, Scenes.WITCH_ROOM);
+		Assert.Equal("@CHEWY.CHAT", grid.dungChatWindow.titleText.committedText);
+		clickAside();
+		clickAside();
+		Assert.True(_hub.hasSeenSequenceTrigger("zenchatfinal"));
+		Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+		Assert.False(grid.exit.gameObject.activeSelf);
 
-		foreach (InventoryItem badge in new List<InventoryItem>(_hub.inventory.allItems()))
+		// Off its cell a badge hangs nowhere.
+		grid.itemButtonPressed();
+		frames(30);
+		click(_hub.inventory._slots[0].item.transform.position);
+		frames(2);
+		Assert.Equal(GridManager.GameState.ITEM_STATE, grid.currentState);
+		grid.itemCancelButtonPressed();
+		frames(30);
+
+		for (int i = 0; i < badges.Length; i++)
 		{
-			Assert.Equal(0f, grid.exit.alpha);
+			Assert.False(grid.exit.gameObject.activeSelf);
+			clickCell(Scenes.BADGE_CELLS[i]);
+			frames(40);
 			grid.itemButtonPressed();
 			frames(30);
-			click(badge.transform.position);
+			click(_hub.inventory._slots[i].item.transform.position);
 			frames(2);
 			Assert.Equal(GridManager.GameState.RUN_STATE, grid.currentState);
+			Assert.Equal(i + 1, EngineHost.findAll<GridPiece>().FindAll(p => p.name.StartsWith("PlacedBadge")).Count);
 		}
-		Assert.Equal(4, EngineHost.findAll<GridPiece>().FindAll(p => p.name.StartsWith("PlacedBadge")).Count);
 		frames(40);
+		Assert.True(grid.exit.gameObject.activeSelf);
 		Assert.True(grid.exit.alpha > 0f);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void theWitchsChatClearsTheRunAndGlitchesIntoTheCredits()
+	{
+		enterNetwork("Badgehall", Scenes.WITCH_ROOM);
+		Assert.Equal(1, PlayerPrefs.GetInt("inMiddleOfDungeon"));
+		clickCell(new Vector2(1, 1));
+		frames(40);
+		Assert.Equal("WITCH.CHAT", grid.dungChatWindow.titleText.committedText);
+		clickAside();
+		clickAside();
+		Assert.Equal(0, PlayerPrefs.GetInt("inMiddleOfDungeon"));
+		frames(300);
+		Assert.Equal("Credits", Application.loadedLevelName);
+		Assert.Empty(EngineHost.findAll<DungeonGridManager>());
+		Assert.Equal(-64f, _hub.programBank.transform.position.x);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -805,16 +846,19 @@ public class DungeonTests : GameTest
 	}
 
 	/// <summary>
-	/// An item the player holds: made in the hub, where it puts itself in the inventory.
+	/// An item or program of the item table that the player owns: made in the hub from the host's
+	/// prefab, where it puts itself in the inventory.
 	/// </summary>
-	void hold(string itemID, bool permanent)
+	GameObject own(string itemID)
 	{
-		GameObject obj = EngineHost.newPrefab(itemID);
-		InventoryItem item = obj.AddComponent<InventoryItem>();
-		item.itemID = itemID;
-		item.isPermanent = permanent;
-		Object.Instantiate(obj);
+		GameObject obj = (GameObject)Object.Instantiate(ItemDatabase.getItem(itemID));
 		frames(1);
+		return obj;
+	}
+
+	string chatText()
+	{
+		return grid.dungChatWindow.chatbox1.bodyText.GetComponent<tk2dTextMesh>().committedText;
 	}
 
 	GameObject storeItem(string itemID, int cost)
@@ -823,24 +867,8 @@ public class DungeonTests : GameTest
 		StoreItem storeItem = offer.AddComponent<StoreItem>();
 		storeItem.cost = cost;
 		storeItem.costText = text(offer, "Cost");
-		storeItem.itemToSpawn = EngineHost.newPrefab(itemID);
-		storeItem.itemToSpawn.AddComponent<InventoryItem>().itemID = itemID;
+		storeItem.itemToSpawn = ItemDatabase.getItem(itemID);
 		return offer;
-	}
-
-	/// <summary>
-	/// A zone of the rat network: its tutorial charges rebuild fees and holds the investment window.
-	/// </summary>
-	DungeonMission ratZone()
-	{
-		DungeonMission mission = Scenes.zone(ZONE_A, new Vector2(0, 0));
-		RatTutorial tutorial = mission.gameObject.AddComponent<RatTutorial>();
-		tutorial.moneyGainFlyTextPrefab = _flyText;
-		tutorial.investmentWindow = part<InvestmentWindow>(mission.gameObject, "InvestmentWindow");
-		tutorial.investmentWindow.titleText = text(tutorial.investmentWindow.gameObject, "Title");
-		tutorial.investmentWindow.descriptionText = text(tutorial.investmentWindow.gameObject, "Description");
-		tutorial.investmentWindow.moneyText = text(tutorial.investmentWindow.gameObject, "Money");
-		return mission;
 	}
 
 	GameObject treasurePrefab()

@@ -17,36 +17,7 @@ public class HubTests : GameTest
 		PersistentHubManager.shouldSave = true;
 		PersistentHubManager.loadButNotSave = false;
 		HubManager.startWithSecretsFolderOpen = false;
-		registerItems();
 		Scenes.register();
-	}
-
-	/// <summary>
-	/// The prefabs the item table names, as ItemDatabase.getItem loads them: counted items with a
-	/// collider for the inventory's raycast, and programs clicked through their button.
-	/// </summary>
-	static void registerItems()
-	{
-		foreach (string id in new string[] { "pentagram", "apebomb", "apebadge", "eggbadge", "ratbadge" })
-		{
-			GameObject item = EngineHost.newPrefab(id);
-			item.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-			InventoryItem inventoryItem = item.AddComponent<InventoryItem>();
-			inventoryItem.itemID = id;
-			inventoryItem.usesQuantity = true;
-			EngineHost.registerPrefab("Items/" + id, item);
-		}
-		foreach (string id in new string[] { "chatprogram", "eggprogram", "retreatprogram" })
-		{
-			GameObject program = EngineHost.newPrefab(id);
-			program.AddComponent<SpriteRenderer>().sprite = new Sprite(2f, 2f);
-			program.AddComponent<Program>().programID = id;
-			SelranexButton button = program.AddComponent<SelranexButton>();
-			button.targetObject = program;
-			button.messageName = "programClicked";
-			button.targetScale = 1.1f;
-			EngineHost.registerPrefab("Programs/" + id, program);
-		}
 	}
 
 	/// <summary>
@@ -58,7 +29,6 @@ public class HubTests : GameTest
 		EngineHost.reset();
 		EngineHost.resourcesRoot = _resources;
 		EngineHost.playerPrefsFile = prefs;
-		registerItems();
 		Scenes.register();
 	}
 
