@@ -589,6 +589,34 @@ public class DungeonTests : GameTest
 	}
 
 	[Fact]
+	public void theChatProgramAsksForTheZonesHintAndTheRetreatProgramOnlyUnlocksTheRetreat()
+	{
+		Program chat = own("chatprogram").GetComponent<Program>();
+		own("retreatprogram");
+		Assert.True(_hub.hasUnlockedRetreat);
+		Assert.Empty(EngineHost.findAll<RetreatProgram>());
+		Scenes.zone(ZONE_A, new Vector2(0, 0));
+		enterNetwork("RatNet", Scenes.RATNET_BOSS);
+
+		press(chat);
+		frames(90);
+		Assert.Equal("@CHEWY.CHAT", grid.dungChatWindow.titleText.committedText);
+		Assert.Equal("Gekko sells cycles. Buy a few, and bring a bomb to the battle.", chatText());
+		Assert.Equal(100, grid.money);
+		clickAside();
+
+		// Elsewhere there is nothing to tell.
+		grid.maybeQuitPressed();
+		grid.confirmWindow.SendMessage("yesButtonPressed");
+		frames(240);
+		enterNetwork("TestNet", ZONE_A);
+		press(chat);
+		frames(90);
+		Assert.Equal("Looks like you've got this one. No hints needed here.", chatText());
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
 	public void anEventFilesStepsRunInOrderAndGiveTheirItemAndProgramOncePerSave()
 	{
 		enterNetwork("RatNet", Scenes.RATNET_VAULT);
