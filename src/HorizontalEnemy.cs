@@ -34,5 +34,6 @@ public class HorizontalEnemy : ClockwiseEnemy {
 				walkTo (nextPoint);
 			}
 		}
+		_endTurnNextSync = true;
 	}
 }
