@@ -894,8 +894,8 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// The mission hub: tutorial, frag, treasure, trap and network buttons, info panels that slide
-	/// up from y -48 with their buttons, and quit with its prompt.
+	/// The mission hub: tutorial, frag, treasure, stakeout, trap and network buttons, info panels
+	/// that slide up from y -48 with their buttons, and quit with its prompt.
 	/// </summary>
 	public static void hubScene()
 	{
@@ -908,16 +908,18 @@ public static class Scenes
 		hub.missionButtons = child(root.transform, "MissionButtons", 0f, 0f, true);
 		Transform missions = hub.missionButtons.transform;
 		button(missions, "TUTORIAL", -16f, 10f, root, "tutorialPressed");
-		button(missions, "FRAG", -16f, 4f, root, "fragMissionPressed");
-		button(missions, "?", -8f, 4f, root, "fragInfoPressed");
-		button(missions, "TREASURE", -16f, -2f, root, "treasureMissionPressed");
-		button(missions, "?", -8f, -2f, root, "treasureInfoPressed");
-		button(missions, "TRAP", -16f, -8f, root, "trapMissionPressed");
-		button(missions, "NETWORK", -16f, -14f, root, "networkPressed");
+		button(missions, "FRAG", -16f, 5f, root, "fragMissionPressed");
+		button(missions, "?", -8f, 5f, root, "fragInfoPressed");
+		button(missions, "TREASURE", -16f, 0f, root, "treasureMissionPressed");
+		button(missions, "?", -8f, 0f, root, "treasureInfoPressed");
+		button(missions, "STAKEOUT", -16f, -5f, root, "stakeoutMissionPressed");
+		button(missions, "?", -8f, -5f, root, "stakeoutInfoPressed");
+		button(missions, "TRAP", -16f, -10f, root, "trapMissionPressed");
+		button(missions, "NETWORK", -16f, -15f, root, "networkPressed");
 		hub.tutorialInfo = infoPanel(root, "TUTORIAL: frag the one enemy", "OK", "tutorialOkayPressed");
 		hub.fragInfo = infoPanel(root, "FRAG: frag every enemy", "BACK", "fragInfoBackPressed");
 		hub.treasureInfo = infoPanel(root, "TREASURE: find the data", "BACK", "treasureInfoBackPressed");
-		hub.stakeoutInfo = child(root.transform, "StakeoutInfo", 0f, -48f, true);
+		hub.stakeoutInfo = infoPanel(root, "STAKEOUT: frag the thief, keep the vaults", "BACK", "stakeoutInfoBackPressed");
 
 		button(root.transform, "QUIT", 20f, -16f, root, "quitButtonPressed");
 		hub.quitConfirm = child(root.transform, "QuitConfirm", 0f, 0f, false);
@@ -955,8 +957,9 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// The grid with the mission prefabs (frag, treasure, trap), the text window, status bar, money
-	/// texts, the frag program and, on the left, the menu and end buttons. The menu waits at y -48.
+	/// The grid with the mission prefabs (frag, treasure, stakeout, trap; the duel a frag mission),
+	/// the text window, status bar, money texts, the frag program and, on the left, the menu and end
+	/// buttons. The menu waits at y -48.
 	/// </summary>
 	static void gridScene(string endLabel, string endMessage, string leaveLabel, string leaveMessage)
 	{
@@ -964,7 +967,7 @@ public static class Scenes
 		Camera.main.orthographicSize = 20f;
 		GameObject root = new GameObject("Grid");
 		GridManager grid = root.AddComponent<GridManager>();
-		grid.missionTypes = new GameObject[] { fragMissionPrefab(), treasureMissionPrefab(), null, trapMissionPrefab() };
+		grid.missionTypes = new GameObject[] { fragMissionPrefab(), treasureMissionPrefab(), stakeoutMissionPrefab(), trapMissionPrefab(), null, fragMissionPrefab() };
 		grid.clickSound = new AudioClip();
 		grid.nothingSound = new AudioClip();
 		grid.textWindow = missionTextWindow();
@@ -973,17 +976,11 @@ public static class Scenes
 		grid.moneyText = text(null, "", -20f, 14f);
 		grid.moveMoneyText = text(root.transform, "", 0f, 0f);
 
-		GameObject frag = child(null, "FragProgram", -20f, 6f, true);
-		frag.AddComponent<AudioSource>();
-		text(frag.transform, "", 0f, 3f);
-		FragProgram program = frag.AddComponent<FragProgram>();
-		program.startFragSound = new AudioClip();
-		program.explosionSound = new AudioClip();
-		program.addToProgramInventory = false;
-		program.cost = 10;
-		program.fragButton = button(frag.transform, "FRAG", 0f, 0f, frag, "programClicked");
-		program.fragCancelButton = button(frag.transform, "CANCEL", 0f, 0f, frag, "programClicked");
-		program.fragCancelButton.SetActive(false);
+		FragProgram frag = gridProgram<FragProgram>(null, "FRAG", -20f, 6f, true);
+		frag.startFragSound = new AudioClip();
+		frag.explosionSound = new AudioClip();
+		frag.fragButton = frag.transform.Find("FRAG").gameObject;
+		frag.fragCancelButton = cancelButton(frag);
 
 		button(null, "MENU", -20f, -6f, root, "menuButtonPressed");
 		button(null, endLabel, -20f, -12f, root, endMessage);
@@ -991,6 +988,33 @@ public static class Scenes
 		text(grid.menu.transform, "PAUSED", 0f, 6f);
 		button(grid.menu.transform, "RESUME", -5f, 0f, root, "resumeButtonPressed");
 		button(grid.menu.transform, leaveLabel, 5f, 0f, root, leaveMessage);
+	}
+
+	/// <summary>
+	/// A program of the grid's left side, $10 a use: its cost text above its button, which sends
+	/// programClicked, and an AudioSource for its sounds.
+	/// </summary>
+	static T gridProgram<T>(Transform parent, string name, float x, float y, bool active) where T : Program
+	{
+		GameObject go = child(parent, typeof(T).Name, x, y, active);
+		go.AddComponent<AudioSource>();
+		text(go.transform, "", 0f, 3f);
+		T program = go.AddComponent<T>();
+		program.addToProgramInventory = false;
+		program.cost = 10;
+		button(go.transform, name, 0f, 0f, go, "programClicked");
+		return program;
+	}
+
+	/// <summary>
+	/// The cancel button of a program that picks a target, over its button and shown while it is
+	/// selected.
+	/// </summary>
+	static GameObject cancelButton(Program program)
+	{
+		GameObject cancel = button(program.transform, "CANCEL", 0f, 0f, program.gameObject, "programClicked");
+		cancel.SetActive(false);
+		return cancel;
 	}
 
 	/// <summary>
@@ -1038,18 +1062,19 @@ public static class Scenes
 		node.greenSprite = new Sprite();
 		node.redSprite = new Sprite();
 		node.brightRedSprite = new Sprite();
+		node.brightWarpSprite = new Sprite();
 		node.explosionPrefab = blankPrefab();
 		node.moneyfiles = new string[] { "money1" };
 		return node;
 	}
 
 	/// <summary>
-	/// The missions' one kind of enemy, made once, with its status bar sprite.
+	/// An enemy kind of the missions, made once, with its status bar sprite.
 	/// </summary>
-	static GameObject legacyEnemyPrefab()
+	static GameObject legacyEnemyPrefab<T>() where T : Enemy
 	{
-		return cached("Enemy", delegate {
-			Enemy enemy = gridPiecePrefab<Enemy>("Enemy");
+		return cached(typeof(T).Name, delegate {
+			T enemy = gridPiecePrefab<T>(typeof(T).Name);
 			enemy.enemyCost = 20;
 			enemy.explosionPrefab = blankPrefab();
 			enemy.statusBarSpritePrefab = EngineHost.newPrefab("EnemyStatus");
@@ -1060,18 +1085,20 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// A mission prefab with what every mission reads: its nodes, player and enemies (of one plain
-	/// kind, standing still unless engaged), enemy names and clue files.
+	/// A mission prefab with what every mission reads: its nodes, player and enemies, enemy names
+	/// and clue files. Each enemy class is in the slot of its behaviour: the plain Enemy stays put
+	/// unless scanned or engaged (none of the classes is aggressive, so that slot has it too),
+	/// ClockwiseEnemy turns clockwise and HorizontalEnemy sets off left or right at random.
 	/// </summary>
 	static T legacyMissionPrefab<T>(params string[] cluefiles) where T : Mission
 	{
 		T mission = EngineHost.newPrefab(typeof(T).Name).AddComponent<T>();
 		mission.nodePrefab = computerNodePrefab<ComputerNode>("Node").gameObject;
 		mission.playerPrefab = gridPiecePrefab<Player>("Player").gameObject;
-		mission.stationaryEnemyPrefab = legacyEnemyPrefab();
-		mission.aggresiveEnemyPrefab = legacyEnemyPrefab();
-		mission.clockwiseEnemyPrefab = legacyEnemyPrefab();
-		mission.randomEnemyPrefab = legacyEnemyPrefab();
+		mission.stationaryEnemyPrefab = legacyEnemyPrefab<Enemy>();
+		mission.aggresiveEnemyPrefab = legacyEnemyPrefab<Enemy>();
+		mission.clockwiseEnemyPrefab = legacyEnemyPrefab<ClockwiseEnemy>();
+		mission.randomEnemyPrefab = legacyEnemyPrefab<HorizontalEnemy>();
 		mission.enemyNames = new string[] { "VIRUS.EXE" };
 		mission.cluefiles = cluefiles;
 		return mission;
@@ -1085,8 +1112,9 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// A frag mission (or the trap mission, a frag mission); the scan, warp and probe buttons that
-	/// later levels show are blank.
+	/// A frag mission (or the trap mission, a frag mission) with the scan, warp and probe programs
+	/// that later levels show. The warp lands on the dungeon's nodes only, so it finds no target on
+	/// these.
 	/// </summary>
 	static GameObject fragMission<T>() where T : FragMission
 	{
@@ -1095,10 +1123,25 @@ public static class Scenes
 		mission.duoIntroFiles = new string[] { "duo1" };
 		mission.neededMoney = 5;
 		mission.targetText = statusTextPrefab("TARGET:");
-		mission.scanButton = child(mission.transform, "ScanButton", 0f, 0f, false);
-		mission.warpButton = child(mission.transform, "WarpButton", 0f, 0f, false);
-		mission.probeButton = child(mission.transform, "ProbeButton", 0f, 0f, false);
+		mission.scanButton = gridProgram<ScanProgram>(mission.transform, "SCAN", -13f, 6f, false).gameObject;
+		WarpProgram warp = gridProgram<WarpProgram>(mission.transform, "WARP", -20f, 0f, false);
+		warp.warpButton = warp.transform.Find("WARP").gameObject;
+		warp.warpCancelButton = cancelButton(warp);
+		warp.smallExplosionPrefab = blankPrefab();
+		mission.warpButton = warp.gameObject;
+		ProbeProgram probe = gridProgram<ProbeProgram>(mission.transform, "PROBE", -13f, 0f, false);
+		probe.probePrefab = probePrefab();
+		mission.probeButton = probe.gameObject;
 		return mission.gameObject;
+	}
+
+	/// <summary>
+	/// The piece a probe program drops (and the stakeout mission lays out): src has no class of its
+	/// own for it, so it is a plain grid piece.
+	/// </summary>
+	static GameObject probePrefab()
+	{
+		return cached("Probe", delegate { return gridPiecePrefab<GridPiece>("Probe").gameObject; });
 	}
 
 	static GameObject fragMissionPrefab()
@@ -1108,7 +1151,27 @@ public static class Scenes
 
 	static GameObject trapMissionPrefab()
 	{
-		return cached("TrapMission", fragMission<TrapMission>);
+		return cached("TrapMission", trapMission);
+	}
+
+	/// <summary>
+	/// The trap mission: a frag mission with the programs that trap an enemy, connect and sever
+	/// (links) and the firewall.
+	/// </summary>
+	static GameObject trapMission()
+	{
+		GameObject mission = fragMission<TrapMission>();
+		ConnectProgram connect = gridProgram<ConnectProgram>(mission.transform, "CONNECT", -13f, -6f, true);
+		connect.connectButton = connect.transform.Find("CONNECT").gameObject;
+		connect.connectCancelButton = cancelButton(connect);
+		connect.connectText = label(connect.gameObject);
+		DisconnectProgram sever = gridProgram<DisconnectProgram>(mission.transform, "SEVER", -13f, -12f, true);
+		sever.disconnectButton = sever.transform.Find("SEVER").gameObject;
+		sever.disconnectCancelButton = cancelButton(sever);
+		sever.disconnectText = label(sever.gameObject);
+		FirewallProgram firewall = gridProgram<FirewallProgram>(mission.transform, "FIREWALL", -13f, 12f, true);
+		firewall.firewallPrefab = gridPiecePrefab<Firewall>("Firewall").gameObject;
+		return mission;
 	}
 
 	static GameObject treasureMissionPrefab()
@@ -1116,6 +1179,10 @@ public static class Scenes
 		return cached("TreasureHuntMission", treasureMission);
 	}
 
+	/// <summary>
+	/// The treasure mission, with the programs that find its data: the siphon (DigProgram) and the
+	/// swap between a plain node and a data node.
+	/// </summary>
 	static GameObject treasureMission()
 	{
 		TreasureHuntMission mission = legacyMissionPrefab<TreasureHuntMission>("treasureclue1", "treasureclue1", "treasureclue1");
@@ -1123,10 +1190,51 @@ public static class Scenes
 		mission.duoIntroFiles = new string[] { "duo1" };
 		mission.neededMoney = 5;
 		mission.targetText = statusTextPrefab("");
+		// The data is hidden (its sprite clear) until its node is siphoned.
 		Treasure treasure = gridPiecePrefab<Treasure>("Treasure");
-		treasure.statusBarSpritePrefab = EngineHost.newPrefab("TreasureStatus");
-		child(treasure.statusBarSpritePrefab.transform, "Sprite", 0f, 0f, true).AddComponent<SpriteRenderer>();
+		treasure.GetComponentInChildren<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
+		treasure.statusBarSpritePrefab = treasureStatusPrefab();
 		mission.treasurePrefab = treasure.gameObject;
+		gridProgram<DigProgram>(mission.transform, "SIPHON", -13f, 6f, true);
+		SwapProgram swap = gridProgram<SwapProgram>(mission.transform, "SWAP", -13f, 0f, true);
+		swap.normalNodePrefab = mission.nodePrefab;
+		ComputerNode dataNode = computerNodePrefab<TreasureComputerNode>("DataNode");
+		dataNode.nodeType = ComputerNode.NodeType.Treasure;
+		swap.treasureNodePrefab = dataNode.gameObject;
+		return mission.gameObject;
+	}
+
+	static GameObject treasureStatusPrefab()
+	{
+		return prefab("TreasureStatus", delegate(GameObject status) {
+			child(status.transform, "Sprite", 0f, 0f, true).AddComponent<SpriteRenderer>();
+		});
+	}
+
+	static GameObject stakeoutMissionPrefab()
+	{
+		return cached("StakeoutMission", stakeoutMission);
+	}
+
+	/// <summary>
+	/// The stakeout mission: a thief (a clockwise enemy) among vaults and probes, the steps text, and
+	/// the stakeout program, which waits a turn. A vault's sprite is on its root, where the mission
+	/// colours it.
+	/// </summary>
+	static GameObject stakeoutMission()
+	{
+		StakeoutMission mission = legacyMissionPrefab<StakeoutMission>("stakeoutclue1");
+		mission.introFiles = new string[] { "stakeout1" };
+		mission.neededMoney = 5;
+		mission.targetText = statusTextPrefab("");
+		mission.thiefPrefab = legacyEnemyPrefab<ClockwiseEnemy>();
+		mission.probePrefab = probePrefab();
+		mission.stepsText = text(mission.transform, "", -20f, 0f);
+		GameObject vault = EngineHost.newPrefab("Vault");
+		vault.AddComponent<SpriteRenderer>().sprite = new Sprite();
+		vault.AddComponent<Treasure>().statusBarSpritePrefab = treasureStatusPrefab();
+		mission.treasurePrefab = vault;
+		gridProgram<StakeoutProgram>(mission.transform, "STAKEOUT", -13f, 6f, true);
 		return mission.gameObject;
 	}
 
@@ -1184,15 +1292,15 @@ public static class Scenes
 		node.playerColor = new Color(0f, 1f, 0f);
 		node.enemyColor = new Color(1f, 0f, 0f);
 		node.tvStatic = child(node.transform, "Static", 0f, 0f, true);
-		node.stationaryEnemyPrefab = legacyEnemyPrefab();
-		node.aggresiveEnemyPrefab = legacyEnemyPrefab();
-		node.clockwiseEnemyPrefab = legacyEnemyPrefab();
-		node.randomEnemyPrefab = legacyEnemyPrefab();
+		node.stationaryEnemyPrefab = legacyEnemyPrefab<Enemy>();
+		node.aggresiveEnemyPrefab = legacyEnemyPrefab<Enemy>();
+		node.clockwiseEnemyPrefab = legacyEnemyPrefab<ClockwiseEnemy>();
+		node.randomEnemyPrefab = legacyEnemyPrefab<HorizontalEnemy>();
 		mission.nodePrefab = node.gameObject;
 		mission.playerPrefab = gridPiecePrefab<NetworkPlayer>("NetworkPlayer").gameObject;
 		mission.treasurePrefab = gridPiecePrefab<NetworkTreasure>("Bank").gameObject;
 		NetworkEnemy enemy = gridPiecePrefab<NetworkEnemy>("NetworkEnemy");
-		enemy.enemyPrefabs = new GameObject[] { legacyEnemyPrefab() };
+		enemy.enemyPrefabs = new GameObject[] { legacyEnemyPrefab<Enemy>() };
 		enemy.explosionPrefab = blankPrefab();
 		mission.networkEnemyPrefab = enemy.gameObject;
 		grid.missionTypes = new GameObject[] { mission.gameObject };

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
-/// The legacy prototype: main menu, mission hub and frag missions (J18), the network map with its
-/// invasions and bank (J19), and the title and trailer sequences (J20).
+/// The legacy prototype: main menu, mission hub and its missions with their programs (J18, J8), the
+/// network map with its invasions, duels and bank (J19), and the title and trailer sequences (J20).
 /// </summary>
 public class LegacyTests : GameTest
 {
@@ -19,7 +19,7 @@ public class LegacyTests : GameTest
 		Scenes.register();
 	}
 
-	// ---- J18: main menu, hub and frag missions ----
+	// ---- J18: main menu, hub and missions ----
 
 	[Fact]
 	public void tutorialFragMissionIsWonWhenItsEnemyIsGone()
@@ -162,7 +162,7 @@ public class LegacyTests : GameTest
 
 		// A clue read while standing on the data says it is NEAR, on its node's links and edge.
 		Vector2 data = grid.treasure.gridPos;
-		walk(grid, data, true);
+		walk(grid, grid.treasure, true);
 		findNode(grid, delegate(ComputerNode node) { return node.hasClue; }).activateClue();
 		List<string> edges = new List<string>();
 		if (data.x == 0 || data.x == grid.gridWidth - 1)
@@ -193,6 +193,153 @@ public class LegacyTests : GameTest
 		Assert.Equal("MainMenuScene", Application.loadedLevelName);
 		Assert.Equal(1, GridManager.levelNum);
 		Assert.Equal(0, GridManager.totalProfit);
+		noErrors();
+	}
+
+	[Fact]
+	public void treasureMissionIsWonBySiphoningTheDataSwappedOntoADataNode()
+	{
+		GridManager grid = startPlayScene(5, Mission.TREASURE_MISSION);
+		readText(grid);
+		Treasure data = grid.treasure;
+		Assert.False(data.isVisible);
+		walk(grid, data, true);
+		int money = grid.money;
+
+		// The swap puts a data node with the same links in place of the plain one under the player.
+		ComputerNode plain = grid.currentNode(data.gridPos);
+		List<Vector2> links = new List<Vector2>(plain.allNeighbors());
+		click(single<SwapProgram>().transform.position);
+		frames(1);
+		ComputerNode swapped = grid.currentNode(data.gridPos);
+		Assert.IsType<TreasureComputerNode>(swapped);
+		Assert.Equal(links, new List<Vector2>(swapped.allNeighbors()));
+		Assert.True(plain == null);
+		Assert.Equal(money - 10, grid.money);
+
+		// The siphon shows the data and wins the mission.
+		click(single<DigProgram>().transform.position);
+		Assert.Equal(GridManager.GameState.WIN_STATE, grid.currentState);
+		Assert.True(swapped.siphoned);
+		Assert.Equal(string.Format("The data is ours. You keep ${0}.", money - 20), readText(grid));
+		Assert.Equal(money - 20, GridManager.totalProfit);
+		noErrors();
+	}
+
+	[Fact]
+	public void stakeoutFromTheHubIsWonByFraggingTheThiefAndLostWithAVault()
+	{
+		EngineHost.loadScene("HubScene");
+		frames(1);
+		click(new Vector3(-16f, -5f, 0f));
+		frames(1);
+		Assert.Equal("PlayScene", Application.loadedLevelName);
+		GridManager grid = GridManager.instance;
+		Assert.Equal(string.Format("VIRUS.EXE is after our vaults. Frag them with ${0}.", grid.money), readText(grid));
+		Assert.IsType<StakeoutMission>(grid.mission);
+		Assert.Single(grid.treasures);
+		Assert.Equal(4, EngineHost.findAll<GridPiece>().FindAll(delegate(GridPiece piece) { return piece.GetType() == typeof(GridPiece); }).Count);
+
+		// Staking out passes the turn where the player stands. Beside the thief, the player stakes
+		// out while the thief is on the vault, which a frag would take with it.
+		Enemy thief = grid.enemy;
+		waitForPlayer(grid);
+		do
+		{
+			Vector2 at = grid.player.gridPos;
+			click(single<StakeoutProgram>().transform.position);
+			Assert.True(grid.player.endTurnNextSync);
+			waitForPlayer(grid);
+			Assert.Equal(at, grid.player.gridPos);
+			walk(grid, thief, false);
+		} while (thief.gridPos == grid.treasure.gridPos);
+		fragAllEnemies(grid);
+		Assert.Equal(string.Format("VIRUS.EXE is gone. You keep ${0}.", grid.money), readText(grid));
+		Assert.Equal(GridManager.GameState.WIN_STATE, grid.currentState);
+
+		// A vault fragged with its node is lost, and the mission with it.
+		grid = startPlayScene(4, Mission.STAKEOUT_MISSION);
+		readText(grid);
+		Treasure vault = grid.treasure;
+		walk(grid, vault, false);
+		click(single<FragProgram>().transform.position);
+		click(grid.toWorldPos(vault.gridPos));
+		Assert.Equal(string.Format("A vault is gone. ${0} left.", grid.money), readText(grid));
+		Assert.Equal(GridManager.GameState.LOSE_STATE, grid.currentState);
+		noErrors();
+	}
+
+	[Fact]
+	public void scanShowsNeighbourDistancesAndProbeDropsAPieceForTheirCost()
+	{
+		GridManager grid = startPlayScene(4);
+		Assert.EndsWith("P.S. A psychological profile of VIRUS.EXE tells us that when not scanned or engaged they prefer to move in one direction, turning clockwise when they can no longer move.", readText(grid));
+		Assert.IsType<HorizontalEnemy>(grid.enemy);
+		FragMission mission = (FragMission)grid.mission;
+
+		// The enemy walks its row a node a turn and gives the turn back.
+		waitForPlayer(grid);
+		Vector2 enemyAt = grid.enemy.gridPos;
+		click(grid.toWorldPos(new List<Vector2>(grid.currentNode(grid.player.gridPos).allNeighbors())[0]));
+		waitForPlayer(grid);
+		Assert.Equal(enemyAt.y, grid.enemy.gridPos.y);
+		Assert.InRange(Mathf.Abs(grid.enemy.gridPos.x - enemyAt.x), 0f, 1f);
+
+		int money = grid.money;
+		ComputerNode here = grid.currentNode(grid.player.gridPos);
+		click(mission.scanButton.transform.position);
+		for (int i = 0; i < 600 && grid.player.locked; i++)
+			frames(1);
+		Assert.Equal(money - 10, grid.money);
+		foreach (Vector2 cell in here.allNeighbors())
+		{
+			ComputerNode node = grid.currentNode(cell);
+			Assert.True(node.distText.gameObject.activeSelf);
+			Assert.EndsWith(grid.distToPiece(cell, grid.enemy) + "^CFFFFFFFF", node.distText.committedText);
+		}
+
+		click(mission.probeButton.transform.position);
+		Assert.Equal(money - 20, grid.money);
+		frames(1);
+		Assert.Contains(grid.currentGridInhabitants(grid.player.gridPos), delegate(GridPiece piece) { return piece.name.StartsWith("Probe"); });
+		noErrors();
+	}
+
+	[Fact]
+	public void trapProgramsLinkAndSeverNodesAndRaiseOneFirewallForTheirCost()
+	{
+		GridManager grid = startPlayScene(5, Mission.TRAP_MISSION);
+		readText(grid);
+		waitForPlayer(grid);
+		int money = grid.money;
+		ComputerNode here = grid.currentNode(grid.player.gridPos);
+		ComputerNode other = null;
+		foreach (ComputerNode node in EngineHost.findAll<ComputerNode>())
+		{
+			if (Vector2.Distance(node.gridPos, here.gridPos) < 2f && node != here && !here.isNeighboringPos(node.gridPos))
+				other = node;
+		}
+		Assert.NotNull(other);
+
+		// Connect links an unlinked node beside the player both ways; sever cuts the link again.
+		Program[] programs = new Program[] { single<ConnectProgram>(), single<DisconnectProgram>() };
+		for (int i = 0; i < programs.Length; i++)
+		{
+			click(programs[i].transform.position);
+			Assert.True(programs[i].selected);
+			click(grid.toWorldPos(other.gridPos));
+			Assert.Equal(i == 0, here.isNeighboringPos(other.gridPos));
+			Assert.Equal(i == 0, other.isNeighboringPos(here.gridPos));
+			Assert.Equal(money - 10 * (i + 1), grid.money);
+		}
+
+		// A firewall goes up on the player's node, one to a node.
+		FirewallProgram firewall = single<FirewallProgram>();
+		click(firewall.transform.position);
+		click(firewall.transform.position);
+		Assert.Equal(money - 30, grid.money);
+		frames(1);
+		Assert.Single(grid.currentGridInhabitants(grid.player.gridPos), delegate(GridPiece piece) { return piece is Firewall; });
 		noErrors();
 	}
 
@@ -254,7 +401,7 @@ public class LegacyTests : GameTest
 		Assert.Equal("MissionScene", Application.loadedLevelName);
 
 		GridManager mission = GridManager.instance;
-		Assert.Equal("Invading ENEMY 1 with $50.\n\nP.S. Our intel tells us that ENEMY 1 tends to remain in one node unless scanned or engaged.", readText(mission));
+		Assert.Equal("Invading ENEMY 1 with $50.\n\nP.S. A psychological profile of ENEMY 1 tells us that when not scanned or engaged they prefer to move in one direction, turning clockwise when they can no longer move.", readText(mission));
 		fragAllEnemies(mission);
 		Assert.StartsWith("Node taken from ENEMY 1, $", readText(mission));
 		mission.SendMessage("endMissionButtonPressed");
@@ -347,10 +494,7 @@ public class LegacyTests : GameTest
 		NetworkPlayer player = NetworkPlayer.instance;
 		NetworkNode home = (NetworkNode)grid.currentNode(player.gridPos);
 		NetworkNode target = invasionTarget(grid, home);
-		click(grid.toWorldPos(target.gridPos));
-		grid.prepareWindow.SendMessage("invadeButtonPressed");
-		for (int i = 0; i < 120 && Application.loadedLevelName != "MissionScene"; i++)
-			frames(1);
+		invade(grid, target, 0);
 		GridManager mission = GridManager.instance;
 		readText(mission);
 		mission.SendMessage("abortButtonPressed");
@@ -364,6 +508,60 @@ public class LegacyTests : GameTest
 		Assert.Equal(470, grid.money);
 		click(grid.toWorldPos(target.gridPos));
 		Assert.True(grid.prepareWindow.gameObject.activeSelf);
+		noErrors();
+	}
+
+	[Fact]
+	public void networkEnemyOnAPlayerNodeIsDuelledAndDiesWithTheDuelWon()
+	{
+		// A map where a node links the player's node to the enemy's.
+		Random.seed = 4;
+		NetworkGridManager grid = startNetwork();
+		NetworkPlayer player = NetworkPlayer.instance;
+		NetworkEnemy enemy = single<NetworkEnemy>();
+		NetworkNode home = (NetworkNode)grid.currentNode(player.gridPos);
+		NetworkNode between = null;
+		foreach (Vector2 cell in home.allNeighbors())
+		{
+			if (grid.currentNode(cell).isNeighboringPos(enemy.gridPos))
+				between = (NetworkNode)grid.currentNode(cell);
+		}
+		Assert.NotNull(between);
+
+		// Taking the node beside the sleeping enemy wakes it; once the player is home again it
+		// steps onto that node to take it over.
+		invade(grid, between, 20);
+		readText(GridManager.instance);
+		fragAllEnemies(GridManager.instance);
+		Assert.StartsWith("Node taken from ENEMY 1, $", readText(GridManager.instance));
+		GridManager.instance.SendMessage("endMissionButtonPressed");
+		frames(1);
+		waitForPlayer(grid);
+		click(grid.toWorldPos(home.gridPos));
+		waitForPlayer(grid);
+		Assert.Equal(between.gridPos, enemy.gridPos);
+
+		// Invading it there is a duel: a frag mission of its own enemy, won back on the map.
+		invade(grid, between, 20);
+		Assert.Equal(Mission.DUEL_MISSION, GridManager.missionType);
+		GridManager duel = GridManager.instance;
+		Assert.StartsWith("Invading ENEMY 1 with $130.", readText(duel));
+		Assert.IsType<FragMission>(duel.mission);
+		fragAllEnemies(duel);
+		Assert.StartsWith("Node taken from ENEMY 1, $", readText(duel));
+		duel.SendMessage("endMissionButtonPressed");
+		frames(1);
+		Assert.Equal("NetworkScene", Application.loadedLevelName);
+		waitForPlayer(grid);
+		Assert.False(enemy.alive);
+		Assert.Equal(between.gridPos, player.gridPos);
+		Assert.Equal(NetworkNode.Ownership.Player, between.owner);
+
+		// The map plays on without it.
+		click(grid.toWorldPos(home.gridPos));
+		waitForPlayer(grid);
+		Assert.True(enemy == null);
+		Assert.Equal(home.gridPos, player.gridPos);
 		noErrors();
 	}
 
@@ -493,6 +691,21 @@ public class LegacyTests : GameTest
 		return target;
 	}
 
+	/// <summary>
+	/// Clicks the node and invades it with the least investment and the presses of $5 more, until
+	/// the mission scene is up.
+	/// </summary>
+	static void invade(NetworkGridManager grid, NetworkNode node, int presses)
+	{
+		click(grid.toWorldPos(node.gridPos));
+		for (int i = 0; i < presses; i++)
+			grid.prepareWindow.SendMessage("addInvestmentButtonPressed");
+		grid.prepareWindow.SendMessage("invadeButtonPressed");
+		for (int i = 0; i < 120 && Application.loadedLevelName != "MissionScene"; i++)
+			frames(1);
+		Assert.Equal("MissionScene", Application.loadedLevelName);
+	}
+
 	// ---- helpers: playing a grid ----
 
 	/// <summary>
@@ -548,14 +761,14 @@ public class LegacyTests : GameTest
 
 	/// <summary>
 	/// Clicks the player one node a turn along the shortest walk that keeps off the enemies, until it
-	/// stands on the cell, or next to it unless onto is set.
+	/// stands on the piece's cell, or next to it unless onto is set; a piece that moves is followed.
 	/// </summary>
-	static void walk(GridManager grid, Vector2 cell, bool onto)
+	static void walk(GridManager grid, GridPiece piece, bool onto)
 	{
 		waitForPlayer(grid);
-		while (onto ? grid.player.gridPos != cell : !grid.currentNode(grid.player.gridPos).isNeighboringPos(cell))
+		while (onto ? grid.player.gridPos != piece.gridPos : !grid.currentNode(grid.player.gridPos).isNeighboringPos(piece.gridPos))
 		{
-			Vector2[] path = grid.findAStarPath(grid.player.gridPos, cell, delegate(Vector2 step) {
+			Vector2[] path = grid.findAStarPath(grid.player.gridPos, piece.gridPos, delegate(Vector2 step) {
 				return grid.enemies.Exists(delegate(GridPiece enemy) { return enemy.gridPos == step; }) ? 1000 : 1;
 			});
 			click(grid.toWorldPos(path[1]));
@@ -565,7 +778,8 @@ public class LegacyTests : GameTest
 	}
 
 	/// <summary>
-	/// Walks next to each enemy and frags its node with the frag program, until none is left.
+	/// Walks next to each enemy (after it, where it moves) and frags its node with the frag
+	/// program, until none is left.
 	/// </summary>
 	static void fragAllEnemies(GridManager grid)
 	{
@@ -573,7 +787,7 @@ public class LegacyTests : GameTest
 		while (grid.enemies.Count > 0)
 		{
 			GridPiece enemy = grid.enemies[0];
-			walk(grid, enemy.gridPos, false);
+			walk(grid, enemy, false);
 			frag.SendMessage("programClicked");
 			Assert.True(frag.selected);
 			click(grid.toWorldPos(enemy.gridPos));
