@@ -492,7 +492,7 @@ public static class Scenes
 	static void localnet()
 	{
 		DungeonMission first = zone(LOCALNET_ZONE_1, new Vector2(0, 0));
-		first.tilePrefabs = localnetTiles();
+		first.tilePrefabs = tilesWithoutBombs();
 		treasure(first, new Vector2(1, 0));
 		BasicNPC npc = place<BasicNPC>(first, new Vector2(2, 0), 1f);
 		npc.npcName = "Ada";
@@ -512,7 +512,7 @@ public static class Scenes
 	/// A battle's tiles with no bombs among them, so that only a bomb the player brings can merge
 	/// into none and stays where it is put.
 	/// </summary>
-	static GameObject[] localnetTiles()
+	static GameObject[] tilesWithoutBombs()
 	{
 		return new GameObject[] { tilePrefab(MatchTile.MatchType.Research), tilePrefab(MatchTile.MatchType.Neighbor),
 			tilePrefab(MatchTile.MatchType.Treasure), tilePrefab(MatchTile.MatchType.Battery), tilePrefab(MatchTile.MatchType.Computer) };
@@ -659,7 +659,7 @@ public static class Scenes
 		ratnetEvent(RATNET_GATE, "Levels/Ratnet/intro_event", "apebadge", "eggprogram");
 
 		DungeonMission boss = zone(RATNET_BOSS, new Vector2(0, 0));
-		boss.tilePrefabs = localnetTiles();
+		boss.tilePrefabs = tilesWithoutBombs();
 		RatTutorial fees = boss.gameObject.AddComponent<RatTutorial>();
 		blanks(fees);
 		fees.moneyGainFlyTextPrefab = flyTextPrefab();
