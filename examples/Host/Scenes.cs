@@ -1361,12 +1361,11 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// The piece a probe program drops (and the stakeout mission lays out): src has no class of its
-	/// own for it, so it is a plain grid piece.
+	/// The piece a probe program drops (and the stakeout mission lays out).
 	/// </summary>
 	static GameObject probePrefab()
 	{
-		return cached("Probe", delegate { return gridPiecePrefab<GridPiece>("Probe").gameObject; });
+		return cached("Probe", delegate { return gridPiecePrefab<Probe>("Probe").gameObject; });
 	}
 
 	static GameObject fragMissionPrefab()

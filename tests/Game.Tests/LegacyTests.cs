@@ -238,7 +238,7 @@ public class LegacyTests : GameTest
 		Assert.Equal(string.Format("VIRUS.EXE is after our vaults. Frag them with ${0}.", grid.money), readText(grid));
 		Assert.IsType<StakeoutMission>(grid.mission);
 		Assert.Single(grid.treasures);
-		Assert.Equal(4, EngineHost.findAll<GridPiece>().FindAll(delegate(GridPiece piece) { return piece.GetType() == typeof(GridPiece); }).Count);
+		Assert.Equal(4, EngineHost.findAll<GridPiece>().FindAll(delegate(GridPiece piece) { return piece is Probe; }).Count);
 
 		// Staking out passes the turn where the player stands. Beside the thief, the player stakes
 		// out while the thief is on the vault, which a frag would take with it.
@@ -301,7 +301,11 @@ public class LegacyTests : GameTest
 		click(mission.probeButton.transform.position);
 		Assert.Equal(money - 20, grid.money);
 		frames(1);
-		Assert.Contains(grid.currentGridInhabitants(grid.player.gridPos), delegate(GridPiece piece) { return piece.name.StartsWith("Probe"); });
+		// A second press on the same node is refused and costs nothing.
+		click(mission.probeButton.transform.position);
+		frames(1);
+		Assert.Equal(money - 20, grid.money);
+		Assert.Single(grid.currentGridInhabitants(grid.player.gridPos), delegate(GridPiece piece) { return piece is Probe; });
 		noErrors();
 	}
 
