@@ -46,6 +46,7 @@ public class CatTutorial : LevelIntro {
 			}
 			
 			seenCatBattleIntro = true;
+			_waitingForSneakAttackToEnd = false;
 		}
 	}
 	
