@@ -5,9 +5,8 @@ using UnityEngine;
 /// </summary>
 public class ColumnBombTile : MatchFragTile {
     public override void doExplosion() {
-        // The loop runs to gridWidth although it steps along y; rows outside the grid are skipped
-        // by inGrid.
-        for (int i = 0; i < MatchManager.instance.gridWidth; ++i) {
+        // The loop steps along y through every row of the grid.
+        for (int i = 0; i < MatchManager.instance.gridHeight; ++i) {
             Vector2 checkPoint = new Vector2(_gridPos.x, i);
             if (!MatchManager.instance.inGrid(checkPoint)) continue;
             // While error windows are open, cells under an Error-layer collider get no explosion.
