@@ -944,7 +944,9 @@ public class DungeonGridManager : GridManager {
 
         Program.selectedProgram = null;
         SaveData.clearMiddleOfDungeon();
-        PersistentHubManager.instance.saveGame();
+        if (PersistentHubManager.instance != null) {
+            PersistentHubManager.instance.saveGame();
+        }
         battleWindowText.text = "SO IT GOES";
         battleAlertText.text = "Oh Well...";
         battleAlertText.Commit();
@@ -1263,9 +1265,11 @@ public class DungeonGridManager : GridManager {
             Invoke("resumeGame", 0.5f);
         }
 
-        // Saves immediately on entry so a crash or quit mid-zone can resume. Unlike the earlier
-        // checks, this dereferences the hub manager without a null check.
-        PersistentHubManager.instance.saveMiddleOfDungeon();
+        // Saves immediately on entry so a crash or quit mid-zone can resume, when a hub manager
+        // exists.
+        if (PersistentHubManager.instance != null) {
+            PersistentHubManager.instance.saveMiddleOfDungeon();
+        }
     }
 
     public void resumeGame() {
@@ -1313,8 +1317,8 @@ public class DungeonGridManager : GridManager {
             battleTransitionWindow.transform.position = new Vector3(battleTransitionWindow.transform.position.x, -48, battleTransitionWindow.transform.position.z);
             Camera.main.GetComponent<GlitchCameraEffect>().glitchOut(0.3f);
             // These flags are set from the battle scene through playerVirusDestroyed and
-            // enemyVirusDestroyed. They are never reset in the code shown, so they persist into
-            // later battles.
+            // enemyVirusDestroyed. They are reset once handled so they do not carry into later
+            // battles.
             if (_playerVirusDestroyedInBattle && _player.virus != null) {
                 _player.virus.die();
             }
@@ -1322,6 +1326,8 @@ public class DungeonGridManager : GridManager {
             if (_enemyVirusDestroyedInBattle && _enemyBattling != null && _enemyBattling.virus != null) {
                 _enemyBattling.virus.die();
             }
+            _playerVirusDestroyedInBattle = false;
+            _enemyVirusDestroyedInBattle = false;
 
             if (shouldPlayBattleMusic) {
                 GlobalAudio.instance.stopBattleMusic();
