@@ -31,7 +31,7 @@ public class FlowerFirstBattleTutorial : FlowerTutorial3
 		if(_bombTileActivated && MatchManager.instance.actions > 1 && MatchManager.instance.enemy != null && MatchManager.instance.enemy.alive)
 		{
 			MatchManager.instance.activateChatWindow("flower/flowerVisbattlemissed", "@RADSTRO.CHAT");
-		}else if(!_onBombExplained && MatchManager.instance.actions > 1 && bombOnEnemy()) {
+		}else if(!_onBombExplained && MatchManager.instance.actions > 1 && MatchManager.instance.enemy != null && bombOnEnemy()) {
 			MatchManager.instance.activateChatWindow("flower/flowerVisbombonenemy", "@RADSTRO.CHAT");
 			_onBombExplained = true;
 		}
