@@ -341,9 +341,8 @@ public class GridManager : MonoBehaviour {
 			}
 			
 			_gridPieces.Remove(piece);
-			// Only the 8u flag is removed from _enemies here. A piece added to _enemies through
-			// the 256u flag alone stays in the list.
-			if(piece.hasType(8u)) {
+			// Pieces added to _enemies through either the 8u or the 256u flag are removed here.
+			if(piece.hasType(8u) || piece.hasType(256u)) {
 				_enemies.Remove(piece);
 			} 
 			if(piece.hasType(32u)) {
@@ -391,7 +390,7 @@ public class GridManager : MonoBehaviour {
 						piece.endTurn();
 					}
 					_gridPieces.Remove(piece);
-					if(piece.hasType(8u)) {
+					if(piece.hasType(8u) || piece.hasType(256u)) {
 						_enemies.Remove(piece);
 					} 
 					if(piece.hasType(32u)) {
@@ -826,6 +825,9 @@ public class GridManager : MonoBehaviour {
 
                     return pathArray.ToArray();
                 }
+            }
+            if(compNode == null) {
+                continue;
             }
             foreach(Vector2 neighbor in compNode.allNeighbors()) {
                 if(visited.Contains(neighbor)) {

@@ -561,10 +561,11 @@ public class LegacyTests : GameTest
 		Assert.Equal(between.gridPos, player.gridPos);
 		Assert.Equal(NetworkNode.Ownership.Player, between.owner);
 
-		// The map plays on without it.
+		// The map plays on without it, and it leaves the turn order.
 		click(grid.toWorldPos(home.gridPos));
 		waitForPlayer(grid);
 		Assert.True(enemy == null);
+		Assert.Empty(grid.enemies);
 		Assert.Equal(home.gridPos, player.gridPos);
 		noErrors();
 	}
