@@ -6,10 +6,10 @@ using UnityEngine;
 public class MainMenu : MonoBehaviour {
 	public enum MainMenuState {Start, Normal, Instructions}
 	/// <summary>
-	/// Initialised to true, so Start always skips the intro unless other code sets this to false
-	/// before the scene loads.
+	/// Initialised to false, so the intro shows on first load; Start sets this to true so later
+	/// loads skip it.
 	/// </summary>
-	public static bool started = true;
+	public static bool started = false;
 
 	public AudioClip clickSound;
 	public GameObject introWindow;

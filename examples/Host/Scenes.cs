@@ -1096,7 +1096,8 @@ public static class Scenes
 
 	/// <summary>
 	/// The main menu with the menu music, start and instructions; the instructions panel waits at
-	/// y -48. The intro window stays empty: MainMenu.started starts true, so the intro is skipped.
+	/// y -48. On the first load the intro window covers it: its text (blank, as the scene's text is
+	/// not in src) scrolls, then its click prompt shows.
 	/// </summary>
 	public static void mainMenuScene()
 	{
@@ -1110,6 +1111,13 @@ public static class Scenes
 		menu.clickSound = new AudioClip();
 		menu.music = new AudioClip();
 		menu.introWindow = child(root.transform, "IntroWindow", 0f, 0f, true);
+		GameObject intro = text(menu.introWindow.transform, "", 0f, 4f).gameObject;
+		intro.AddComponent<AudioSource>();
+		menu.introScroll = intro.AddComponent<ScrollingText>();
+		menu.introScroll.typeSound = new AudioClip();
+		menu.introScroll.fullString = "";
+		menu.introClick = sprite(menu.introWindow.transform, "Click", 0f, -8f).gameObject;
+		menu.introClick.renderer.enabled = false;
 		text(root.transform, "MAIN MENU", 0f, 12f);
 		button(root.transform, "START", 0f, 4f, root, "startButtonPressed");
 		button(root.transform, "INSTRUCTIONS", 0f, -4f, root, "instructionsClicked");

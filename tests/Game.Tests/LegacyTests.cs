@@ -16,6 +16,7 @@ public class LegacyTests : GameTest
 		GridManager.levelNum = 1;
 		GridManager.missionType = 0;
 		GridManager.totalProfit = 0;
+		MainMenu.started = false;
 		Scenes.register();
 	}
 
@@ -24,9 +25,19 @@ public class LegacyTests : GameTest
 	[Fact]
 	public void tutorialFragMissionIsWonWhenItsEnemyIsGone()
 	{
+		// The first load shows the intro: the menu waits until a click has put it away, with the
+		// menu music on.
 		EngineHost.loadScene("MainMenuScene");
 		frames(2);
-		single<MainMenu>().SendMessage("startButtonPressed");
+		MainMenu menu = single<MainMenu>();
+		menu.SendMessage("startButtonPressed");
+		frames(1);
+		Assert.Equal("MainMenuScene", Application.loadedLevelName);
+		Assert.True(menu.introClick.renderer.enabled);
+		click(Vector3.zero);
+		frames(40);
+		Assert.True(GlobalMusic.instance.audio.isPlaying);
+		menu.SendMessage("startButtonPressed");
 		frames(1);
 		Assert.Equal("HubScene", Application.loadedLevelName);
 
@@ -94,7 +105,8 @@ public class LegacyTests : GameTest
 		Assert.Equal("MainMenuScene", Application.loadedLevelName);
 
 		// The menu's instructions hold off the start button until they have slid back.
-		frames(1);
+		click(Vector3.zero);
+		frames(40);
 		MainMenu menu = single<MainMenu>();
 		menu.SendMessage("instructionsClicked");
 		menu.SendMessage("startButtonPressed");
