@@ -85,8 +85,8 @@ public class MatchBiggestCompassNode : MatchCompassNode {
 		// lineOverlapsTile reads that rotation.
 		updateClueText();
 
-		// Nothing to flash when the enemy is on this node's own cell.
-		if (MatchManager.instance.enemy.gridPos == _gridPos){
+		// Nothing to flash when there is no enemy or the enemy is on this node's own cell.
+		if (MatchManager.instance.enemy == null || MatchManager.instance.enemy.gridPos == _gridPos){
 			return;
 		}
 
