@@ -155,7 +155,7 @@ public class MatchComputerNode : MatchTile
         clueText.gameObject.SetActive(true);
 
         //do tutorial stuffs here for the game tutorial
-        if (Tutorial.instance != null && MatchManager.instance.actions > 0)
+        if (Tutorial.instance != null && MatchManager.instance.actions > 0 && MatchManager.instance.enemy != null)
         {
             int distx = (int)Mathf.Abs(_gridPos.x - MatchManager.instance.enemy.gridPos.x);
             int disty = (int)Mathf.Abs(_gridPos.y - MatchManager.instance.enemy.gridPos.y);
@@ -225,6 +225,11 @@ public class MatchComputerNode : MatchTile
 
     public virtual void activateFlash()
     {
+        if (MatchManager.instance.enemy == null)
+        {
+            return;
+        }
+
         int distx = (int)Mathf.Abs(_gridPos.x - MatchManager.instance.enemy.gridPos.x);
         int disty = (int)Mathf.Abs(_gridPos.y - MatchManager.instance.enemy.gridPos.y);
         int dist = distx + disty;
