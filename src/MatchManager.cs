@@ -330,9 +330,9 @@ public class MatchManager : MonoBehaviour {
   /// tilePrefabs if the mission has none.
   /// </summary>
   protected GameObject nextSpawningTile(int column) {
-    DungeonMission mission = DungeonGridManager.dungInstance.mission as DungeonMission;
+    DungeonMission mission = DungeonGridManager.dungInstance != null ? DungeonGridManager.dungInstance.mission as DungeonMission : null;
     GameObject[] tiles = tilePrefabs;
-    if (mission.tilePrefabs != null && mission.tilePrefabs.Length > 0) {
+    if (mission != null && mission.tilePrefabs != null && mission.tilePrefabs.Length > 0) {
       tiles = mission.tilePrefabs;
     }
     return GlobalFuncs.getRandom(tiles);
@@ -430,7 +430,9 @@ public class MatchManager : MonoBehaviour {
       return;
     }
 	SaveData.clearMiddleOfDungeon();
-	PersistentHubManager.instance.saveGame();
+	if (PersistentHubManager.instance != null) {
+	  PersistentHubManager.instance.saveGame();
+	}
     battleWindowText.text = "SO IT GOES";
     battleWindowText.Commit();
     battleAlertText.text = "Oh Well...";
@@ -968,7 +970,7 @@ public class MatchManager : MonoBehaviour {
           addToCurrentGrid(tile);
         }
       }
-      DungeonMission mission = DungeonGridManager.dungInstance.mission as DungeonMission;
+      DungeonMission mission = DungeonGridManager.dungInstance != null ? DungeonGridManager.dungInstance.mission as DungeonMission : null;
       if (mission != null && mission.startBattleTiles != null && mission.startBattleTiles.Length > 0) {
         List<Vector2> spots = new List<Vector2>();
         foreach (GameObject matchObj in mission.startBattleTiles) {
@@ -1161,9 +1163,9 @@ public class MatchManager : MonoBehaviour {
   /// </summary>
   protected GameObject nonMatchTile(Vector2 point) {
     List<GameObject> allowedTiles = new List<GameObject>();
-    DungeonMission mission = DungeonGridManager.dungInstance.mission as DungeonMission;
+    DungeonMission mission = DungeonGridManager.dungInstance != null ? DungeonGridManager.dungInstance.mission as DungeonMission : null;
     GameObject[] tiles = tilePrefabs;
-    if (mission.tilePrefabs != null && mission.tilePrefabs.Length > 0) {
+    if (mission != null && mission.tilePrefabs != null && mission.tilePrefabs.Length > 0) {
       tiles = mission.tilePrefabs;
     }
     foreach (GameObject option in tiles) {
