@@ -157,13 +157,13 @@ public class MatchPentagramTile : MatchTile
                      leftSide.matchType == MatchType.Garbage &&
                      rightSide.matchType == MatchType.Garbage)
             {
-                // Clears the 3x3 block around this tile; getTile is used without a null check
-                // here.
+                // Clears the 3x3 block around this tile; empty cells are skipped.
                 for (int i = (int)_gridPos.x - 1; i <= (int)_gridPos.x + 1; i++)
                 {
                     for(int j = (int)_gridPos.y - 1; j <= (int)_gridPos.y + 1; j++)
                     {
                         MatchTile tile = MatchManager.instance.getTile(new Vector2(i, j));
+                        if (tile == null) continue;
                         Vector2 trueCoord = new Vector2(x, y);
                         Vector2 awayDir = trueCoord - (Vector2)tile.transform.localPosition;
                         tile.spriteTarget = awayDir;
