@@ -99,6 +99,7 @@ public class NetworkEnemy : GridPiece {
 	public override void performOurTurn() {
 		if(_sleeping) {
 			endTurn();
+			return;
 		}
 		
 		NetworkNode currentNode = GridManager.instance.currentNode(_gridPos) as NetworkNode;
