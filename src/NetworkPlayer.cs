@@ -121,11 +121,15 @@ public class NetworkPlayer : Player {
 		
 		if (_justFinishedMission)
 		{
-			// Treasure left from the mission is written back to the node; at zero the treasure
+			// Treasure left from a node mission is written back to the node; at zero the treasure
 			// pieces there are removed.
-			_missionNode.levelSettings.numTreasure = _missionTreasureLeft;
+			bool duelMission = _missionSuccessCallback == new MissionResult(duelMissionComplete);
+			if (!duelMission)
+			{
+				_missionNode.levelSettings.numTreasure = _missionTreasureLeft;
+			}
 			
-			if (_missionNode.levelSettings.numTreasure <= 0)
+			if (!duelMission && _missionNode.levelSettings.numTreasure <= 0)
 			{
 				_missionNode.levelSettings.numTreasure = 0;
 				foreach (var item in GridManager.instance.currentGridInhabitants(_missionNode.gridPos))
@@ -335,7 +339,7 @@ public class NetworkPlayer : Player {
 	{
 		foreach (var item in GridManager.instance.currentGridInhabitants(point))
 		{
-			if (item.hasType(NETWORK_ENEMY_TYPE))
+			if (item.alive && item.hasType(NETWORK_ENEMY_TYPE))
 			{
 				return item as NetworkEnemy;
 			}
