@@ -26,8 +26,8 @@ public class NewDungeonExit : DungeonExit {
 		PersistentHubManager.instance.levelName = dungeonName;
 		PersistentHubManager.instance.levelBgSprite = bgSprite;
 		PersistentHubManager.instance.levelBgMusic = bgMusic;
-		// Procedural backgrounds are always off here, whatever activateProceduralBg holds.
-		PersistentHubManager.instance.levelProcBg = false;
+		// Procedural backgrounds follow activateProceduralBg.
+		PersistentHubManager.instance.levelProcBg = activateProceduralBg;
 		PersistentHubManager.instance.levelBgPrefabToLoad = bgPrefabToLoad;
 		DungeonGridManager.dungInstance.warpToNewDungeon();
 	}
