@@ -48,11 +48,11 @@ public class ScanProgram : Program
 
 		ComputerNode playerNode = GridManager.instance.currentNode(_player.gridPos);
 		bool anyNeighborsInactive = false;
-		// The scan is refused, free of charge, when every neighbour is already activated.
+		// The scan is refused, free of charge, when no live neighbour is left unactivated.
 		foreach (Vector2 neighborPos in playerNode.allNeighbors())
 		{
 			ComputerNode node = GridManager.instance.currentNode(neighborPos);
-			if (!node.nodeActivated())
+			if (node.alive && !node.nodeActivated())
 			{
 				anyNeighborsInactive = true;
 				break;
@@ -70,8 +70,8 @@ public class ScanProgram : Program
 		_player.locked = true;
 
 		_scannedNodes.Clear();
-		// Only live, not yet activated neighbours are scanned; this list can be empty, because the
-		// earlier check does not test alive.
+		// Only live, not yet activated neighbours are scanned; the earlier check ensures this list
+		// is not empty.
 		foreach (Vector2 neighborPos in playerNode.allNeighbors())
 		{
 			ComputerNode node = GridManager.instance.currentNode(neighborPos);
