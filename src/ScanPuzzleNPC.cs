@@ -229,17 +229,19 @@ public class ScanPuzzleNPC : BasicNPC {
             _player.endTurn();
 
             string chatFileToLoad = "town/scanpuzzleintro";
+            bool clearOldItems = _puzzleLevel > 0;
 
             // failed the attempt!
             if (justFailed)
             {
                 justFailed = false;
+                clearOldItems = true;
                 chatFileToLoad = "town/scanpuzzleafteregg";
             }
 
-            // From the second round on, nodes are unsiphoned and leftover buried pieces are
-            // removed before respawning, so no two items share a spot.
-            if (_puzzleLevel > 0)
+            // After a failed try or from the second round on, nodes are unsiphoned and leftover
+            // buried pieces are removed before respawning, so no two items share a spot.
+            if (clearOldItems)
             {
                 // remove the previous items if they exist (on second instance)
                 foreach (Vector2 loc in puzzleLocations)
@@ -253,7 +255,10 @@ public class ScanPuzzleNPC : BasicNPC {
                     }
                 }
 
-                chatFileToLoad = "town/scanpuzzleintro2";
+                if (_puzzleLevel > 0)
+                {
+                    chatFileToLoad = "town/scanpuzzleintro2";
+                }
             }
             
             DungeonEnemy.currentEnemyName = npcName;
