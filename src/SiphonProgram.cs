@@ -22,10 +22,10 @@ public class SiphonProgram : Program
 		if (GridManager.instance.money < cost || GridManager.instance.currentState != GridManager.GameState.RUN_STATE || !player.isOurTurn || !player.isTurnReady())
 			return;
 
-		// Assumes the player is on a TreasureComputerNode; any other node type gives null here.
+		// Any node type other than TreasureComputerNode gives null here; nothing is taken then.
 		TreasureComputerNode treasureNode = (GridManager.instance.currentNode(player.gridPos) as TreasureComputerNode);
 		// A node can be siphoned once only; no money is taken on a repeat press.
-		if (treasureNode.siphoned)
+		if (treasureNode == null || treasureNode.siphoned)
 			return;
 
 		player.changeMoney(-cost);
