@@ -119,6 +119,7 @@ public class Virus : GridPiece
             if (piece.hasType(Virus.VIRUS_INFECT_TYPE))
             {
                 attachToPiece(piece);
+                break;
             }
         }
     }
