@@ -134,15 +134,14 @@ public class MatchCompassNode : MatchComputerNode
     }
 
     /// <summary>
-    /// Refreshes the direction first so the flashed tiles always match the arrow shown. This
-    /// dereferences MatchManager.instance.enemy, so it assumes an enemy exists.
+    /// Refreshes the direction first so the flashed tiles always match the arrow shown.
     /// </summary>
     public override void activateFlash()
     {
         updateClueText();
 
-        // When the enemy is on this very tile there is no direction to flash.
-        if (MatchManager.instance.enemy.gridPos == _gridPos)
+        // When there is no enemy or it is on this very tile there is no direction to flash.
+        if (MatchManager.instance.enemy == null || MatchManager.instance.enemy.gridPos == _gridPos)
             return;
 
         switch (_currentArrowDir)
@@ -448,7 +447,7 @@ public class MatchCompassNode : MatchComputerNode
 
         // The tutorial is told only after at least one action has been taken and only when the
         // enemy is not on this tile. A Manhattan distance of zero means they share a tile.
-        if (Tutorial.instance != null && MatchManager.instance.actions > 0)
+        if (Tutorial.instance != null && MatchManager.instance.actions > 0 && MatchManager.instance.enemy != null)
         {
             int xDiff = (int)Mathf.Abs(_gridPos.x - MatchManager.instance.enemy.gridPos.x);
             int yDiff = (int)Mathf.Abs(_gridPos.y - MatchManager.instance.enemy.gridPos.y);
