@@ -495,7 +495,7 @@ public class DungeonGridManager : GridManager {
 
     public override void addPiece(GridPiece piece) {
         base.addPiece(piece);
-        if (piece.hasType(2048u)) {
+        if (piece.hasType(GridPiece.EXIT_TYPE)) {
             _exit = piece as DungeonExit;
         }
     }

@@ -8,7 +8,7 @@ public class DungeonSquidEnemy : DungeonEnemy {
 	protected bool _retreatAfterScan;
 	
 	public override void initType () {
-		_type = 16392u;
+		_type = SQUID_TYPE | ENEMY_TYPE;
 	}
 	
 	public override void die () {

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class Firewall : GridPiece {
 	public override void Start() {
-		_type = 1u;
+		_type = WALL_TYPE;
 		base.Start();
 	}
 }

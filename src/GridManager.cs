@@ -175,28 +175,28 @@ public class GridManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A piece can carry several type flags and is added to every matching list. 4u sets the player
-	/// and starts its turn at once. 8u and 256u both count as enemies, but only 8u also becomes the
-	/// enemy reference.
+	/// A piece can carry several type flags and is added to every matching list. The player type
+	/// sets the player and starts its turn at once. Enemy and network enemy both count as enemies,
+	/// but only the enemy type also becomes the enemy reference.
 	/// </summary>
 	public virtual void addPiece(GridPiece piece) {
 		_gridPieces.Add(piece);
-		if(piece.hasType(4u)) {
+		if(piece.hasType(GridPiece.PLAYER_TYPE)) {
 			_player = piece as Player;
 			_player.beginTurn();
 		}
-		if(piece.hasType(8u)) {
+		if(piece.hasType(GridPiece.ENEMY_TYPE)) {
 			_enemy = piece as Enemy;
 			_enemies.Add(piece);
 		}
-		if(piece.hasType(256u)) {
+		if(piece.hasType(GridPiece.NETWORK_ENEMY_TYPE)) {
 			_enemies.Add(piece);
 		}
-		if(piece.hasType(32u)) {
+		if(piece.hasType(GridPiece.TREASURE_TYPE)) {
 			_treasure = piece as Treasure;
 			_treasures.Add(piece as Treasure);
 		}
-		if(piece.hasType(128u)) {
+		if(piece.hasType(GridPiece.NEUTRAL_TYPE)) {
 			_neutralObjects.Add(piece);
 		}
 	}
@@ -341,14 +341,15 @@ public class GridManager : MonoBehaviour {
 			}
 			
 			_gridPieces.Remove(piece);
-			// Pieces added to _enemies through either the 8u or the 256u flag are removed here.
-			if(piece.hasType(8u) || piece.hasType(256u)) {
+			// Pieces added to _enemies through either the enemy or the network enemy flag are removed
+			// here.
+			if(piece.hasType(GridPiece.ENEMY_TYPE) || piece.hasType(GridPiece.NETWORK_ENEMY_TYPE)) {
 				_enemies.Remove(piece);
 			} 
-			if(piece.hasType(32u)) {
+			if(piece.hasType(GridPiece.TREASURE_TYPE)) {
 				_treasures.Remove(piece as Treasure);
 			}
-			if(piece.hasType(128u)) {
+			if(piece.hasType(GridPiece.NEUTRAL_TYPE)) {
 				_neutralObjects.Remove(piece);
 			}
 			piece.onPieceDestroy();
@@ -390,13 +391,13 @@ public class GridManager : MonoBehaviour {
 						piece.endTurn();
 					}
 					_gridPieces.Remove(piece);
-					if(piece.hasType(8u) || piece.hasType(256u)) {
+					if(piece.hasType(GridPiece.ENEMY_TYPE) || piece.hasType(GridPiece.NETWORK_ENEMY_TYPE)) {
 						_enemies.Remove(piece);
 					} 
-					if(piece.hasType(32u)) {
+					if(piece.hasType(GridPiece.TREASURE_TYPE)) {
 						_treasures.Remove(piece as Treasure);
 					} 
-					if(piece.hasType(128u)) {
+					if(piece.hasType(GridPiece.NEUTRAL_TYPE)) {
 						_neutralObjects.Remove(piece);
 					}
 				}
@@ -562,7 +563,7 @@ public class GridManager : MonoBehaviour {
 			Vector2 pos = toActualCoord(piece.nextPoint);
 			piece.moveToPoint(pos, speed);
 
-			if(piece.hasType(8u)) {
+			if(piece.hasType(GridPiece.ENEMY_TYPE)) {
 				_player.followingPath = false;
 			}
 		} 
@@ -612,7 +613,7 @@ public class GridManager : MonoBehaviour {
 
     public BuriedPiece getBuried(Vector2 point) {
     	foreach(GridPiece piece in currentGridInhabitants(point)) {
-    		if(piece.hasType(512u)) {
+    		if(piece.hasType(GridPiece.BURIED_TYPE)) {
     			return piece as BuriedPiece;
     		}
     	}
@@ -621,7 +622,7 @@ public class GridManager : MonoBehaviour {
 
     public Virus getVirus(Vector2 point) {
         foreach(GridPiece piece in currentGridInhabitants(point)) {
-            if(piece.hasType(1024u)) {
+            if(piece.hasType(GridPiece.VIRUS_TYPE)) {
                 return piece as Virus;
             }
         }

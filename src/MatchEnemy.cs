@@ -119,7 +119,7 @@ public class MatchEnemy : MatchPiece {
 	/// </summary>
 	public override void init ()
 	{
-		_type = 0x00000022;
+		_type = ENEMY_TYPE | NON_TILE_TYPE;
 		base.init ();
 		if ( isInvincible ) {
 			_spriteRender.material.SetFloat("_Invincible", 1);

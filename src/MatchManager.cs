@@ -858,7 +858,7 @@ public class MatchManager : MonoBehaviour {
   
   public void addPiece(MatchPiece piece) {
     _matchPieces.Add(piece);
-    if (piece.hasType(2u)) {
+    if (piece.hasType(MatchPiece.ENEMY_TYPE)) {
       _enemy = piece as MatchEnemy;
       _enemies.Add(piece);
     }
@@ -1382,7 +1382,7 @@ public class MatchManager : MonoBehaviour {
       // While any tile is no longer alive but not yet dead, the whole frame is skipped, so nothing
       // below runs until every dying tile has finished.
       foreach (MatchPiece p in _matchPieces) {
-        if (p.hasType(1u) && p.alive == false && (p as MatchTile).dead == false) {
+        if (p.hasType(MatchPiece.TILE_TYPE) && p.alive == false && (p as MatchTile).dead == false) {
           return;
         }
       }
@@ -1488,7 +1488,7 @@ public class MatchManager : MonoBehaviour {
           if (piece == _enemy) {
             _enemy = null;
           }
-          if (piece.hasType(2u)) {
+          if (piece.hasType(MatchPiece.ENEMY_TYPE)) {
             _enemies.Remove(piece);
           }
           Destroy(piece.gameObject);
@@ -1515,7 +1515,7 @@ public class MatchManager : MonoBehaviour {
           _swapBackNextTurn = false;
           _movingTiles = true;
           foreach (MatchPiece collider in currentGridInhabitants(_swapBackTile1)) {
-            if (collider.hasType(32u)) {
+            if (collider.hasType(MatchPiece.NON_TILE_TYPE)) {
               continue;
             }
             collider.onSwapCancel();
@@ -1524,7 +1524,7 @@ public class MatchManager : MonoBehaviour {
             collider.moveToPoint(nextPos, MOVE_SPEED);
           }
           foreach (MatchPiece collider in currentGridInhabitants(_swapBackTile2)) {
-            if (collider.hasType(32u)) {
+            if (collider.hasType(MatchPiece.NON_TILE_TYPE)) {
               continue;
             }
             collider.onSwapCancel();
@@ -1883,7 +1883,7 @@ public class MatchManager : MonoBehaviour {
     Vector2 actualMatchActual = toActualCoord(actualMatch);
     foreach (Vector2 pos in match.tiles) {
       foreach (MatchPiece piece in currentGridInhabitants(pos)) {
-        if (piece.hasType(32u)) {
+        if (piece.hasType(MatchPiece.NON_TILE_TYPE)) {
           continue;  
         }
         MatchTile tile = piece as MatchTile;
@@ -2097,7 +2097,7 @@ public class MatchManager : MonoBehaviour {
   
   public MatchTile getTile(Vector2 point) {
     foreach (MatchPiece piece in currentGridInhabitants(point)) {
-      if (piece.hasType(1u)) {
+      if (piece.hasType(MatchPiece.TILE_TYPE)) {
         return piece as MatchTile;
       }
     }
@@ -2106,7 +2106,7 @@ public class MatchManager : MonoBehaviour {
 
   public MatchTile getLivingTile(Vector2 point) {
     foreach (MatchPiece piece in currentGridInhabitants(point)) {
-      if (piece.hasType(1u) && piece.alive) {
+      if (piece.hasType(MatchPiece.TILE_TYPE) && piece.alive) {
         return piece as MatchTile;
       }
     }
@@ -2115,7 +2115,7 @@ public class MatchManager : MonoBehaviour {
   
   public MatchTile getTile(Vector2 point, MatchPiece[,,] grid) {
     foreach (MatchPiece piece in currentGridInhabitants(point, grid)) {
-      if (piece.hasType(1u)) {
+      if (piece.hasType(MatchPiece.TILE_TYPE)) {
         return piece as MatchTile;
       }
     }

@@ -204,7 +204,7 @@ public class NetworkNode : ComputerNode
 			bool shouldOn = false;
 			foreach (GridPiece item in GridManager.instance.currentGridInhabitants(_gridPos))
 			{
-				if (item.hasType(4u))
+				if (item.hasType(PLAYER_TYPE))
 				{
 					shouldOn = true;
 				}
@@ -376,8 +376,8 @@ public class NetworkNode : ComputerNode
 	{
 		foreach (var item in GridManager.instance.currentGridInhabitants(_gridPos))
 		{
-			// Type bit 32 marks treasure; NetworkTreasure sets it.
-			if (item.hasType(32u))
+			// TREASURE_TYPE marks treasure; NetworkTreasure sets it.
+			if (item.hasType(TREASURE_TYPE))
 			{
 				return true;
 			}

@@ -134,7 +134,7 @@ public class NetworkPlayer : Player {
 				_missionNode.levelSettings.numTreasure = 0;
 				foreach (var item in GridManager.instance.currentGridInhabitants(_missionNode.gridPos))
 				{
-					if (item.hasType(32u))
+					if (item.hasType(TREASURE_TYPE))
 					{
 						item.die();
 					}
@@ -164,7 +164,7 @@ public class NetworkPlayer : Player {
 			{
 				foreach (GridPiece item in GridManager.instance.currentGridInhabitants(_gridPos))
 				{
-					if (item.hasType(32u))
+					if (item.hasType(TREASURE_TYPE))
 					{
 						hasTreasure = true;
 						break;
@@ -214,8 +214,8 @@ public class NetworkPlayer : Player {
 					
 					foreach (GridPiece item in GridManager.instance.currentGridInhabitants(_gridPos))
 					{
-						// A piece of type 8 without bit 64 ends the turn without any other action.
-						if (item.hasType(8u) && !(item.hasType(64u)))
+						// An enemy that is not a thief ends the turn without any other action.
+						if (item.hasType(ENEMY_TYPE) && !(item.hasType(THIEF_TYPE)))
 						{
 							endTurn();
 							return;
@@ -240,7 +240,7 @@ public class NetworkPlayer : Player {
 								foreach (GridPiece item in GridManager.instance.currentGridInhabitants(mouseGridPos))
 								{
 									
-									if (item.hasType(2u))
+									if (item.hasType(NODE_TYPE))
 									{
 										ComputerNode.hoverNode = item.GetComponent<ComputerNode>();
 										break;

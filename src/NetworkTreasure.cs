@@ -23,8 +23,8 @@ public class NetworkTreasure : GridPiece
 
 	public override void Start()
 	{
-		// 160 is 128 plus 32, so this piece also counts as treasure for the bit 32 checks.
-		_type = 160u;
+		// Neutral, and treasure too for the treasure checks.
+		_type = NEUTRAL_TYPE | TREASURE_TYPE;
 		base.Start();
 	}
 

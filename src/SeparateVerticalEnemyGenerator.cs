@@ -62,13 +62,13 @@ public class SeparateVerticalEnemyGenerator : CustomObjectGenerator {
     }
 
     /// <summary>
-    /// Checks a single row, y = yAxis; 8u is the enemy type flag used by both generators.
+    /// Checks a single row, y = yAxis; both generators look for the enemy flag.
     /// </summary>
     protected bool axisContainsEnemy(int yAxis) {
         for(int i = 0; i < GridManager.instance.gridWidth; i++) {
             Vector2 checkPos = new Vector2(i, yAxis);
             foreach(GridPiece piece in GridManager.instance.currentGridInhabitants(checkPos)) {
-                if(piece.hasType(8u)) {
+                if(piece.hasType(GridPiece.ENEMY_TYPE)) {
                     return true;
                 }
             }

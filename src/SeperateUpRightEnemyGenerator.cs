@@ -83,7 +83,7 @@ public class SeperateUpRightEnemyGenerator : CustomObjectGenerator {
         for(int i = (int)bottomLeftPoint.x, j = (int)bottomLeftPoint.y; i < GridManager.instance.gridWidth && j < GridManager.instance.gridHeight; i++, j++) {
             Vector2 checkPos = new Vector2(i, j);
             foreach(GridPiece piece in GridManager.instance.currentGridInhabitants(checkPos)) {
-                if(piece.hasType(8u)) {
+                if(piece.hasType(GridPiece.ENEMY_TYPE)) {
                     return true;
                 }
             }

@@ -48,7 +48,7 @@ public class TutorialLevel1 : Tutorial
 			foreach (Vector2 nbr in parentNode.allNeighbors())
 			{
 				BuriedPiece bp = GridManager.instance.getBuried(nbr);
-				if (bp != null && bp.hasType(2048u))
+				if (bp != null && bp.hasType(GridPiece.EXIT_TYPE))
 				{
 					_nodeExists = true;
 					break;
@@ -73,7 +73,7 @@ public class TutorialLevel1 : Tutorial
 			foreach (Vector2 nbr in parentNode.allNeighbors())
 			{
 				BuriedPiece bp = GridManager.instance.getBuried(nbr);
-				if (bp != null && bp.hasType(2048u))
+				if (bp != null && bp.hasType(GridPiece.EXIT_TYPE))
 				{
 					_nodeExists = true;
 					break;
