@@ -389,8 +389,8 @@ public class MatchManager : MonoBehaviour {
   }
 
   /// <summary>
-  /// After the approach window closes, an enemy that has not yet sneak attacked acts first. When it
-  /// finishes on the spot, the index moves past it.
+  /// After the approach window closes, an enemy that has not yet sneak attacked acts first. While it
+  /// is still acting, the index moves past it, so it does not act again when it finishes.
   /// </summary>
   public void approachWindowUnpause() {
     _currentState = GameState.RUN_STATE;
