@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
-/// The match-3 battle (J13) and the items used in it (J9). Each test builds the hub object, the
+/// The match-3 battle and the items used in it. Each test builds the hub object, the
 /// dungeon the battle comes from as far as the battle reads it, and loads the host's Hack3 scene
 /// with the host's tile and enemy prefabs, then plays the board with the mouse. Boards are written top row first, a letter a tile (see tileTypes).
 /// </summary>

@@ -4,9 +4,9 @@ using System.IO;
 using Xunit;
 
 /// <summary>
-/// The dungeon crawl and what runs in it: entering a network (J6), zones, turns, digging and exits
-/// (J7), programs (J8), the store (J10), NPC chats (J11), investments and fees (J12), the run's
-/// snapshot (J14), quitting mid-run (J15), tutorials and event files (J16) and the badge hall (J17).
+/// The dungeon crawl and what runs in it: entering a network, zones, turns, digging and exits,
+/// programs, the store, NPC chats, investments and fees, the run's snapshot, quitting mid-run,
+/// tutorials and event files and the badge hall.
 /// Each test plays the host's Hub and DungeonCrawl scenes, with zones of its own registered under
 /// the names a level set gives.
 /// </summary>

@@ -106,7 +106,7 @@ public class HubTests : GameTest
 		return string.Join(",", programs.Select(program => program.GetComponent<Program>().programID));
 	}
 
-	// ---- J1 Login ----
+	// ---- Login ----
 
 	[Fact]
 	public void pickingANewSlotStartsItAndOpensTheHub()
@@ -180,7 +180,7 @@ public class HubTests : GameTest
 		Assert.Empty(EngineHost.errors);
 	}
 
-	// ---- J2 and J14 saving and loading ----
+	// ---- saving and loading ----
 
 	[Fact]
 	public void returningToTheHubShowsTheBannerSavesTheSlotAndCanOpenTheSecrets()
@@ -336,7 +336,7 @@ public class HubTests : GameTest
 		Assert.Empty(EngineHost.errors);
 	}
 
-	// ---- J3 desktop ----
+	// ---- desktop ----
 
 	[Fact]
 	public void foldersGoBackThroughTheirHistoryAndTheMazeReturnsToItsEntrance()
@@ -445,7 +445,7 @@ public class HubTests : GameTest
 		Assert.Empty(EngineHost.errors);
 	}
 
-	// ---- J4 password locks ----
+	// ---- password locks ----
 
 	[Fact]
 	public void aLearnedPasswordIsTypedAndOpensTheLock()
@@ -497,7 +497,7 @@ public class HubTests : GameTest
 		Assert.Empty(EngineHost.errors);
 	}
 
-	// ---- J5 banks ----
+	// ---- banks ----
 
 	[Fact]
 	public void anItemStacksByIdWhenMovedFromTheInventoryToTheBank()
@@ -582,7 +582,7 @@ public class HubTests : GameTest
 		Assert.Empty(EngineHost.errors);
 	}
 
-	// ---- J15 quitting ----
+	// ---- quitting ----
 
 	[Fact]
 	public void resetFromTheQuitMenuSavesAndReturnsToLogin()

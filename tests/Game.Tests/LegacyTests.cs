@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
-/// The legacy prototype: main menu, mission hub and its missions with their programs (J18, J8), the
-/// network map with its invasions, duels and bank (J19), and the title and trailer sequences (J20).
+/// The legacy prototype: main menu, mission hub and its missions with their programs, the
+/// network map with its invasions, duels and bank, and the title and trailer sequences.
 /// </summary>
 public class LegacyTests : GameTest
 {
@@ -20,7 +20,7 @@ public class LegacyTests : GameTest
 		Scenes.register();
 	}
 
-	// ---- J18: main menu, hub and missions ----
+	// ---- main menu, hub and missions ----
 
 	[Fact]
 	public void tutorialFragMissionIsWonWhenItsEnemyIsGone()
@@ -359,7 +359,7 @@ public class LegacyTests : GameTest
 		noErrors();
 	}
 
-	// ---- J19: the network map ----
+	// ---- the network map ----
 
 	[Fact]
 	public void networkNodeIsInvadedWonAndBanked()
@@ -582,7 +582,7 @@ public class LegacyTests : GameTest
 		noErrors();
 	}
 
-	// ---- J20: title and trailer sequences ----
+	// ---- title and trailer sequences ----
 
 	[Fact]
 	public void titleSequenceStepsThroughItsTextsOnSpace()
