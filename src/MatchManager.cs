@@ -330,9 +330,9 @@ public class MatchManager : MonoBehaviour {
   /// tilePrefabs if the mission has none.
   /// </summary>
   protected GameObject nextSpawningTile(int column) {
-    DungeonMission mission = DungeonGridManager.dungInstance.mission as DungeonMission;
+    DungeonMission mission = DungeonGridManager.dungInstance != null ? DungeonGridManager.dungInstance.mission as DungeonMission : null;
     GameObject[] tiles = tilePrefabs;
-    if (mission.tilePrefabs != null && mission.tilePrefabs.Length > 0) {
+    if (mission != null && mission.tilePrefabs != null && mission.tilePrefabs.Length > 0) {
       tiles = mission.tilePrefabs;
     }
     return GlobalFuncs.getRandom(tiles);
@@ -389,8 +389,8 @@ public class MatchManager : MonoBehaviour {
   }
 
   /// <summary>
-  /// After the approach window closes, an enemy that has not yet sneak attacked acts first. When it
-  /// finishes on the spot, the index moves past it.
+  /// After the approach window closes, an enemy that has not yet sneak attacked acts first. While it
+  /// is still acting, the index moves past it, so it does not act again when it finishes.
   /// </summary>
   public void approachWindowUnpause() {
     _currentState = GameState.RUN_STATE;
@@ -430,7 +430,9 @@ public class MatchManager : MonoBehaviour {
       return;
     }
 	SaveData.clearMiddleOfDungeon();
-	PersistentHubManager.instance.saveGame();
+	if (PersistentHubManager.instance != null) {
+	  PersistentHubManager.instance.saveGame();
+	}
     battleWindowText.text = "SO IT GOES";
     battleWindowText.Commit();
     battleAlertText.text = "Oh Well...";
@@ -856,7 +858,7 @@ public class MatchManager : MonoBehaviour {
   
   public void addPiece(MatchPiece piece) {
     _matchPieces.Add(piece);
-    if (piece.hasType(2u)) {
+    if (piece.hasType(MatchPiece.ENEMY_TYPE)) {
       _enemy = piece as MatchEnemy;
       _enemies.Add(piece);
     }
@@ -968,7 +970,7 @@ public class MatchManager : MonoBehaviour {
           addToCurrentGrid(tile);
         }
       }
-      DungeonMission mission = DungeonGridManager.dungInstance.mission as DungeonMission;
+      DungeonMission mission = DungeonGridManager.dungInstance != null ? DungeonGridManager.dungInstance.mission as DungeonMission : null;
       if (mission != null && mission.startBattleTiles != null && mission.startBattleTiles.Length > 0) {
         List<Vector2> spots = new List<Vector2>();
         foreach (GameObject matchObj in mission.startBattleTiles) {
@@ -1161,9 +1163,9 @@ public class MatchManager : MonoBehaviour {
   /// </summary>
   protected GameObject nonMatchTile(Vector2 point) {
     List<GameObject> allowedTiles = new List<GameObject>();
-    DungeonMission mission = DungeonGridManager.dungInstance.mission as DungeonMission;
+    DungeonMission mission = DungeonGridManager.dungInstance != null ? DungeonGridManager.dungInstance.mission as DungeonMission : null;
     GameObject[] tiles = tilePrefabs;
-    if (mission.tilePrefabs != null && mission.tilePrefabs.Length > 0) {
+    if (mission != null && mission.tilePrefabs != null && mission.tilePrefabs.Length > 0) {
       tiles = mission.tilePrefabs;
     }
     foreach (GameObject option in tiles) {
@@ -1380,7 +1382,7 @@ public class MatchManager : MonoBehaviour {
       // While any tile is no longer alive but not yet dead, the whole frame is skipped, so nothing
       // below runs until every dying tile has finished.
       foreach (MatchPiece p in _matchPieces) {
-        if (p.hasType(1u) && p.alive == false && (p as MatchTile).dead == false) {
+        if (p.hasType(MatchPiece.TILE_TYPE) && p.alive == false && (p as MatchTile).dead == false) {
           return;
         }
       }
@@ -1486,7 +1488,7 @@ public class MatchManager : MonoBehaviour {
           if (piece == _enemy) {
             _enemy = null;
           }
-          if (piece.hasType(2u)) {
+          if (piece.hasType(MatchPiece.ENEMY_TYPE)) {
             _enemies.Remove(piece);
           }
           Destroy(piece.gameObject);
@@ -1513,7 +1515,7 @@ public class MatchManager : MonoBehaviour {
           _swapBackNextTurn = false;
           _movingTiles = true;
           foreach (MatchPiece collider in currentGridInhabitants(_swapBackTile1)) {
-            if (collider.hasType(32u)) {
+            if (collider.hasType(MatchPiece.NON_TILE_TYPE)) {
               continue;
             }
             collider.onSwapCancel();
@@ -1522,7 +1524,7 @@ public class MatchManager : MonoBehaviour {
             collider.moveToPoint(nextPos, MOVE_SPEED);
           }
           foreach (MatchPiece collider in currentGridInhabitants(_swapBackTile2)) {
-            if (collider.hasType(32u)) {
+            if (collider.hasType(MatchPiece.NON_TILE_TYPE)) {
               continue;
             }
             collider.onSwapCancel();
@@ -1881,7 +1883,7 @@ public class MatchManager : MonoBehaviour {
     Vector2 actualMatchActual = toActualCoord(actualMatch);
     foreach (Vector2 pos in match.tiles) {
       foreach (MatchPiece piece in currentGridInhabitants(pos)) {
-        if (piece.hasType(32u)) {
+        if (piece.hasType(MatchPiece.NON_TILE_TYPE)) {
           continue;  
         }
         MatchTile tile = piece as MatchTile;
@@ -2095,7 +2097,7 @@ public class MatchManager : MonoBehaviour {
   
   public MatchTile getTile(Vector2 point) {
     foreach (MatchPiece piece in currentGridInhabitants(point)) {
-      if (piece.hasType(1u)) {
+      if (piece.hasType(MatchPiece.TILE_TYPE)) {
         return piece as MatchTile;
       }
     }
@@ -2104,7 +2106,7 @@ public class MatchManager : MonoBehaviour {
 
   public MatchTile getLivingTile(Vector2 point) {
     foreach (MatchPiece piece in currentGridInhabitants(point)) {
-      if (piece.hasType(1u) && piece.alive) {
+      if (piece.hasType(MatchPiece.TILE_TYPE) && piece.alive) {
         return piece as MatchTile;
       }
     }
@@ -2113,7 +2115,7 @@ public class MatchManager : MonoBehaviour {
   
   public MatchTile getTile(Vector2 point, MatchPiece[,,] grid) {
     foreach (MatchPiece piece in currentGridInhabitants(point, grid)) {
-      if (piece.hasType(1u)) {
+      if (piece.hasType(MatchPiece.TILE_TYPE)) {
         return piece as MatchTile;
       }
     }

@@ -121,16 +121,20 @@ public class NetworkPlayer : Player {
 		
 		if (_justFinishedMission)
 		{
-			// Treasure left from the mission is written back to the node; at zero the treasure
+			// Treasure left from a node mission is written back to the node; at zero the treasure
 			// pieces there are removed.
-			_missionNode.levelSettings.numTreasure = _missionTreasureLeft;
+			bool duelMission = _missionSuccessCallback == new MissionResult(duelMissionComplete);
+			if (!duelMission)
+			{
+				_missionNode.levelSettings.numTreasure = _missionTreasureLeft;
+			}
 			
-			if (_missionNode.levelSettings.numTreasure <= 0)
+			if (!duelMission && _missionNode.levelSettings.numTreasure <= 0)
 			{
 				_missionNode.levelSettings.numTreasure = 0;
 				foreach (var item in GridManager.instance.currentGridInhabitants(_missionNode.gridPos))
 				{
-					if (item.hasType(32u))
+					if (item.hasType(TREASURE_TYPE))
 					{
 						item.die();
 					}
@@ -160,7 +164,7 @@ public class NetworkPlayer : Player {
 			{
 				foreach (GridPiece item in GridManager.instance.currentGridInhabitants(_gridPos))
 				{
-					if (item.hasType(32u))
+					if (item.hasType(TREASURE_TYPE))
 					{
 						hasTreasure = true;
 						break;
@@ -210,8 +214,8 @@ public class NetworkPlayer : Player {
 					
 					foreach (GridPiece item in GridManager.instance.currentGridInhabitants(_gridPos))
 					{
-						// A piece of type 8 without bit 64 ends the turn without any other action.
-						if (item.hasType(8u) && !(item.hasType(64u)))
+						// An enemy that is not a thief ends the turn without any other action.
+						if (item.hasType(ENEMY_TYPE) && !(item.hasType(THIEF_TYPE)))
 						{
 							endTurn();
 							return;
@@ -236,7 +240,7 @@ public class NetworkPlayer : Player {
 								foreach (GridPiece item in GridManager.instance.currentGridInhabitants(mouseGridPos))
 								{
 									
-									if (item.hasType(2u))
+									if (item.hasType(NODE_TYPE))
 									{
 										ComputerNode.hoverNode = item.GetComponent<ComputerNode>();
 										break;
@@ -335,7 +339,7 @@ public class NetworkPlayer : Player {
 	{
 		foreach (var item in GridManager.instance.currentGridInhabitants(point))
 		{
-			if (item.hasType(NETWORK_ENEMY_TYPE))
+			if (item.alive && item.hasType(NETWORK_ENEMY_TYPE))
 			{
 				return item as NetworkEnemy;
 			}

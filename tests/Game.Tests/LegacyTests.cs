@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
-/// The legacy prototype: main menu, mission hub and its missions with their programs (J18, J8), the
-/// network map with its invasions, duels and bank (J19), and the title and trailer sequences (J20).
+/// The legacy prototype: main menu, mission hub and its missions with their programs, the
+/// network map with its invasions, duels and bank, and the title and trailer sequences.
 /// </summary>
 public class LegacyTests : GameTest
 {
@@ -16,17 +16,28 @@ public class LegacyTests : GameTest
 		GridManager.levelNum = 1;
 		GridManager.missionType = 0;
 		GridManager.totalProfit = 0;
+		MainMenu.started = false;
 		Scenes.register();
 	}
 
-	// ---- J18: main menu, hub and missions ----
+	// ---- main menu, hub and missions ----
 
 	[Fact]
 	public void tutorialFragMissionIsWonWhenItsEnemyIsGone()
 	{
+		// The first load shows the intro: the menu waits until a click has put it away, with the
+		// menu music on.
 		EngineHost.loadScene("MainMenuScene");
 		frames(2);
-		single<MainMenu>().SendMessage("startButtonPressed");
+		MainMenu menu = single<MainMenu>();
+		menu.SendMessage("startButtonPressed");
+		frames(1);
+		Assert.Equal("MainMenuScene", Application.loadedLevelName);
+		Assert.True(menu.introClick.renderer.enabled);
+		click(Vector3.zero);
+		frames(40);
+		Assert.True(GlobalMusic.instance.audio.isPlaying);
+		menu.SendMessage("startButtonPressed");
 		frames(1);
 		Assert.Equal("HubScene", Application.loadedLevelName);
 
@@ -94,7 +105,8 @@ public class LegacyTests : GameTest
 		Assert.Equal("MainMenuScene", Application.loadedLevelName);
 
 		// The menu's instructions hold off the start button until they have slid back.
-		frames(1);
+		click(Vector3.zero);
+		frames(40);
 		MainMenu menu = single<MainMenu>();
 		menu.SendMessage("instructionsClicked");
 		menu.SendMessage("startButtonPressed");
@@ -347,7 +359,7 @@ public class LegacyTests : GameTest
 		noErrors();
 	}
 
-	// ---- J19: the network map ----
+	// ---- the network map ----
 
 	[Fact]
 	public void networkNodeIsInvadedWonAndBanked()
@@ -561,15 +573,16 @@ public class LegacyTests : GameTest
 		Assert.Equal(between.gridPos, player.gridPos);
 		Assert.Equal(NetworkNode.Ownership.Player, between.owner);
 
-		// The map plays on without it.
+		// The map plays on without it, and it leaves the turn order.
 		click(grid.toWorldPos(home.gridPos));
 		waitForPlayer(grid);
 		Assert.True(enemy == null);
+		Assert.Empty(grid.enemies);
 		Assert.Equal(home.gridPos, player.gridPos);
 		noErrors();
 	}
 
-	// ---- J20: title and trailer sequences ----
+	// ---- title and trailer sequences ----
 
 	[Fact]
 	public void titleSequenceStepsThroughItsTextsOnSpace()
