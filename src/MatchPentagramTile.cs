@@ -163,7 +163,10 @@ public class MatchPentagramTile : MatchTile
                     for(int j = (int)_gridPos.y - 1; j <= (int)_gridPos.y + 1; j++)
                     {
                         MatchTile tile = MatchManager.instance.getTile(new Vector2(i, j));
-                        if (tile == null) continue;
+                        if (tile == null)
+                        {
+                            continue;
+                        }
                         Vector2 trueCoord = new Vector2(x, y);
                         Vector2 awayDir = trueCoord - (Vector2)tile.transform.localPosition;
                         tile.spriteTarget = awayDir;
