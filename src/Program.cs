@@ -219,7 +219,7 @@ public class Program : MonoBehaviour
 
 	/// <summary>
 	/// Moves the program between bank and inventory; the slot is cleared first so the receiving
-	/// container can assign a new one.
+	/// container can assign a new one. With the bank full, a program in the inventory stays.
 	/// </summary>
 	public virtual void programClickedDuringBank()
 	{
@@ -231,6 +231,8 @@ public class Program : MonoBehaviour
 		}
 		else
 		{
+			if (!PersistentHubManager.instance.programBank.canAddItem(gameObject))
+				return;
 			_ourSlot = null;
 			PersistentHubManager.instance.programInventory.removeItem(gameObject);
 			PersistentHubManager.instance.programBank.addItem(gameObject);

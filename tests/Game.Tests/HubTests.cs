@@ -579,6 +579,15 @@ public class HubTests : GameTest
 		hub.saveGame();
 		Assert.Equal("eggprogram", PlayerPrefs.GetString(slot + "-programInventory"));
 		Assert.Equal("chatprogram", PlayerPrefs.GetString(slot + "-programBank"));
+
+		// With every bank slot filled, a program clicked in the inventory stays where it is.
+		click(part("PROGRAMS"));
+		frames(30);
+		for (int i = 0; i < 3; i++)
+			hub.programBank.addItem(newProgram("chatprogram"));
+		click(hub.programInventory._slots[0].program);
+		Assert.Equal("eggprogram", contents(hub.programInventory.allItems()));
+		Assert.Equal("chatprogram,chatprogram,chatprogram,chatprogram", contents(hub.programBank.allItems()));
 		Assert.Empty(EngineHost.errors);
 	}
 
